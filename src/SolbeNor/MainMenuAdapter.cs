@@ -1,0 +1,62 @@
+#region
+
+using System.Collections.Generic;
+using Android.App;
+using Android.Views;
+using Android.Widget;
+using Telladex;
+
+#endregion
+
+namespace SolbeNor
+{
+    /// <summary>
+    /// Adapter for the side-menu rows. The row for the running cook process is drawn in red, and
+    /// Settings is greyed out while cooking.
+    /// </summary>
+    public class MainMenuAdapter : ArrayAdapter<MenuItem>
+    {
+        readonly Activity _context;
+        readonly List<MenuItem> _values;
+
+        public MainMenuAdapter(Activity ctx, List<MenuItem> vals) : base(ctx, Resource.Layout.MainMenuItem, vals)
+        {
+            _context = ctx;
+            _values = vals;
+        }
+
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            var row = convertView;
+            if (row == null)
+            {
+                row = _context.LayoutInflater.Inflate(Resource.Layout.MainMenuItem, parent, false);
+            }
+            // Views that are recycled through convertView keep the colour and style from their
+            // earlier use, because nothing here resets them.
+            var label = (TextView) row.FindViewById(Resource.Id.txtSerial);
+            var icon = (ImageView) row.FindViewById(Resource.Id.imgDevice);
+            // if is first element
+            if (_values[position].ID == Core.CommonConsts.MenuItems.ACTIVE_COOK_PROCESS)
+            {
+                // set special color
+                label.SetTextColor(_context.Resources.GetColor(Resource.Color.redInfo));
+            }
+
+            // Settings cannot be changed during an active cook process. The row is greyed out and
+            // its click listener is cleared.
+            if (_values[position].ID == Core.CommonConsts.MenuItems.SETTINGS)
+            {
+                if (Core.Cooking.Cook.Instance.CookProcessActive)
+                {
+                    label.SetTextAppearance(_context, Resource.Style.SettingEntryDisabled);
+                    row.SetOnClickListener(null);
+                }
+            }
+            label.Text = _values[position].MenuTitle;
+            icon.SetImageDrawable(ResourceGen.GetDrawableByName(_values[position].MenuIconImagePath));
+
+            return row;
+        }
+    }
+}

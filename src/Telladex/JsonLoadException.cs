@@ -1,0 +1,24 @@
+using System;
+using Android.Test.Suitebuilder;
+using Telladex.Models;
+using Telladex.Models.JSON;
+using Telladex.Settings;
+using Java.Lang;
+using Newtonsoft.Json;
+using Telladex.Shared;
+using Formatting = Newtonsoft.Json.Formatting;
+
+namespace Telladex
+{
+    /// <summary>
+    /// Wraps any exception raised while loading JSON data, keeping its message and the original as
+    /// the inner exception.
+    /// </summary>
+    public class JsonLoadException : System.ApplicationException
+    {
+        public JsonLoadException(System.Exception e) : base(e.Message, e)
+        {
+
+        }
+    }
+}
