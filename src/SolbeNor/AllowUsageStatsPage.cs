@@ -75,7 +75,7 @@ namespace SolbeNor
 
         void HandleTextViewClick(object sender, EventArgs e)
         {
-            var alert = new TextDialogFragment(AlertKind.INFO, AlertButtonKind.BUTTON_1_ONLY,
+            var alert = new TextDialogFragment(AlertKind.INFO, AlertButtonKind.OK,
                 (string)new I18nString(Texts.Intro.Page7UsageStatsAlert,
                     "Um das Produkt weiter zu optimieren, würde es uns sehr freuen, wenn Sie bei der Erfassung von anonymisierten Nutzungsdaten teilnehmen würden. Die Daten werden ausschliesslich zur Weiterentwicklung des Apps verwendet.", new object[0]),
                 null, null, null, null, null, null, "");

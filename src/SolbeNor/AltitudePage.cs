@@ -74,7 +74,7 @@ namespace SolbeNor
 
         void HandleTextViewClick(object sender, EventArgs e)
         {
-            var alert = new TextDialogFragment(AlertKind.INFO, AlertButtonKind.BUTTON_1_ONLY,
+            var alert = new TextDialogFragment(AlertKind.INFO, AlertButtonKind.OK,
                 (string)new I18nString(Texts.Intro.Page4AltitudeSettingAlert,
                     "Um Ihnen ein optimales Kochergebnis zu bieten, wird der Atmosphärendruck für die Kontrollierung des Kochvorgangs gebraucht.<br/><br/>Die Bestimmung der aktuellen Meereshöhe kann auch automatisch über Ihre momentane Position geschehen. Ihr Standort wird auschliesslich zu diesem Zweck verwendet.", new object[0]),
                 null, null, null, null, null, null, "");

@@ -1,6 +1,6 @@
 using Android.Content;
 using Android.Graphics;
-using Telladex.Communication.BLEManager;
+using static Telladex.Communication.BLEManager;
 using Telladex.Core.Cooking;
 using System;
 using System.Collections.Generic;

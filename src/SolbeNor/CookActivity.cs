@@ -17,7 +17,7 @@ using Telladex.DataAccess;
 using Telladex.Core;
 using Telladex.Core.Cooking;
 using Telladex.Core.I18n;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 
 namespace SolbeNor
 {

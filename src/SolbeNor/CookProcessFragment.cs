@@ -11,7 +11,7 @@ using Android.Support.V4.Content;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using Telladex.Communication.BLEManager;
+using static Telladex.Communication.BLEManager;
 using Telladex.Core;
 using Telladex.Core.Cooking;
 using Telladex.Core.I18n;
@@ -763,7 +763,7 @@ namespace SolbeNor
                 if (IsAdded)
                 {
                     string svgString;
-                    using (System.IO.Stream stream = Resources.OpenRawResource(path.GetRawResourceByName()))
+                    using (System.IO.Stream stream = Resources.OpenRawResource(ResourceGen.GetRawResourceByName(path)))
                     {
                         using (var sr = new StreamReader(stream))
                         {

@@ -162,7 +162,7 @@ namespace SolbeNor
 		{
 			// Handlers are removed only while the Java peer handle is still valid.
 			if (_llEffort != null && _llEffort.Handle != IntPtr.Zero) _llEffort.Click -= LlEffortClick_Click;
-			if (_radioGroup != null && _llEffort.Handle != IntPtr.Zero) _radioGroup.CheckedChange -= RadioGroup_CheckedChange;
+			if (_radioGroup != null && _radioGroup.Handle != IntPtr.Zero) _radioGroup.CheckedChange -= RadioGroup_CheckedChange;
 
 			base.Dispose (disposing);
 		}

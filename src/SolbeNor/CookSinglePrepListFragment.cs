@@ -83,7 +83,7 @@ namespace SolbeNor
 				var button = AlertButtonKind.OK;
 				var msg = new I18nString (Texts.General.Messages.PotFillingsInfo, "Info über Füllmengen.");
 
-				var inst = new TextDialogFragment (kind, button, msg, icon: CommonConsts.Images.POT_FILLING_SCALE);
+				var inst = new TextDialogFragment (kind, button, msg, drawablePath: CommonConsts.Images.POT_FILLING_SCALE);
 				inst.Show (((Android.App.Activity)Activity).FragmentManager, "TAG");
 			} else if (_itemList [position].Kind == ListItemType.RowKind.FILLING_ENTRY) {
 				// Writes the clicked level into the shared setup, then redraws so the hook moves

@@ -11,7 +11,7 @@ using Android.Views;
 using Android.Widget;
 using Telladex.Core;
 using Telladex.Helpers;
-using Telladex.Communication.BLEManager;
+using static Telladex.Communication.BLEManager;
 using Telladex.DataAccess;
 using Telladex.Core.Settings;
 
@@ -386,7 +386,7 @@ namespace SolbeNor
             // end angles of the outer arc.
             _labelStep = (CommonConsts.Thermometer.END_ANGLE_OUTER - CommonConsts.Thermometer.START_ANGLE) / (CommonConsts.Thermometer.LABEL_COUNT - 1);
 
-            if ((int)(TemperatureUnit.Unit)TelladexRepository.Instance.TemperatureType == (int)TemperatureUnit.Unit.Celsius)
+            if ((int)(TemperatureUnit.Unit)TelladexRepository.Instance.TemperatureType == (int)TemperatureUnit.Unit.CELSIUS)
             {
                 _firstTemp = CommonConsts.Thermometer.START_CELSIUS;
                 _lastTemp = CommonConsts.Thermometer.END_CELSIUS;

@@ -39,7 +39,7 @@ namespace SolbeNor
             SpannableString cookTempUnitStr;
             // Rounded to a whole number; UInt32 conversion throws for values below zero, e.g. -5
             // °C, though Fahrenheit values above 0 still work.
-            if ((TemperatureUnit.Unit)Telladex.DataAccess.TelladexRepository.Instance.TemperatureType == TemperatureUnit.Unit.Celsius)
+            if ((TemperatureUnit.Unit)Telladex.DataAccess.TelladexRepository.Instance.TemperatureType == TemperatureUnit.Unit.CELSIUS)
             {
                 // Example: 119.6 gives "120 " followed by the unit abbreviation in a smaller
                 // style.

@@ -347,9 +347,9 @@ namespace SolbeNor
 
         private void HandleTextViewClick(object sender, EventArgs e)
         {
-            var tdf = new TextDialogFragment(AlertKind.RECIPE, AlertButtonKind.CLOSE, new I18nString(Texts.Intro.Page3StoveSettingAlert, 
+            var tdf = new TextDialogFragment(AlertKind.INFO, AlertButtonKind.OK, new I18nString(Texts.Intro.Page3StoveSettingAlert, 
                 "Info dass Anweisung als Vorschlag verstanden werden muss, da es zwischen gleichen Herdtypen Leistungsunterschiede gibt..."),
-                text2: null);
+                btnPText: null);
             tdf.Show(Activity.FragmentManager, "TAG");
         }
 

@@ -11,7 +11,7 @@ using Android.Graphics;
 using Telladex.Core;
 using Telladex.Core.Cooking;
 using Telladex.Core.I18n;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 
 namespace SolbeNor
 {
@@ -182,9 +182,9 @@ namespace SolbeNor
 			if (_data.ShowUpdateAvailable == false && !Cook.Instance.CookProcessActive) {
 				RunOnUiThread (() => {
                     try{
-                        TextDialogFragment f = new TextDialogFragment(AlertKind.Info, AlertButtonKind.TwoOptionYesNo,
+                        TextDialogFragment f = new TextDialogFragment(AlertKind.INFO, AlertButtonKind.NO_YES,
                             (string)new I18nString(General.Messages.UpdateAvailable, "Es ist ein Sortiment-Update verfügbar, wollen Sie dieses runterladen?"),
-                            yesHandler: ()=> StartActivity(typeof(UpdateActivity)));
+                            posButton: ()=> StartActivity(typeof(UpdateActivity)));
                         f.Show(FragmentManager, "TAG");
                         _data.ShowUpdateAvailable = true;
 

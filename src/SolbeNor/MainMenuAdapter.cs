@@ -37,7 +37,7 @@ namespace SolbeNor
             var label = (TextView) row.FindViewById(Resource.Id.txtSerial);
             var icon = (ImageView) row.FindViewById(Resource.Id.imgDevice);
             // if is first element
-            if (_values[position].ID == Core.CommonConsts.MenuItems.ACTIVE_COOK_PROCESS)
+            if (_values[position].ID == Telladex.Core.CommonConsts.MenuItems.ACTIVE_COOK_PROCESS)
             {
                 // set special color
                 label.SetTextColor(_context.Resources.GetColor(Resource.Color.redInfo));
@@ -45,9 +45,9 @@ namespace SolbeNor
 
             // Settings cannot be changed during an active cook process. The row is greyed out and
             // its click listener is cleared.
-            if (_values[position].ID == Core.CommonConsts.MenuItems.SETTINGS)
+            if (_values[position].ID == Telladex.Core.CommonConsts.MenuItems.SETTINGS)
             {
-                if (Core.Cooking.Cook.Instance.CookProcessActive)
+                if (Telladex.Core.Cooking.Cook.Instance.CookProcessActive)
                 {
                     label.SetTextAppearance(_context, Resource.Style.SettingEntryDisabled);
                     row.SetOnClickListener(null);

@@ -28,7 +28,7 @@ namespace SolbeNor
     {
         MainMenuAdapter _adapter;
         
-        Core.CommonConsts.MenuItems chosenItem;
+        Telladex.Core.CommonConsts.MenuItems chosenItem;
         DrawerLayout drawerLayout;
         List<Telladex.MenuItem> _list;
 
@@ -99,15 +99,15 @@ namespace SolbeNor
                 _list = TelladexRepository.Instance.MenuItems;
                 // This check keeps the cook-process entry from being inserted twice when
                 // CookActive fires more than once. An empty menu list would throw here.
-                if (_list[0].ID != Core.CommonConsts.MenuItems.ACTIVE_COOK_PROCESS)
+                if (_list[0].ID != Telladex.Core.CommonConsts.MenuItems.ACTIVE_COOK_PROCESS)
                 {
-                    _list.Insert(0, new Telladex.MenuItem(new I18nString(Texts.General.CookProcess, "Mein Kochprozess"), Core.CommonConsts.Images.Menu.ACTIVE_COOK_PROCESS, Core.CommonConsts.MenuItems.ACTIVE_COOK_PROCESS));
+                    _list.Insert(0, new Telladex.MenuItem(new I18nString(Texts.General.CookProcess, "Mein Kochprozess"), Telladex.Core.CommonConsts.Images.Menu.ACTIVE_COOK_PROCESS, Telladex.Core.CommonConsts.MenuItems.ACTIVE_COOK_PROCESS));
                 }
             }
             else
             {
                 _list = TelladexRepository.Instance.MenuItems;
-                if (_list[0].ID == Core.CommonConsts.MenuItems.ACTIVE_COOK_PROCESS)
+                if (_list[0].ID == Telladex.Core.CommonConsts.MenuItems.ACTIVE_COOK_PROCESS)
                 {
                     _list.RemoveAt(0);
                 }
@@ -123,29 +123,29 @@ namespace SolbeNor
             Intent intent;
             switch (chosenItem)
             {
-                case Core.CommonConsts.MenuItems.COOK_MANUAL:
+                case Telladex.Core.CommonConsts.MenuItems.COOK_MANUAL:
                     intent = new Intent(Activity, typeof(CookActivity));
                     // Manual cooking starts with no preset cook item.
                     PresentedCookItem.Instance.SetUpComingCookItem(CookKind.MANUAL, null);
                     StartActivity(intent);
                     break;
-                case Core.CommonConsts.MenuItems.SETTINGS:
+                case Telladex.Core.CommonConsts.MenuItems.SETTINGS:
                     intent = new Intent(Activity, typeof(SettingsActivity));
                     StartActivity(intent);
                     break;
-                case Core.CommonConsts.MenuItems.INFO:
+                case Telladex.Core.CommonConsts.MenuItems.INFO:
                     intent = new Intent(Activity, typeof(InfoActivity));
                     StartActivity(intent);
                     break;
-                case Core.CommonConsts.MenuItems.SEARCH:
+                case Telladex.Core.CommonConsts.MenuItems.SEARCH:
                     intent = new Intent(Activity, typeof(SearchActivity));
                     StartActivity(intent);
                     break;
-                case Core.CommonConsts.MenuItems.WEB:
-                    intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(Core.I18n.Texts.General.LorriTorURL()));
+                case Telladex.Core.CommonConsts.MenuItems.WEB:
+                    intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(Telladex.Core.I18n.Texts.General.LorriTorURL()));
                     StartActivity(intent);
                     break;
-                case Core.CommonConsts.MenuItems.ACTIVE_COOK_PROCESS:
+                case Telladex.Core.CommonConsts.MenuItems.ACTIVE_COOK_PROCESS:
                     intent = new Intent(Activity, typeof(CookActivity));
                     // These extras tell CookActivity to load the item currently cooking and to
                     // show its progress view.

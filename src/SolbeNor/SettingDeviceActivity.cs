@@ -9,7 +9,7 @@ using Telladex.Models;
 using Android.Content.PM;
 using Android.Views;
 using Telladex.Core.I18n;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 
 namespace SolbeNor
 {

@@ -12,7 +12,7 @@ using Android.Support.V4.View;
 using Telladex.DataAccess;
 using Android.App;
 using Telladex.Core;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 using Telladex.Core.I18n;
 using Telladex.Models.SQLiteTables;
 

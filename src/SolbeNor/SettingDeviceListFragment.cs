@@ -14,7 +14,7 @@ using Telladex.Models.SQLiteTables;
 using Telladex.Communication;
 using Android.App;
 using Telladex.Core;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 using Telladex.Core.I18n;
 
 namespace SolbeNor

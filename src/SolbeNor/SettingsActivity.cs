@@ -7,7 +7,7 @@ using Telladex.Core.Cooking;
 using Telladex.Communication;
 using Telladex.Models;
 using Telladex.Core.I18n;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 
 namespace SolbeNor
 {

@@ -55,7 +55,7 @@ namespace SolbeNor
                         if (update)
                         {
                             var mess = new I18nString(Texts.General.Messages.UpdateAvailable, "Es ist ein Sortiment-Update verfügbar, wollen Sie dieses runterladen?");
-                            TextDialogFragment frag2 = new TextDialogFragment(AlertKind.ADVICE, AlertButtonKind.YES_NO, mess, null, null, null,
+                            TextDialogFragment frag2 = new TextDialogFragment(AlertKind.ADVICE, AlertButtonKind.NO_YES, mess, null, null, null,
                                     () => Activity.StartActivity(typeof(UpdateActivity)), null, null, "");
                             frag2.Show(FragmentManager, "TAG");
                         }
@@ -100,10 +100,10 @@ namespace SolbeNor
                     values[i] = list[i].Value;
                 }
 
-                var frag = new ListDialogFragment(Core.AlertKind.SETUP, Core.AlertButtonKind.CANCEL,
+                var frag = new ListDialogFragment(Telladex.Core.AlertKind.SETUP, Telladex.Core.AlertButtonKind.CANCEL,
                     values, setting.CurrentSelectedSetting,
-                    headerText: setting.KindTitle,
-                    onChooseElement: (index) =>
+                    title: setting.KindTitle,
+                    chosen: (index) =>
                     {
                         // The index from the dialog follows the same AvailableSettings order as
                         // the values array above.

@@ -15,7 +15,7 @@ using Telladex.Core.Cooking;
 using System.Collections.Generic;
 using Telladex.Core;
 using Telladex.Core.Utils;
-using Telladex.Communication.BLEManager;
+using static Telladex.Communication.BLEManager;
 using Telladex.Models;
 using Telladex.Helpers;
 using Telladex.Core.I18n;

@@ -98,12 +98,12 @@ namespace SolbeNor
                         // weakly so the main screen can reuse it without pinning memory.
                         if (Utils.CurrentOrientation == Android.Content.Res.Orientation.Landscape)
                         {
-                            var btm = await Utils.GetDuroLibBmp(Core.DuroLib.Instance.BackgroundImage, Utils.VisibleFrame(this), true);
+                            var btm = await Utils.GetDuroLibBmp(Telladex.Core.DuroLib.Instance.BackgroundImage, Utils.VisibleFrame(this), true);
                             MainActivity.WRefLandBg = new WeakReference<Bitmap>(btm);
                         }
                         else
                         {
-                            var btm = await Utils.GetDuroLibBmp(Core.DuroLib.Instance.BackgroundImage, Utils.VisibleFrame(this), true);
+                            var btm = await Utils.GetDuroLibBmp(Telladex.Core.DuroLib.Instance.BackgroundImage, Utils.VisibleFrame(this), true);
                             MainActivity.WRefPortBg = new WeakReference<Bitmap>(btm);
                         }
 
@@ -135,7 +135,7 @@ namespace SolbeNor
 
                                 if (updateCheckActive)
                                 {
-                                    DuroLib.Instance.AbortDownload(ignoreCancelError: true);
+                                    DuroLib.Instance.AbortDownload(connectionLost: true);
                                 }
                             }
 

@@ -7,10 +7,10 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 using Telladex.Core.I18n;
 using Telladex.Core;
-using Telladex.Communication.JSONDownload;
+using static Telladex.Communication.JSONDownload;
 using Android.Graphics.Drawables;
 using Android.Views.Animations;
 
@@ -141,9 +141,9 @@ namespace SolbeNor
 		void HandleAbortClick (object sender, EventArgs e)
 		{
 			var l = new Action (Abort);
-			var d = new TextDialogFragment (AlertKind.Warning, AlertButtonKind.PositiveNegative, 
-				text: new I18nString(General.Messages.UpdateAbort, "Wollen Sie den Update-Vorgang wirklich abbrechen?"), 
-				positiveAction: l);
+			var d = new TextDialogFragment (AlertKind.ADVICE, AlertButtonKind.NO_YES, 
+				htmlMsg: new I18nString(General.Messages.UpdateAbort, "Wollen Sie den Update-Vorgang wirklich abbrechen?"), 
+				posButton: l);
 			d.Show (FragmentManager, "TAG");
 		}
 
@@ -233,9 +233,9 @@ namespace SolbeNor
 				// A retry runs the whole download again and resets the stored state.
 				RunDownload ();
 			});
-			var d = new TextDialogFragment (AlertKind.Error, AlertButtonKind.PositiveNegative, 
-				text: new I18nString(General.Messages.UpdateErrorRetry, "Während dem Update-Vorgang ist ein Fehler aufgetreten. Wollen Sie es erneut versuchen?"), 
-				positiveAction: l);
+			var d = new TextDialogFragment (AlertKind.ADVICE, AlertButtonKind.NO_YES, 
+				htmlMsg: new I18nString(General.Messages.UpdateErrorRetry, "Während dem Update-Vorgang ist ein Fehler aufgetreten. Wollen Sie es erneut versuchen?"), 
+				posButton: l);
 			d.Show (FragmentManager, "tag");
 			_data.DidPromptError = true;
 		}

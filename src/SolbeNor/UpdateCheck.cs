@@ -4,7 +4,7 @@ using Android.App;
 using Android.Net;
 using Telladex.Core;
 using Telladex.Core.Cooking;
-using Telladex.Communication.JSONDownload;
+using static Telladex.Communication.JSONDownload;
 using Telladex.DataAccess;
 
 namespace SolbeNor {

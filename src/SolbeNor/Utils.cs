@@ -546,7 +546,7 @@ namespace SolbeNor
 
                 int val;
                 int min, max;
-                if ((TemperatureUnit.Unit)TelladexRepository.Instance.TemperatureType == TemperatureUnit.Unit.Celsius)
+                if ((TemperatureUnit.Unit)TelladexRepository.Instance.TemperatureType == TemperatureUnit.Unit.CELSIUS)
                 {
                     val = (int)t.TemperatureCelsius;
                     min = Cook.Instance.CurrentTempMin;
@@ -563,7 +563,7 @@ namespace SolbeNor
                 var sliderFragment = new SliderDialogFragment(AlertKind.SETUP, AlertButtonKind.CANCEL_OK, val, TelladexRepository.Instance.TemperatureType.Abbreviation, min, max, null, null, null, sk.KindTitle, null, null, null,
                     (n) =>
                     {
-                        if ((TemperatureUnit.Unit)TelladexRepository.Instance.TemperatureType == TemperatureUnit.Unit.Celsius)
+                        if ((TemperatureUnit.Unit)TelladexRepository.Instance.TemperatureType == TemperatureUnit.Unit.CELSIUS)
                         {
                             t.Value = n.ToString();
                         }
