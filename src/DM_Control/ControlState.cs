@@ -126,6 +126,10 @@ namespace DM_Control
 		Init			= 10,
 		Ready			= 20,
 		Heating			= 30,
+		HeatingControl	= 33,
+		steam_up		= 36,
+		HeatUp_Phase	= 38,
+		StopControl		= 40,
 		LowPowerEnterFromHeating   = 41,
 		LowPowerEnterFromOff       = 42,
 		LowPowerTransientFromHeating = 43,
@@ -135,13 +139,38 @@ namespace DM_Control
 		PowerOffTransient			= 52,
 		PowerOffControl				= 55,
 		OffTheStove                 = 60,
+		cook_completed              = 68,
+		SteamPhase                  = 69,
+		SteamingCoolEnter           = 70,
 		SteamingEnter				= 71,
 		SteamingControl				= 75,
 		WaitForPressureless			= 80,
+		CollectMeasureData			= 85,
 		CookingEnd				    = 90, // Actually it is the wait for on stove state
+		SteamPhaseEnding		    = 95,
 		Pause					    = 100,
 		Offline					    = 200,
 		Terminate					= 300, // just to have for completeness
+	}
+
+	/// <summary>
+	/// Misfunction bits; those compared with incoming Errorcodes carry the codes' values.
+	/// </summary>
+	public enum MisfuncCodes:int {
+		NoError				= 0,
+		BitPanBigMaybe		= Errorcodes.HEATING_NOT_ON,
+		BitDryStart			= Errorcodes.DRY_START,
+		BitVentEarlyClosed	= Errorcodes.VALVE_EARLY,
+		BitLidOpen			= Errorcodes.LID_OPEN,
+		BitValveWrongly		= 1 << 13,
+		BitPanSmall			= 1 << 14,
+		BitTooHot			= 1 << 15,
+		BitPanStagnation	= 1 << 16,
+		BitTurnOffFailed	= 1 << 17,
+		BitDryAfterPause	= 1 << 18,
+		BitMixedFood		= 1 << 19,
+		BitOvertemp			= 1 << 20,
+		BitTooMuch			= 1 << 21,
 	}
 
 	// 6th generation warnings (TM-175)

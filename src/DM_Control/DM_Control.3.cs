@@ -698,14 +698,15 @@ namespace DM_Control
       get { return cookProcessData; }
       set
       {
-        // The order matters: gradients and cooling selection must exist before
-        // SetTargetTemperature, which re-derives cooling from them.
+        // The order matters: the pot must be known before the gradients, which depend on its
+        // volume, and gradients and cooling selection must exist before SetTargetTemperature,
+        // which re-derives cooling from them.
         cookProcessData = value;
+        potAttributes = PotInformation.GetPotAttributes(cookProcessData.Potsize);
         SetDefaultGradients();
         coolingBehaviourUserSelection = value.CoolingBehaviour;
         SetTargetTemperature(cookProcessData.CookTemp_C);
         CalculateMisfunctionTolerance();
-        potAttributes = PotInformation.GetPotAttributes(cookProcessData.Potsize);
         emptyPotSpace = ((100 - (int)cookProcessData.FoodAmount) / 100f) * GetPotVolume_l();
         heatCapacityFood = GetFoodHeatCapacity_kJ();
         absorptionRate = GetAbsorptionRate();
@@ -893,7 +894,7 @@ namespace DM_Control
     /// <param name="userChoice">Arg comment.</param>
     public void ErrorFeedback(int errorID, ErrorHandling userChoice)
     {
-      if (userChoice == ErrorHandling.Proc)
+      if (userChoice == ErrorHandling.SOLVED)
       {
         detectedErrors = (int) MisfuncCodes.NoError;
         errToHandle = 0;

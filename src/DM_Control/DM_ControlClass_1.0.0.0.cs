@@ -310,11 +310,11 @@ namespace DM_Control
         {
             if (connected)
             {
-                return CreateConnectionMessageEventArgs((int)ConnectionMessages.CONNECTED, 0);
+                return CreateConnectionMessageEventArgs((int)ConnectionMessages.Connected, 0);
             }
             else
             {
-                return CreateConnectionMessageEventArgs((int)ConnectionMessages.CONNECTING, 0);
+                return CreateConnectionMessageEventArgs((int)ConnectionMessages.SoonOffline, 0);
             }
         }
         protected GenericMessageEventArgs CreateConnectionMessageEventArgs(bool connected, int timeBeforeOffline)
@@ -323,7 +323,7 @@ namespace DM_Control
             // time before offline is set by the app controller
             if (connected)
             {
-                return CreateConnectionMessageEventArgs((int)ConnectionMessages.CONNECTED, 0);
+                return CreateConnectionMessageEventArgs((int)ConnectionMessages.Connected, 0);
             }
             else
             {
@@ -333,7 +333,7 @@ namespace DM_Control
                 if (countOfflineSamples > ((TIME_BLE_ADVERTISING - TIME_RECONNECT) / SAMPLE_TIME))
                 {
                     // after BLE_ADVERTISING time reconnection is not possible
-                    return CreateConnectionMessageEventArgs((int)ConnectionMessages.LOST, 0);
+                    return CreateConnectionMessageEventArgs((int)ConnectionMessages.Reconnect, 0);
                 }
                 else
                 {
@@ -342,11 +342,11 @@ namespace DM_Control
                     if (timeBeforeOffline < TIME_RECONNECT)
                     {
                         // before RECONNECT time advertising (Searching for the Bluetooth-Device) is prefered answer 
-                        return CreateConnectionMessageEventArgs((int)ConnectionMessages.CONNECTING, 0);
+                        return CreateConnectionMessageEventArgs((int)ConnectionMessages.SoonOffline, 0);
                     }
                     else
                     {
-                        return CreateConnectionMessageEventArgs((int)ConnectionMessages.DISCONNECTED_CONTINUE, timeBeforeOffline);
+                        return CreateConnectionMessageEventArgs((int)ConnectionMessages.Disconnected, timeBeforeOffline);
                     }
                 }
             }
@@ -674,9 +674,13 @@ namespace DM_Control
                 }
             }
             // The action is recorded only when the step is executed, so previews do not change the
-            // count of consecutive actions. userActionMemory is written without a bounds check.
+            // count of consecutive actions. When the memory is full, the oldest action is dropped.
             if (execute)
             {
+                if (userActionIndex == userActionMemory.Length)
+                {
+                    Array.Copy(userActionMemory, 1, userActionMemory, 0, --userActionIndex);
+                }
                 userActionMemory[userActionIndex] = action;
                 userActionIndex++;
             }
