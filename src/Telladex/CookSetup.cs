@@ -9,8 +9,7 @@ using Android.Views;
 using Android.Widget;
 using Telladex.DataAccess;
 using Telladex.Models;
-using Telladex.Communication.BLEManager;
-using Assets;
+using Telladex.Communication;
 using Xamarin;
 
 namespace Telladex

@@ -1,11 +1,8 @@
 using System;
-using Android.Test.Suitebuilder;
 using Telladex.Models;
 using Telladex.Models.JSON;
-using Telladex.Settings;
 using Java.Lang;
 using Newtonsoft.Json;
-using Telladex.Shared;
 using Formatting = Newtonsoft.Json.Formatting;
 
 namespace Telladex

@@ -3,15 +3,6 @@ using Telladex.DataAccess;
 
 namespace Telladex.Communication
 {
-    public interface IBLEManager
-    {
-		void Connect();
-        void StartScanningForPeripherals(int duration);
-        void StopScanningForPeripherals();
-        void Close();
-        void InitBLE();
-    }
-
     public sealed class BLEManager
     {
         /// <summary>
@@ -77,7 +68,8 @@ namespace Telladex.Communication
             POWERED_OFF,
             POWERED_ON,
             SCANNING,
-            CONNECTED
+            CONNECTED,
+            OFF
         };
         public enum BLE_STATE_TRANSITION
         {

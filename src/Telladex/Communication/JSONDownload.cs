@@ -288,19 +288,19 @@ namespace Telladex.Communication
             JSONRoot localRoot = null;
             
             if (downloadMethod == DownloadMethod.COMPLETE) {
-				// One progress step per download stage: the root, each language, the images file,
-				// each image category and a final step. With 3 languages and 2 categories this is
-				// 1 / (1+1+3+1+1+2+1) = 1/10, so each step adds 10 percent.
-				this._progressIncrement = 1f / (1f + 1f + (float)remoteRoot.Langentries.Count + 1f + 1f + (float)remoteRoot.Image_Categories.Count + 1f);
+				// One progress step per download stage: the root, each language, the images file
+				// and a final step. With 3 languages this is 1 / (1+1+3+1+1+1) = 1/8, so each step
+				// adds 12.5 percent.
+				this._progressIncrement = 1f / (1f + 1f + (float)remoteRoot.Langentries.Count + 1f + 1f + 1f);
 			} else {
 				try {
 					localRoot = _loader.LoadRoot(basePath);
 				} catch (JSONLoader.JSONLoaderException) {
 					// Local db corrupted -> do complete download.
 					downloadMethod = DownloadMethod.COMPLETE;
-					this._progressIncrement = 1f / (1f + 1f + (float)remoteRoot.Langentries.Count + 1f + 1f + (float)remoteRoot.Image_Categories.Count + 1f);
+					this._progressIncrement = 1f / (1f + 1f + (float)remoteRoot.Langentries.Count + 1f + 1f + 1f);
 				}
-				this._progressIncrement = 1f / (1f + (float)remoteRoot.Langentries.Count + 1f + 1f + (float)remoteRoot.Image_Categories.Count + 1f);
+				this._progressIncrement = 1f / (1f + (float)remoteRoot.Langentries.Count + 1f + 1f + 1f);
 			}
 			// The root file downloaded above counts as the first completed step.
 			this._progressPrecise += this._progressIncrement;
@@ -365,7 +365,7 @@ namespace Telladex.Communication
 
             // Download images
             JSONImage remoteImage, localImage = null;
-            remoteImage = await DownloadJSONFile<JSONImage>(_remoteBaseURL + _remotePathChildren + CommonConsts.JSON.FILE_NAME_IMAGES, CommonConsts.JSON.FILE_NAME_IMAGES);
+            remoteImage = await DownloadJSONFile<JSONImage>(_remoteBaseURL + _remotePathChildren + CommonConsts.JSON.LOCAL_IMAGES_FILENAME, CommonConsts.JSON.LOCAL_IMAGES_FILENAME);
             if (downloadMethod == DownloadMethod.DIFF_TIMESTAMP)
             {
                 // The local image list is needed only to compare timestamps in diff mode.
@@ -391,7 +391,7 @@ namespace Telladex.Communication
                 
                 // Download images based on local images for each image category
                 await DownloadImages(DownloadMethod.DIFF_TIMESTAMP, remoteImage, localImage);
-                CommitFile(AddTrailingDirectorySeperator(_localPath), AddTrailingDirectorySeperator(_localPathTemp), CommonConsts.JSON.FILE_NAME_IMAGES);
+                CommitFile(AddTrailingDirectorySeperator(_localPath), AddTrailingDirectorySeperator(_localPathTemp), CommonConsts.JSON.LOCAL_IMAGES_FILENAME);
 				this._progressPrecise = 1f;
 				this._progress = (int)(this._progressPrecise * 100f);
 				// Image files downloaded into the temp images folder are moved over the live ones,
@@ -408,15 +408,14 @@ namespace Telladex.Communication
         }
 
         /// <summary>
-        /// Images go directly into the live images folder under a subfolder per category. Unknown
-        /// categories are skipped.
+        /// Images go directly into the live images folder.
         /// </summary>
         private async Task DownloadImages(DownloadMethod method, JSONImage newImages, JSONImage oldImages = null)
         {
             // Download all image categories - images with timestamp newer than local version
             int categoryCount = 0;
             string destPath = AddTrailingDirectorySeperator(_localPath + _localPathImages);
-            foreach (ImageObject imageObject in newImages.Images)
+            foreach (ImageObject imageObject in newImages.Image_Object)
             {
                 // Progress is refreshed but not advanced per image.
                 this._progress = (int)(this._progressPrecise * 100f);
@@ -427,30 +426,15 @@ namespace Telladex.Communication
                 if (method != DownloadMethod.COMPLETE)
                 {
                     // Check timestamps
-                    if (imageObject.Timestamp == oldImages.Images[(int)imageObject.Index].Timestamp)
+                    if (oldImages.Image_Object.Exists(x => x.Equals(imageObject) && x.Timestamp == imageObject.Timestamp))
                         continue;
                 }
 
-                string folder;
-                switch (imageObject.Category)
-                {
-                    case ImageCategories.MAIN:
-                        folder = CommonConsts.JSON.LOCAL_IMAGES_FOLDER_MAIN;
-                        break;
-                    case ImageCategories.ADDITIONAL:
-                        folder = CommonConsts.JSON.LOCAL_IMAGES_FOLDER_ADD;
-                        break;
-                    case ImageCategories.CATEGORY:
-                        folder = CommonConsts.JSON.LOCAL_IMAGES_FOLDER_TAB;
-                        break;
-                    default:
-                        continue;
-                }
-                string folderPath = AddTrailingDirectorySeperator(destPath + folder);
-                EnsureInsideFolder(folderPath, imageObject.ImageFileName);
+                string folderPath = destPath;
+                EnsureInsideFolder(folderPath, imageObject.Filename);
                 if (!Directory.Exists(folderPath))
                     Directory.CreateDirectory(folderPath);
-                await DownloadImage(folderPath + imageObject.ImageFileName, _remoteBaseURL + _remotePathChildren + "Images/" + AddTrailingDirectorySeperator(folder) + imageObject.ImageFileName);
+                await DownloadImage(folderPath + imageObject.Filename, _remoteBaseURL + _remotePathChildren + "Images/" + imageObject.Filename);
             }
             // The retry budget is shared by all downloads of a run and is reset only here and when
             // a run starts.

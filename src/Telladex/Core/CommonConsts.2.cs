@@ -2,7 +2,7 @@ using System;
 
 namespace Telladex.Core
 {
-    public static class CommonConsts
+    public static partial class CommonConsts
     {
         #region UUID_DEFINITIONS_FROM_STOVE
         /// <summary>
@@ -43,17 +43,6 @@ namespace Telladex.Core
 			public static readonly string FIND_TELLADEX_DIALOG_TITLE	= "%@ are nearby";
 			public static readonly string EXCEPTION_WIFI_PROBLEM		= "Lookung...";
 		}
-
-        public static class Images
-        {
-            public static class Settings
-            {
-				/// <summary>
-				/// Resource name used as the pot-size setting icon.
-				/// </summary>
-				public static readonly string STYLE_OF_FOOD			= "style_of_food";
-            }
-        }
 
 		/// <summary>
 		/// Broadcast action definition strings

@@ -13,7 +13,7 @@ namespace Telladex.Core
 	/// Static holder for app-wide constants; nested classes group them by area. Every member is
 	/// read-only except Fonts.PLATFORMFACTOR and Animations.CookAnimations.
 	/// </summary>
-	public static class CommonConsts
+	public static partial class CommonConsts
 	{
 
 		public static class Misc {
@@ -123,6 +123,7 @@ namespace Telladex.Core
 			public static readonly string REMOTE_URL = "https://app.cookware.example";
 			public static readonly string ROOT_FILENAME = "telladex-comfort-app.json";
 			public static readonly string FILE_EXTENSION = ".json";
+			public static readonly string LOCAL_FILE_PATTERN = "*" + FILE_EXTENSION;
 			public static readonly string RECIPE_PREFIX = "R_";
 			public static readonly int DAYS_TO_DOWNLOAD = 3;
 			/// <summary>

@@ -8,10 +8,7 @@ using System.IO;
 using System.Collections.Generic;
 using Telladex.Models.JSON;
 using Telladex.Core.I18n;
-using Telladex.Core.Extensions;
 using SolbeNor;
-using Telladex.Core.Errors;
-using Java.IO;
 using System.Net.Http;
 
 namespace Telladex.Core
@@ -103,7 +100,7 @@ namespace Telladex.Core
         bool storageAccessible;
         //Version 32 had defaults settings with a static duro lib inside the obb package. This version handles that other way.
         //Therefor we need to search for missing duro lib stuff.
-        Utils.CheckStorageLocation(out storageAccessible, true);
+        SolbeNor.Utils.CheckStorageLocation(out storageAccessible, true);
       }
     }
 
@@ -128,7 +125,7 @@ namespace Telladex.Core
     /// </summary>
     public async Task<bool> IsUpdateAvailable(string langcode, TimeSpan offset)
     {
-      bool result = await _downloader.IsUpdateAvailable(TelladexRepository.Langcode, this._currentBasePath, offset);
+      bool result = await _downloader.IsUpdateAvailable(langcode, this._currentBasePath, offset);
       // The flag is set either way, but DuroLibUpdateAvailable is only ever raised with true.
       if (result)
       {
@@ -458,7 +455,7 @@ namespace Telladex.Core
         // with 3 entries and a subcategory with 2 numbers the subcategory's entries 0 and 1 and
         // its own entries 2 to 4.
         if (item.Subcategory != null)
-          GetLibItems(item.Subcategory, newNode, depth += 1, kind);
+          GetLibItems(item.Subcategory, newNode, depth + 1, kind);
 
         if (item.Entries != null)
         {

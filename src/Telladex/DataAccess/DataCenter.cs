@@ -4,9 +4,7 @@ using Telladex.Core;
 using Telladex.Models.SQLiteTables;
 using Telladex.Models.JSON;
 
-using SQLite.Net;
-using SQLite.Net.Platform.XamarinAndroid;
-using SQLite.Net.Interop;
+using SQLite;
 
 namespace Telladex.DataAccess
 {
@@ -19,12 +17,10 @@ namespace Telladex.DataAccess
 
     private DataCenter()
     {
-      ISQLitePlatform platform = new SQLitePlatformAndroid();
-
       string dbPath = Path.Combine(CommonConsts.Misc.PATH_PERSONAL, CommonConsts.Misc.FILENAME_DATABASE);
 
       // DateTime columns are stored as ticks. Changing this setting would misread existing rows.
-      _db = new SQLiteConnection(platform, dbPath, storeDateTimeAsTicks: true);
+      _db = new SQLiteConnection(dbPath, storeDateTimeAsTicks: true);
       // need to create tables here that are not used with own nuggets
       CreateTables();
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SQLite.Net;
 using Telladex.DataAccess;
 
 namespace Telladex.DataAccess

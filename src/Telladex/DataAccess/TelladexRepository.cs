@@ -9,15 +9,14 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
-using SQLite.Net;
 
 using Telladex.Models;
 using Telladex.Models.SQLiteTables;
 using Telladex.Communication;
 using Telladex.Core.I18n;
 using Telladex.Core;
-using Telladex.Core.I18n.Texts;
-using Telladex.Core.CommonConsts;
+using static Telladex.Core.I18n.Texts;
+using static Telladex.Core.CommonConsts;
 using Telladex.Core.Settings;
 using Telladex.Helpers;
 
@@ -301,7 +300,7 @@ namespace Telladex.DataAccess
 			_mainSettings.AddStorableKeyValueWithChangeEvent (_settingTelladexDevice);          
 
 			// === Pot Size ===
-			k = _listSavedKeyValues.IndexOf (new KeyValue (typeof(PotSize).ToString()));
+			k = _listSavedKeyValues.IndexOf (new KeyValue (typeof(SettingPotSize).ToString()));
 			if (k == -1)
 				_potsize = new SettingPotSize(CommonConsts.DefaultSettings.POTSIZE);
 			else
@@ -449,7 +448,7 @@ namespace Telladex.DataAccess
 			MenuItems.Add(new MenuItem(new I18nString(Texts.General.Info, "Info"), CommonConsts.Images.Menu.INFO, CommonConsts.MenuItems.INFO));
 			MenuItems.Add(new MenuItem(new I18nString(Texts.General.Settings, "Einstellungen"), CommonConsts.Images.Menu.SETTINGS, CommonConsts.MenuItems.SETTINGS));
 			MenuItems.Add(new MenuItem(new I18nString(Texts.General.CookManualVerbose, "Manuelles Kochen"), CommonConsts.Images.Menu.COOK_MANUAL, CommonConsts.MenuItems.COOK_MANUAL));
-			MenuItems.Add(new MenuItem(new I18nString(Texts.General.RendavioMelvemex, "Rendavio Melvemex Web"), CommonConsts.Images.Menu.KUHNRIKONWEB, CommonConsts.MenuItems.WEB));
+			MenuItems.Add(new MenuItem(new I18nString(Texts.General.LorriTor, "Rendavio Melvemex Web"), CommonConsts.Images.Menu.KUHNRIKONWEB, CommonConsts.MenuItems.WEB));
 		}
 
 		private void InitXamarinInsights ()
@@ -589,7 +588,7 @@ namespace Telladex.DataAccess
 						FoundBLEDevicesChanged.Invoke (this, null);
 					}
 					// A scan starts automatically once Bluetooth is switched on and powered.
-					if (e.StateTransition == BLEManager.BLE_STATE_TRANSITION.BLUETOOTH_ENABLED && 
+					if (e.StateTransition == BLEManager.BLE_STATE_TRANSITION.SYSTEM_MANAGED && 
 						e.CurrentState == BLEManager.BLE_STATE.POWERED_ON)
 					{
 						BLEManager.Instance.Scan();
@@ -825,7 +824,7 @@ namespace Telladex.DataAccess
 			}
 
 			// Recipes and cook times each have their own favourites category, chosen by item kind.
-			var favNodes = (c.Kind == DuroLibItemKind.Recipe ? 
+			var favNodes = (c.Kind == CookKind.RECIPE ? 
 				DuroLib.Instance.FavoriteCategoryRecipes :
 				DuroLib.Instance.FavoriteCategoryCookTimes);
 			
@@ -888,7 +887,7 @@ namespace Telladex.DataAccess
 				_listSavedCookItemExtraData.Remove (dv);
 			}
 
-			var favLists = (c.Kind == DuroLibItemKind.Recipe ?
+			var favLists = (c.Kind == CookKind.RECIPE ?
 				DuroLib.Instance.FavoriteCategoryRecipes.Children.Where (x => x.Item == c) :
 				DuroLib.Instance.FavoriteCategoryCookTimes.Children.Where (x => x.Item == c));
 

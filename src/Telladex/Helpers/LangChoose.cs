@@ -1,5 +1,4 @@
 using System;
-using Telladex.Extentions;
 using System.Globalization;
 using Telladex.Core;
 using System.Linq;

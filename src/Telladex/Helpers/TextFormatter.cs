@@ -145,7 +145,7 @@ namespace Telladex.Helpers
 			}
 		}
 
-		public static string Upper(string text)
+		public static string Upper(this string text)
 		{
 			if (string.IsNullOrWhiteSpace (text)) {
 				return "";
@@ -154,7 +154,7 @@ namespace Telladex.Helpers
 			}
 		}
 
-		public static string FirstUpper(string text)
+		public static string FirstUpper(this string text)
 		{
 			if (string.IsNullOrWhiteSpace (text)) {
 				return "";

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Android.Util;
 using Telladex.DataAccess;
@@ -26,10 +27,10 @@ namespace Telladex.Models
         /// </summary>
         private static readonly Dictionary<string, string> FOODKIND_REPLACEMENTS = new Dictionary<string, string>
         {
-            { "l", ((int)DM_Control.FoodKind.Leichte).ToString() },
-            { "s", ((int)DM_Control.FoodKind.Schwere).ToString() },
-            { "b", ((int)DM_Control.FoodKind.Backen).ToString() },
-            { "p", ((int)DM_Control.FoodKind.Pasta).ToString() },
+            { "l", ((int)DM_Control.FoodKind.liquid).ToString() },
+            { "s", ((int)DM_Control.FoodKind.small_pieces).ToString() },
+            { "b", ((int)DM_Control.FoodKind.big_pieces).ToString() },
+            { "p", ((int)DM_Control.FoodKind.pasty).ToString() },
         };
         /// <summary>
         /// The same letter can mean different things here and in the food-kind table ("s", "p"), so
@@ -37,9 +38,9 @@ namespace Telladex.Models
         /// </summary>
         private static readonly Dictionary<string, string> COOLING_REPLACEMENTS = new Dictionary<string, string>
         {
-            { "s", ((int)DM_Control.Cooling.Starte_in_kaltem_Wasser).ToString() },
-            { "f", ((int)DM_Control.Cooling.Starte_in_fettem_Wasser).ToString() },
-            { "p", ((int)DM_Control.Cooling.NoCooling).ToString() },
+            { "s", ((int)DM_Control.Cooling.slow).ToString() },
+            { "f", ((int)DM_Control.Cooling.fast).ToString() },
+            { "p", ((int)DM_Control.Cooling.passive).ToString() },
         };
 
         /// <summary>
@@ -54,6 +55,34 @@ namespace Telladex.Models
         private static Regex CoolingKindReplacer
         {
             get { return new Regex(string.Join("|", COOLING_REPLACEMENTS.Keys.Select(k => Regex.Escape(k)))); }
+        }
+
+        /// <summary>
+        /// Time is in whole or decimal minutes and Temperature in °C, as text. The food type and
+        /// the pressure release type are letter codes swapped for enum numbers through the tables
+        /// above; a code that gives no number leaves the enum at 0 (liquid, passive).
+        /// </summary>
+        public DuroLibVariantItem(DuroLibCookItem parent, JSON.Variant v)
+            : base(v.ID, v.CuttingStyle, parent.IconPath)
+        {
+            _parent = parent;
+            double minutes;
+            double.TryParse(v.Time, NumberStyles.Float, CultureInfo.InvariantCulture, out minutes);
+            _duration = TimeSpan.FromMinutes(minutes);
+            float.TryParse(v.Temperature, NumberStyles.Float, CultureInfo.InvariantCulture, out _temperature);
+            int code;
+            int.TryParse(FoodKindReplacer.Replace(v.FoodType, m => FOODKIND_REPLACEMENTS[m.Value]), out code);
+            _foodKind = (DM_Control.FoodKind)code;
+            int.TryParse(CoolingKindReplacer.Replace(v.PressureReleaseType, m => COOLING_REPLACEMENTS[m.Value]), out code);
+            _cooling = (DM_Control.Cooling)code;
+            _pressureReleaseSpeed = v.PressureReleaseSpeed;
+            _liquidAmount = v.LiquidAmount;
+            _foodAdditionalSlide1 = v.FoodAdditionalSlide1;
+            _foodAdditionalSlide2 = v.FoodAdditionalSlide2;
+            _foodInfo = v.FoodInfo;
+            // Only recipe variants carry a recipe; single cook items leave Recipe null.
+            if (v.FoodAdditionalSlide2 != null && v.FoodAdditionalSlide2.AdditionalField4 != null)
+                _recipe = new DuroLibRecipeItem(v.FoodAdditionalSlide2.AdditionalField4);
         }
 
         private DuroLibCookItem _parent;

@@ -1,7 +1,4 @@
 using System;
-using Android.Test.Suitebuilder;
-using Telladex.Bluetooth;
-using Telladex.Shared;
 using Java.Lang;
 using Newtonsoft.Json;
 

@@ -52,9 +52,9 @@ namespace Telladex.Models
             }
             else
             {
-                Value = "";
                 // An empty dictionary replaces null so that later lookups never meet a null _dict.
-                _dict = new Dictionary<String, I18nString>();
+                _dict = _dict ?? new Dictionary<String, I18nString>();
+                Value = "";
             }
         }
 

@@ -390,7 +390,7 @@ namespace Telladex.Core.Cooking
 				_cookProcessActive = true;
 				CookActive(this, _cookProcessActive);
 
-				if (_cookInstruction != null && (NotifySoundKind)TelladexRepository.Instance.Sound != NotifySoundKind.SILENT) {
+				if (_cookInstruction != null && (NotifySoundKind)TelladexRepository.Instance.Sound != NotifySoundKind.NO_SOUND) {
 					if (_cookInstruction.CurrentOuputAudioVolume() < 0.5f) {
 						_currentPopUp = ActivePopUp.AUDIO_HINT; 
 						_cookInstruction.ShowPopupVolumeSlider(
@@ -785,9 +785,9 @@ namespace Telladex.Core.Cooking
 				StopSoundRepeats();
 			}
 
-			// Commands and the condensation-steam messages notify in the background, or show a
-			// popup when the app is in front but the cook view is hidden.
-			if (om.MessageKind == UserMessageKind.Command || om.MessageID == (int)UserMessages.CondensSteamStart || om.MessageID == (int)UserMessages.CondensSteamPeriod) {
+			// Commands notify in the background, or show a popup when the app is in front but the
+			// cook view is hidden.
+			if (om.MessageKind == UserMessageKind.Command) {
 				if (!_cookInstruction.IsAppInForeground) {
 	
 					LocalNotification.Instance.Notify(LocalNotification.NotificationType.COOK_INSTRUCTION, 0,

@@ -1,6 +1,4 @@
 using System;
-using Telladex.Models.Base;
-using Models;
 using Telladex.Communication;
 
 namespace Telladex.Core.Cooking
@@ -11,7 +9,7 @@ namespace Telladex.Core.Cooking
 	/// </summary>
 	public enum CookPhase
 	{
-		HEATUP, COOK,COOL
+		NONE, HEATUP, COOK,COOL
 	}
 
 

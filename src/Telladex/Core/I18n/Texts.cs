@@ -103,13 +103,13 @@ namespace Telladex.Core.I18n
             public static string LorriTor() { return DuroLib.Instance.CurrentLanguage.Globals.LorriTorButton; }
             /// <summary>
             /// A null, empty or whitespace-only URL in the language data falls back to the built-in
-            /// CommonConsts.Misc.URL_LORRITOR.
+            /// CommonConsts.Misc.URL_KUHNRIKON.
             /// </summary>
             public static string LorriTorURL()
             {
                 var url = DuroLib.Instance.CurrentLanguage.Globals.LorriTorURL;
                 if (string.IsNullOrWhiteSpace(url))
-                    return CommonConsts.Misc.URL_LORRITOR;
+                    return CommonConsts.Misc.URL_KUHNRIKON;
                 else return url;
             }
             public static string Settings() { return DuroLib.Instance.CurrentLanguage.Globals.AdditionalField23; }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Telladex.Models;
 using Telladex.Core.I18n;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 
 namespace Telladex.Core.Settings
 {

@@ -49,7 +49,7 @@ namespace Telladex.Core.Settings
 		public ManualDuration(string value)
 			: base(new System.Collections.Generic.KeyValuePair<string, string>(typeof(ManualDuration).ToString(), value),					
 				Title,
-				Telladex.CommonConsts.Images.Settings.CLOCK)
+				Telladex.Core.CommonConsts.Images.Settings.CLOCK)
 		{									
 		}
 		

@@ -24,13 +24,13 @@ namespace Telladex.Core.Settings
 			get {
 				Dictionary<string, I18nString> res = new Dictionary<string, I18nString>();
 				
-				res.Add(((int) PotFilling.Min).ToString(), 
+				res.Add(((int) PotFilling.filling_min).ToString(), 
 					new I18nString(Texts.CookSettings.FoodAmounts.Min, "Minimal"));
-				res.Add(((int) PotFilling.OneThird).ToString(),
+				res.Add(((int) PotFilling.filling_03).ToString(),
 					new I18nString(Texts.CookSettings.FoodAmounts.OneThird, "1/3"));
-				res.Add(((int) PotFilling.Half).ToString(), 
+				res.Add(((int) PotFilling.filling_05).ToString(), 
 					new I18nString(Texts.CookSettings.FoodAmounts.Half, "1/2"));
-				res.Add(((int) PotFilling.TwoThirds).ToString(),
+				res.Add(((int) PotFilling.filling_07).ToString(),
 					new I18nString(Texts.CookSettings.FoodAmounts.TwoThirds, "2/3"));
 				
 				return res;
@@ -44,7 +44,7 @@ namespace Telladex.Core.Settings
 		base(FoodAmounts,
 									new System.Collections.Generic.KeyValuePair<string, string>(typeof(ManualFoodAmount).ToString(), value),					
 				Title,
-				Telladex.CommonConsts.Images.Settings.FOOD_AMOUNT)
+				Telladex.Core.CommonConsts.Images.Settings.FOOD_AMOUNT)
 		{						
 		}
 		

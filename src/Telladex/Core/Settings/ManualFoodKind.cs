@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Telladex.Models;
 using Telladex.Core.I18n;
 using Telladex.DataAccess;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 using Telladex.Core;
 
 namespace Telladex.Core.Settings
@@ -18,7 +18,7 @@ namespace Telladex.Core.Settings
 		{
 		}
 
-		static I18nString Title { get { return new I18nString(() => CookSettings.StyleOfFood, "Gargutart"); } }
+		static I18nString Title { get { return new I18nString(() => CookSettings.StyleOfFood(), "Gargutart"); } }
 
 		/// <summary>
 		/// Throws if Value is not an integer string; an integer outside FoodKind still casts
@@ -72,10 +72,10 @@ namespace Telladex.Core.Settings
 			get
 			{
 				Dictionary<string, I18nString> ret = new Dictionary<string, I18nString>();
-				ret.Add(((int)(DM_Control.FoodKind.small_pieces)).ToString(), new I18nString(() => CookSettings.StyleOfFoods.SmallPieces, "kleine Stücke"));
-				ret.Add(((int)(DM_Control.FoodKind.big_pieces)).ToString(), new I18nString(() => CookSettings.StyleOfFoods.BigPieces, "grosse Stücke"));
-				ret.Add(((int)(DM_Control.FoodKind.pasty)).ToString(), new I18nString(() => CookSettings.StyleOfFoods.Pasty, "breiig"));
-				ret.Add(((int)(DM_Control.FoodKind.liquid)).ToString(), new I18nString(() => CookSettings.StyleOfFoods.Liquid, "flüssig"));
+				ret.Add(((int)(DM_Control.FoodKind.small_pieces)).ToString(), new I18nString(() => CookSettings.StyleOfFoods.SmallPieces(), "kleine Stücke"));
+				ret.Add(((int)(DM_Control.FoodKind.big_pieces)).ToString(), new I18nString(() => CookSettings.StyleOfFoods.BigPieces(), "grosse Stücke"));
+				ret.Add(((int)(DM_Control.FoodKind.pasty)).ToString(), new I18nString(() => CookSettings.StyleOfFoods.Pasty(), "breiig"));
+				ret.Add(((int)(DM_Control.FoodKind.liquid)).ToString(), new I18nString(() => CookSettings.StyleOfFoods.Liquid(), "flüssig"));
 				return ret;
 			}
 		}

@@ -39,7 +39,7 @@ namespace Telladex.Core.Settings
 		base(SieveTypes,
 			new KeyValuePair<string, string>(typeof(ManualSieve).ToString(), value),					
 				Title,
-				Telladex.CommonConsts.Images.Settings.SIEVE)
+				Telladex.Core.CommonConsts.Images.Settings.SIEVE)
 		{						
 		}
 		

@@ -24,11 +24,11 @@ namespace Telladex.Core.Settings
 				// A new dictionary is built on every access, so each instance gets its own copy.
 				Dictionary<string, I18nString> res = new Dictionary<string, I18nString>();
 				
-				res.Add(((int) Cooling.Slow).ToString(), 
+				res.Add(((int) Cooling.slow).ToString(), 
 					new I18nString(Texts.CookSettings.SteamReleases.Slow, "Langsam"));
-				res.Add(((int) Cooling.Fast).ToString(), 
+				res.Add(((int) Cooling.fast).ToString(), 
 							new I18nString(Texts.CookSettings.SteamReleases.Fast, "Schnell"));
-				res.Add(((int) Cooling.Passive).ToString(), 
+				res.Add(((int) Cooling.passive).ToString(), 
 							new I18nString(Texts.CookSettings.SteamReleases.Passive, "Passiv"));						
 				
 				return res;
@@ -42,7 +42,7 @@ namespace Telladex.Core.Settings
 		base(SteamReleases,
 			new KeyValuePair<string, string>(typeof(ManualSteamRelease).ToString(), value),					
 				Title,
-				Telladex.CommonConsts.Images.Settings.STEAM_RELEASE)
+				Telladex.Core.CommonConsts.Images.Settings.STEAM_RELEASE)
 		{						
 		}
 		

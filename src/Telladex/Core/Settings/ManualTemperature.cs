@@ -47,7 +47,7 @@ namespace Telladex.Core.Settings
 		public ManualTemperature(string value)
 			: base(new System.Collections.Generic.KeyValuePair<string, string>(typeof(ManualTemperature).ToString(), value),					
 				Title,
-				Telladex.CommonConsts.Images.Settings.TEMPERATURE)
+				Telladex.Core.CommonConsts.Images.Settings.TEMPERATURE)
 		{									
 		}
 		

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Telladex.Core.I18n;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 using Telladex.Models;
 
 namespace Telladex.Core.Settings
@@ -31,8 +31,8 @@ namespace Telladex.Core.Settings
                 // operator parses.
                 Dictionary<string, I18nString> notifyKinds = new Dictionary<string, I18nString>
 				{
-					{((int)NotifySoundKind.NONE).ToString(), new I18nString(() => General.GeneralSettings.ToneKinds.None(), "Keine")},
-                    {((int)NotifySoundKind.COOK_INSTRUCTIONS).ToString(), new I18nString(() => General.GeneralSettings.ToneKinds.CookInstructions(), "Bei Kochanweisungen")}
+					{((int)NotifySoundKind.NO_SOUND).ToString(), new I18nString(() => General.GeneralSettings.ToneKinds.None(), "Keine")},
+                    {((int)NotifySoundKind.SOUND).ToString(), new I18nString(() => General.GeneralSettings.ToneKinds.CookInstructions(), "Bei Kochanweisungen")}
                 };
                 return notifyKinds;
             }

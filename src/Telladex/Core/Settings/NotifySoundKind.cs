@@ -1,5 +1,5 @@
 using Telladex.Core.I18n;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 
 namespace Telladex.Core.Settings
 {

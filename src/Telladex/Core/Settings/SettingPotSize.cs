@@ -24,7 +24,7 @@ namespace Telladex.Core.Settings
       get
       {
         // Switches on the implicit PotSize conversion; unknown sizes suggest 0 persons.
-        switch(this)
+        switch((PotSize)this)
         {
           case PotSize.DM22_4_L: return 2;
           case PotSize.DM22_6_L: return 4;

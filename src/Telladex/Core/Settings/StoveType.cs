@@ -44,7 +44,7 @@ namespace Telladex.Core.Settings
 		base(StoveTypes,
 			new KeyValuePair<string, string>(typeof(StoveType).ToString(), value),					
 				Title,
-				Telladex.CommonConsts.Images.Settings.STOVETYPE)
+				Telladex.Core.CommonConsts.Images.Settings.STOVETYPE)
 		{						
 		}
 		

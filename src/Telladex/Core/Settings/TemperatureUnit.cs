@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Telladex.Core.I18n;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 using Telladex.Models;
 
 namespace Telladex.Core.Settings

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Telladex.Models;
 using Telladex.Core.I18n;
 using Telladex.DataAccess;
-using Telladex.Core.I18n.Texts;
+using static Telladex.Core.I18n.Texts;
 using Telladex.Core;
 
 namespace Telladex.Core.Settings
@@ -33,8 +33,8 @@ namespace Telladex.Core.Settings
             get
             {
                 Dictionary<string, I18nString> ret = new Dictionary<string, I18nString>();
-                ret.Add(true.ToString(), new I18nString(() => General.Yes, "Ja"));
-                ret.Add(false.ToString(), new I18nString(() => General.No, "Nein"));
+                ret.Add(true.ToString(), new I18nString(() => General.Yes(), "Ja"));
+                ret.Add(false.ToString(), new I18nString(() => General.No(), "Nein"));
                 return ret;
             }
         }

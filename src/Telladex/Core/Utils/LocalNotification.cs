@@ -22,7 +22,8 @@ namespace Telladex.Core.Utils
             NO_TYPE = 0,
             COOK_INSTRUCTION = 1,
             COOK_HINT = 2,
-            START_LATER = 3
+            START_LATER = 3,
+            SYSTEM = 4
         }
     }
 }

@@ -8,8 +8,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
-using SQLite.Net.Attributes;
-using SQLite.Net;
 
 namespace Telladex.Models.JSON
 {

@@ -7,8 +7,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using SQLite.Net.Attributes;
-using SQLite.Net;
 
 namespace Telladex.Models.JSON
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Telladex.DataAccess;
-using SQLite.Net.Attributes;
+using SQLite;
 using Telladex.Core;
 
 namespace Telladex.Models.SQLiteTables

@@ -1,6 +1,6 @@
 using System;
 using Telladex.DataAccess;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace Telladex.Models.SQLiteTables
 {
