@@ -13,7 +13,6 @@ using Math = Java.Lang.Math;
 using Telladex.Core;
 using Android.Graphics.Drawables;
 using System.Runtime.CompilerServices;
-using System.Diagnostics;
 
 namespace SolbeNor
 {

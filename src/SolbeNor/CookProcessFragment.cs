@@ -48,7 +48,7 @@ namespace SolbeNor
         ScrollView _scrollView;
         TextView _tvProcessOngoing;
         Button _btnProcessOngoing;
-        private Orientation _lastOrientation;
+        private Android.Content.Res.Orientation _lastOrientation;
 
         public CookProcessFragment()
         {
