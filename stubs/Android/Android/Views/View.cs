@@ -1,0 +1,291 @@
+// Stand-in for android.view.View and ViewGroup: the view tree with ids, tags, visibility, size and the listeners the app attaches.
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Runtime;
+using Android.Util;
+using Android.Views.Animations;
+
+namespace Android.Views
+{
+	public class View : Java.Lang.Object
+	{
+		readonly Context _context;
+		IOnClickListener _clickListener;
+
+		public View(Context context)
+		{
+			_context = context;
+		}
+
+		public View(Context context, IAttributeSet attrs) : this(context)
+		{
+		}
+
+		public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context)
+		{
+		}
+
+		public View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		{
+		}
+
+		/// <summary>The context the view was made in; a view made from a bare handle has the application's.</summary>
+		public Context Context { get { return _context ?? Application.Context; } }
+
+		public Resources Resources { get { return Context.Resources; } }
+
+		public int Id { get; set; }
+
+		public Java.Lang.Object Tag { get; set; }
+
+		public ViewStates Visibility { get; set; }
+
+		public Drawable Background { get; set; }
+
+		public OverScrollMode OverScrollMode { get; set; }
+
+		/// <summary>While a shown view asks for it, the screen stays on.</summary>
+		public bool KeepScreenOn { get; set; }
+
+		public ViewGroup Parent { get; internal set; }
+
+		public int Width { get; private set; }
+
+		public int Height { get; private set; }
+
+		public int MeasuredWidth { get; private set; }
+
+		public int MeasuredHeight { get; private set; }
+
+		/// <summary>The animation started last.</summary>
+		public Animation Animation { get; private set; }
+
+		public event EventHandler Click;
+
+		public event EventHandler<TouchEventArgs> Touch;
+
+		public void SetBackgroundResource(int resid)
+		{
+			Background = resid == 0 ? null : Resources.GetDrawable(resid);
+		}
+
+		/// <summary>Sets or (with null) removes the click listener, dropping the Click handlers too.</summary>
+		public void SetOnClickListener(IOnClickListener l)
+		{
+			_clickListener = l;
+			if (l == null)
+				Click = null;
+		}
+
+		/// <summary>Delivers a click to the listener and the Click handlers; false if there is none.</summary>
+		public bool PerformClick()
+		{
+			var handlers = Click;
+			_clickListener?.OnClick(this);
+			handlers?.Invoke(this, EventArgs.Empty);
+			return _clickListener != null || handlers != null;
+		}
+
+		/// <summary>Delivers a touch to the Touch handlers, else to OnTouchEvent.</summary>
+		public bool DispatchTouchEvent(MotionEvent e)
+		{
+			var handlers = Touch;
+			if (handlers != null)
+			{
+				var args = new TouchEventArgs(true, e);
+				handlers(this, args);
+				if (args.Handled)
+					return true;
+			}
+			return OnTouchEvent(e);
+		}
+
+		public virtual bool OnTouchEvent(MotionEvent e)
+		{
+			return false;
+		}
+
+		public View FindViewById(int id)
+		{
+			return FindViewTraversal(id);
+		}
+
+		public T FindViewById<T>(int id) where T : View
+		{
+			return FindViewById(id) as T;
+		}
+
+		internal virtual View FindViewTraversal(int id)
+		{
+			return Id == id ? this : null;
+		}
+
+		/// <summary>Asks for a redraw; the stand-in has no screen to draw on.</summary>
+		public void Invalidate()
+		{
+		}
+
+		/// <summary>Starts the animation; with no frames to show, it runs to its end at once.</summary>
+		public void StartAnimation(Animation animation)
+		{
+			Animation = animation;
+			animation.RunToEnd();
+		}
+
+		/// <summary>Places the view; a new size is reported to OnSizeChanged.</summary>
+		public void Layout(int l, int t, int r, int b)
+		{
+			int oldw = Width, oldh = Height;
+			Width = r - l;
+			Height = b - t;
+			if (Width != oldw || Height != oldh)
+				OnSizeChanged(Width, Height, oldw, oldh);
+		}
+
+		public void Measure(int widthMeasureSpec, int heightMeasureSpec)
+		{
+			OnMeasure(widthMeasureSpec, heightMeasureSpec);
+		}
+
+		protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+		{
+			SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
+		}
+
+		protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
+		{
+			MeasuredWidth = measuredWidth;
+			MeasuredHeight = measuredHeight;
+		}
+
+		protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)
+		{
+		}
+
+		protected virtual void OnDraw(Canvas canvas)
+		{
+		}
+
+		protected virtual void OnDetachedFromWindow()
+		{
+		}
+
+		public virtual void DestroyDrawingCache()
+		{
+		}
+
+		public interface IOnClickListener : IJavaObject
+		{
+			void OnClick(View v);
+		}
+
+		public class TouchEventArgs : EventArgs
+		{
+			public TouchEventArgs(bool handled, MotionEvent e)
+			{
+				Handled = handled;
+				Event = e;
+			}
+
+			public bool Handled { get; set; }
+
+			public MotionEvent Event { get; }
+		}
+
+		/// <summary>Packs and unpacks a size with its mode, as Android does (mode in the top two bits).</summary>
+		public static class MeasureSpec
+		{
+			const int ModeMask = 3 << 30;
+
+			public static int GetSize(int measureSpec)
+			{
+				return measureSpec & ~ModeMask;
+			}
+
+			public static MeasureSpecMode GetMode(int measureSpec)
+			{
+				return (MeasureSpecMode)(measureSpec & ModeMask);
+			}
+
+			public static int MakeMeasureSpec(int size, MeasureSpecMode mode)
+			{
+				return (size & ~ModeMask) | ((int)mode & ModeMask);
+			}
+		}
+	}
+
+	public class ViewGroup : View
+	{
+		readonly List<View> _children = new List<View>();
+
+		public ViewGroup(Context context) : base(context)
+		{
+		}
+
+		public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+		{
+		}
+
+		public void AddView(View child)
+		{
+			_children.Add(child);
+			child.Parent = this;
+		}
+
+		public void RemoveAllViews()
+		{
+			foreach (var child in _children)
+				child.Parent = null;
+			_children.Clear();
+		}
+
+		internal override View FindViewTraversal(int id)
+		{
+			if (Id == id)
+				return this;
+			foreach (var child in _children)
+			{
+				var v = child.FindViewTraversal(id);
+				if (v != null)
+					return v;
+			}
+			return null;
+		}
+	}
+
+	public enum MeasureSpecMode
+	{
+		Unspecified = 0,
+		Exactly = 1073741824,
+		AtMost = -2147483648,
+	}
+
+	public enum ViewStates
+	{
+		Visible = 0,
+		Invisible = 4,
+		Gone = 8,
+	}
+
+	public enum OverScrollMode
+	{
+		Always = 0,
+		IfContentScrolls = 1,
+		Never = 2,
+	}
+
+	[Flags]
+	public enum GravityFlags
+	{
+		Start = 8388611,
+	}
+}
