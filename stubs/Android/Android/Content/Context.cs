@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Android.App;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -35,11 +34,7 @@ namespace Android.Content
 		/// </summary>
 		internal static readonly Queue<KeyValuePair<string, object>> SystemRequests = new Queue<KeyValuePair<string, object>>();
 
-		/// <summary>The package is named after the app's entry assembly.</summary>
-		public string PackageName
-		{
-			get { return (Assembly.GetEntryAssembly()?.GetName().Name ?? "app").ToLowerInvariant(); }
-		}
+		public string PackageName { get { return Manifest.Package; } }
 
 		public Context ApplicationContext { get { return Application.Context; } }
 

@@ -6,7 +6,7 @@ namespace Android.OS
 {
 	public enum BuildVersionCodes
 	{
-		M = 23,
+		LollipopMr1 = 22,
 	}
 
 	public static class Build
@@ -17,8 +17,8 @@ namespace Android.OS
 
 		public static class VERSION
 		{
-			/// <summary>The API level this stand-in offers: its support-library calls are those of Android 6.</summary>
-			public static BuildVersionCodes SdkInt { get { return BuildVersionCodes.M; } }
+			/// <summary>The stand-in device runs the API level the app targets (Android 5.1).</summary>
+			public static BuildVersionCodes SdkInt { get { return BuildVersionCodes.LollipopMr1; } }
 
 			public static string Release { get { return System.Environment.OSVersion.VersionString; } }
 		}

@@ -1,5 +1,4 @@
 // Stand-in for android.content.pm.PackageManager: the installed app's package details.
-using System.Reflection;
 using Android.App;
 
 namespace Android.Content.PM
@@ -10,13 +9,12 @@ namespace Android.Content.PM
 		{
 		}
 
-		/// <summary>The package's version is the entry assembly's version.</summary>
+		/// <summary>The details of the app's own package, from its manifest; no other package is installed.</summary>
 		public PackageInfo GetPackageInfo(string packageName, int flags)
 		{
-			if (packageName != Application.Context.PackageName)
+			if (packageName != Manifest.Package)
 				throw new NameNotFoundException(packageName);
-			var version = Assembly.GetEntryAssembly()?.GetName().Version ?? new System.Version(1, 0, 0, 0);
-			return new PackageInfo(packageName, version.ToString(3), System.Math.Max(version.Revision, 0));
+			return new PackageInfo(packageName, Manifest.VersionName, Manifest.VersionCode);
 		}
 
 		public class NameNotFoundException : Java.Lang.Throwable
