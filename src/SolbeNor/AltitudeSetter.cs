@@ -8,7 +8,6 @@ using Android.Gms.Location;
 using Telladex.DataAccess;
 using Android.Content;
 using System.Threading.Tasks;
-using Android.Gms.Common.Util;
 using Android.App;
 using Telladex.Core;
 using System.Net.Http;

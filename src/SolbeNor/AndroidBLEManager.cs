@@ -8,7 +8,6 @@ using Telladex.Models;
 using System.Threading;
 using Android.Bluetooth;
 using Java.Util;
-using Android.Bluetooth.LE;
 using Android.OS;
 using Telladex.Core;
 using Android.App;

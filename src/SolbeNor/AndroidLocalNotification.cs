@@ -1,5 +1,4 @@
 using Android;
-using Android.Animation;
 using Android.OS;
 using Android.App;
 using Android.Graphics.Drawables;

@@ -6,7 +6,6 @@ using Fragment = Android.Support.V4.App.Fragment;
 using Android.Content;
 using Android.Views;
 using Telladex.Core;
-using Java.Interop;
 using Java.Lang;
 using Telladex.Core.I18n;
 using Android.Widget;

@@ -3,7 +3,6 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
-using Android.Hardware;
 using Android.Media;
 using Android.OS;
 using Android.Runtime;
@@ -575,7 +574,7 @@ namespace SolbeNor
         {
             if (Activity is CookActivity)
             {
-                ((Activity as CookActivity).LoadLastPage());
+                (Activity as CookActivity).LoadLastPage();
             }
         }
 

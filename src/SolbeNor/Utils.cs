@@ -5,7 +5,6 @@ using Android.Content;
 using Android.OS;
 using Android.Widget;
 using Android.Views;
-using Android.Net.Wifi;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using System.Collections.Generic;
