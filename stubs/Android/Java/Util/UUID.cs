@@ -12,9 +12,17 @@ namespace Java.Util
 			_value = value;
 		}
 
+		/// <summary>
+		/// As in Java, each of the five dash-separated fields is a hex number that may be written
+		/// short ("1809-0000-1000-8000-00805f9b34fb" is 00001809-...).
+		/// </summary>
 		public static UUID FromString(string name)
 		{
-			return new UUID(Guid.Parse(name));
+			string[] fields = name.Split('-');
+			int[] widths = { 8, 4, 4, 4, 12 };
+			for (int i = 0; i < fields.Length && i < widths.Length; i++)
+				fields[i] = fields[i].PadLeft(widths[i], '0');
+			return new UUID(Guid.Parse(string.Join("-", fields)));
 		}
 
 		public override string ToString()
