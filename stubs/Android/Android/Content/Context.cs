@@ -136,6 +136,16 @@ namespace Android.Content
 			}
 		}
 
+		/// <summary>A broadcast of the system (e.g. the Bluetooth state) to the registered receivers, on the main thread.</summary>
+		internal static void SendSystemBroadcast(Intent intent)
+		{
+			List<BroadcastReceiver> targets;
+			lock (_receivers)
+				targets = _receivers.FindAll(r => r.Value.Matches(intent)).ConvertAll(r => r.Key);
+			foreach (var receiver in targets)
+				Android.OS.MainThread.Post(() => receiver.OnReceive(Application.Context, intent));
+		}
+
 		public void UnregisterReceiver(BroadcastReceiver receiver)
 		{
 			lock (_receivers)
