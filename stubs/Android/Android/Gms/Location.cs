@@ -6,17 +6,12 @@ using Android.OS;
 
 namespace Android.Gms.Common
 {
+	/// <summary>Why a connection failed; Play services are present here, so connecting never fails.</summary>
 	public sealed class ConnectionResult : Java.Lang.Object
 	{
-		/// <summary>Play services are not installed.</summary>
-		public const int ServiceMissing = 1;
-
-		internal ConnectionResult(int errorCode)
+		ConnectionResult()
 		{
-			ErrorCode = errorCode;
 		}
-
-		public int ErrorCode { get; }
 	}
 }
 
@@ -34,26 +29,27 @@ namespace Android.Gms.Common.Apis
 	}
 
 	/// <summary>
-	/// The client of Play services. This machine has no Play services, so connecting fails with
-	/// ServiceMissing, as on a device without them.
+	/// The client of Play services, which are present: connecting succeeds and is reported to the
+	/// connection callbacks on the main thread.
 	/// </summary>
 	public sealed class GoogleApiClient : Java.Lang.Object
 	{
-		readonly List<IOnConnectionFailedListener> _failedListeners;
+		readonly List<IConnectionCallbacks> _connectionCallbacks;
 
 		GoogleApiClient(Builder b)
 		{
-			_failedListeners = b.FailedListeners;
+			_connectionCallbacks = b.ConnectionCallbacks;
 		}
 
-		/// <summary>Never true here: there are no Play services to connect to.</summary>
 		public bool IsConnected { get; private set; }
 
 		public void Connect()
 		{
-			var result = new Android.Gms.Common.ConnectionResult(Android.Gms.Common.ConnectionResult.ServiceMissing);
-			foreach (var l in _failedListeners)
-				l.OnConnectionFailed(result);
+			if (IsConnected)
+				return;
+			IsConnected = true;
+			foreach (var l in _connectionCallbacks)
+				MainThread.Post(() => l.OnConnected(null));
 		}
 
 		public void Disconnect()
@@ -124,6 +120,12 @@ namespace Android.Gms.Location
 		public static readonly Api API = new Api("LocationServices.API");
 
 		public static readonly IFusedLocationProviderApi FusedLocationApi = new FusedLocationProvider();
+
+		/// <summary>A new position fix of the phone.</summary>
+		internal static void Fix(Android.Locations.Location location)
+		{
+			((FusedLocationProvider)FusedLocationApi).Fix(location);
+		}
 	}
 
 	public interface IFusedLocationProviderApi : Android.Runtime.IJavaObject
@@ -133,16 +135,21 @@ namespace Android.Gms.Location
 		void RemoveLocationUpdates(GoogleApiClient client, ILocationListener listener);
 	}
 
-	/// <summary>Keeps who asked for updates; with no location source here, no fix is ever known.</summary>
+	/// <summary>
+	/// Keeps the last fix (none until the first, as on a phone without one) and who asked for
+	/// updates; each new fix goes to the listeners of connected clients on the main thread.
+	/// </summary>
 	sealed class FusedLocationProvider : Java.Lang.Object, IFusedLocationProviderApi
 	{
-		readonly List<ILocationListener> _listeners = new List<ILocationListener>();
+		readonly List<KeyValuePair<GoogleApiClient, ILocationListener>> _listeners = new List<KeyValuePair<GoogleApiClient, ILocationListener>>();
+		Android.Locations.Location _last;
 
 		public Android.Locations.Location GetLastLocation(GoogleApiClient client)
 		{
 			if (!client.IsConnected)
 				throw new Java.Lang.IllegalStateException("GoogleApiClient is not connected yet.");
-			return null;
+			lock (_listeners)
+				return _last;
 		}
 
 		public void RequestLocationUpdates(GoogleApiClient client, LocationRequest request, ILocationListener listener)
@@ -150,13 +157,26 @@ namespace Android.Gms.Location
 			if (!client.IsConnected)
 				throw new Java.Lang.IllegalStateException("GoogleApiClient is not connected yet.");
 			lock (_listeners)
-				_listeners.Add(listener);
+				_listeners.Add(new KeyValuePair<GoogleApiClient, ILocationListener>(client, listener));
 		}
 
 		public void RemoveLocationUpdates(GoogleApiClient client, ILocationListener listener)
 		{
 			lock (_listeners)
-				_listeners.Remove(listener);
+				_listeners.RemoveAll(l => l.Value == listener);
+		}
+
+		internal void Fix(Android.Locations.Location location)
+		{
+			List<ILocationListener> targets;
+			lock (_listeners)
+			{
+				_last = location;
+				_listeners.RemoveAll(l => !l.Key.IsConnected);
+				targets = _listeners.ConvertAll(l => l.Value);
+			}
+			foreach (var listener in targets)
+				MainThread.Post(() => listener.OnLocationChanged(location));
 		}
 	}
 }
