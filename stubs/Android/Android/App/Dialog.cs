@@ -1,5 +1,6 @@
 // Stand-in for android.app.Dialog, AlertDialog (with its Builder), TimePickerDialog and DialogFragment.
 using System;
+using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
 using Android.Views;
@@ -28,14 +29,48 @@ namespace Android.App
 			CanceledOnTouchOutside = cancel;
 		}
 
+		/// <summary>The dialogs on the screen, the newest last (on top).</summary>
+		internal static readonly List<Dialog> Shown = new List<Dialog>();
+
+		/// <summary>Told when the dialog is cancelled (Back, a tap outside) and when it is dismissed.</summary>
+		internal Action Canceled;
+		internal Action Dismissed;
+
+		bool _dismissed;
+
 		public void Show()
 		{
+			_dismissed = false;
 			IsShowing = true;
+			lock (Shown)
+			{
+				Shown.Remove(this);
+				Shown.Add(this);
+			}
+		}
+
+		/// <summary>Takes the dialog off the screen without dismissing it (its fragment stopped).</summary>
+		internal void Hide()
+		{
+			IsShowing = false;
+			lock (Shown)
+				Shown.Remove(this);
 		}
 
 		public void Dismiss()
 		{
-			IsShowing = false;
+			Hide();
+			if (_dismissed)
+				return;
+			_dismissed = true;
+			Dismissed?.Invoke();
+		}
+
+		/// <summary>The user backs out of the dialog: it is cancelled, then dismissed.</summary>
+		internal void Cancel()
+		{
+			Canceled?.Invoke();
+			Dismiss();
 		}
 
 		public virtual View FindViewById(int id)
@@ -51,8 +86,39 @@ namespace Android.App
 
 	public class AlertDialog : Dialog
 	{
+		public const int ButtonPositive = -1;
+		public const int ButtonNegative = -2;
+
 		public AlertDialog(Context context) : base(context)
 		{
+		}
+
+		/// <summary>The single-choice list as a list view, made when first asked for.</summary>
+		internal ListView List
+		{
+			get
+			{
+				if (_list == null && ListAdapter != null)
+					_list = new ListView(Context) { Adapter = ListAdapter };
+				return _list;
+			}
+		}
+
+		ListView _list;
+
+		/// <summary>A tap on a button: its handler hears of it, then the dialog closes.</summary>
+		internal void ClickButton(int which)
+		{
+			var handler = which == ButtonPositive ? PositiveButtonHandler : which == ButtonNegative ? NegativeButtonHandler : null;
+			handler?.Invoke(this, new DialogClickEventArgs(which));
+			Dismiss();
+		}
+
+		/// <summary>A tap on a row of the single-choice list: it is checked and the handler hears of it; the dialog stays.</summary>
+		internal void ClickItem(int position)
+		{
+			CheckedItem = position;
+			ListHandler?.Invoke(this, new DialogClickEventArgs(position));
 		}
 
 		public View CustomTitle { get; private set; }
@@ -64,7 +130,7 @@ namespace Android.App
 
 		/// <summary>The single-choice list, its checked position and its click handler.</summary>
 		public IListAdapter ListAdapter { get; private set; }
-		public int CheckedItem { get; private set; }
+		public int CheckedItem { get; internal set; }
 		public EventHandler<DialogClickEventArgs> ListHandler { get; private set; }
 
 		public void SetCustomTitle(View customTitleView)
@@ -145,7 +211,15 @@ namespace Android.App
 			HourOfDay = hourOfDay;
 			Minute = minute;
 			Is24HourView = is24HourView;
+			Picker = new TimePicker(context) { Id = Android.Content.Res.ResourceTable.TimePickerId };
+			Picker.SetTimeByUser(hourOfDay, minute);
+			ContentView = Picker;
+			// The dialog's own positive button reports the picked time; SetButton replaces it.
+			SetButton(null, (s, e) => TimeSet?.Invoke(this, new TimeSetEventArgs(Picker.CurrentHour.IntValue(), Picker.CurrentMinute.IntValue())));
 		}
+
+		/// <summary>The wheels of the dialog (id android:id/timePicker).</summary>
+		internal TimePicker Picker { get; }
 
 		public EventHandler<TimeSetEventArgs> TimeSet { get; }
 		public int HourOfDay { get; }
@@ -165,8 +239,15 @@ namespace Android.App
 		}
 	}
 
+	/// <summary>
+	/// A fragment shown as a dialog: OnCreateDialog makes it when the fragment makes its view,
+	/// it is shown on OnStart, hidden on OnStop and dismissed with the fragment's view; dismissed
+	/// by the user (or Dismiss), the fragment is removed.
+	/// </summary>
 	public class DialogFragment : Fragment
 	{
+		bool _viewDestroying;
+
 		/// <summary>The dialog OnCreateDialog made when the fragment was shown.</summary>
 		public Dialog Dialog { get; internal set; }
 
@@ -178,7 +259,49 @@ namespace Android.App
 		public void Dismiss()
 		{
 			Dialog?.Dismiss();
-			FragmentManager?.Remove(this);
+		}
+
+		public override void OnStart()
+		{
+			base.OnStart();
+			Dialog?.Show();
+		}
+
+		internal override View PerformCreateView(LayoutInflater inflater, ViewGroup container)
+		{
+			var dialog = Dialog = OnCreateDialog(null);
+			dialog.Canceled = () => OnCancel(dialog);
+			dialog.Dismissed = () =>
+			{
+				if (_viewDestroying)
+					return;
+				var store = FragmentManager?.Store;
+				if (store != null)
+					MainThread.Post(() => store.Remove(this));
+			};
+			return base.PerformCreateView(inflater, container);
+		}
+
+		internal override void PerformActivityCreated()
+		{
+			base.PerformActivityCreated();
+			if (View != null)
+				Dialog.ContentView = View;
+		}
+
+		internal override void PerformStop()
+		{
+			base.PerformStop();
+			Dialog?.Hide();
+		}
+
+		internal override void PerformDestroyView()
+		{
+			base.PerformDestroyView();
+			_viewDestroying = true;
+			Dialog?.Dismiss();
+			_viewDestroying = false;
+			Dialog = null;
 		}
 
 		public virtual Dialog OnCreateDialog(Bundle savedInstanceState)

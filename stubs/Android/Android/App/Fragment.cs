@@ -8,14 +8,16 @@ using Android.Widget;
 
 namespace Android.App
 {
-	public class Fragment : Java.Lang.Object
+	public class Fragment : Java.Lang.Object, IFragmentPeer
 	{
+		FragmentRecord _record;
+
 		/// <summary>The activity the fragment is added to, else null.</summary>
 		public Activity Activity { get; internal set; }
 
 		public FragmentManager FragmentManager { get; internal set; }
 
-		public string Tag { get; internal set; }
+		public string Tag { get { return _record?.Tag; } }
 
 		public Bundle Arguments { get; set; }
 
@@ -62,8 +64,68 @@ namespace Android.App
 		{
 		}
 
+		public virtual void OnStop()
+		{
+		}
+
+		public virtual void OnDestroyView()
+		{
+		}
+
 		public virtual void OnDestroy()
 		{
+		}
+
+		FragmentRecord IFragmentPeer.Record { get { return _record; } set { _record = value; } }
+		bool IFragmentPeer.Retained { get { return RetainInstance; } }
+		View IFragmentPeer.View { get { return View; } set { View = value; } }
+
+		void IFragmentPeer.Attach(Activity activity, Java.Lang.Object manager)
+		{
+			Activity = activity;
+			FragmentManager = (FragmentManager)manager;
+		}
+
+		void IFragmentPeer.Detach()
+		{
+			Activity = null;
+			FragmentManager = null;
+		}
+
+		void IFragmentPeer.PerformCreate() { OnCreate(null); }
+		View IFragmentPeer.PerformCreateView(LayoutInflater inflater, ViewGroup container) { return PerformCreateView(inflater, container); }
+		void IFragmentPeer.PerformViewCreated(View view) { OnViewCreated(view, null); }
+		void IFragmentPeer.PerformActivityCreated() { PerformActivityCreated(); }
+		void IFragmentPeer.PerformStart() { PerformStart(); }
+		void IFragmentPeer.PerformResume() { OnResume(); }
+		void IFragmentPeer.PerformPause() { OnPause(); }
+		void IFragmentPeer.PerformStop() { PerformStop(); }
+		void IFragmentPeer.PerformDestroyView() { PerformDestroyView(); }
+		void IFragmentPeer.PerformDestroy() { OnDestroy(); }
+
+		internal virtual View PerformCreateView(LayoutInflater inflater, ViewGroup container)
+		{
+			return OnCreateView(inflater, container, null);
+		}
+
+		internal virtual void PerformActivityCreated()
+		{
+			OnActivityCreated(null);
+		}
+
+		internal virtual void PerformStart()
+		{
+			OnStart();
+		}
+
+		internal virtual void PerformStop()
+		{
+			OnStop();
+		}
+
+		internal virtual void PerformDestroyView()
+		{
+			OnDestroyView();
 		}
 	}
 
@@ -84,10 +146,11 @@ namespace Android.App
 			}
 		}
 
-		/// <summary>Without a layout of its own a list fragment shows a plain list.</summary>
+		/// <summary>Without a layout of its own a list fragment shows a plain list (id android:id/list).</summary>
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 			ListView = new ListView(Activity);
+			ListView.Id = ResourceTable.ListId;
 			ListView.Adapter = _adapter;
 			ListView.ItemClick += (sender, e) => OnListItemClick(ListView, e.View, e.Position, e.Id);
 			return ListView;
@@ -100,17 +163,16 @@ namespace Android.App
 
 	public class FragmentManager : Java.Lang.Object
 	{
-		readonly Activity _activity;
-		readonly List<Fragment> _fragments = new List<Fragment>();
-
 		internal FragmentManager(Activity activity)
 		{
-			_activity = activity;
+			Store = new FragmentStore(activity, this);
 		}
+
+		internal FragmentStore Store { get; }
 
 		public Fragment FindFragmentByTag(string tag)
 		{
-			return _fragments.Find(f => f.Tag == tag);
+			return Store.FindByTag(tag) as Fragment;
 		}
 
 		public T FindFragmentByTag<T>(string tag) where T : Fragment
@@ -122,23 +184,9 @@ namespace Android.App
 		{
 			return new FragmentTransaction(this);
 		}
-
-		internal void Add(Fragment fragment, string tag)
-		{
-			fragment.Tag = tag;
-			fragment.FragmentManager = this;
-			fragment.Activity = _activity;
-			_fragments.Add(fragment);
-		}
-
-		internal void Remove(Fragment fragment)
-		{
-			_fragments.Remove(fragment);
-			fragment.Activity = null;
-			fragment.FragmentManager = null;
-		}
 	}
 
+	/// <summary>Fragments to add; committed, they are added in a later message of the main thread, as on Android.</summary>
 	public class FragmentTransaction : Java.Lang.Object
 	{
 		readonly FragmentManager _manager;
@@ -155,11 +203,18 @@ namespace Android.App
 			return this;
 		}
 
-		/// <summary>Applies the transaction at once.</summary>
 		public int Commit()
 		{
-			foreach (var a in _added)
-				_manager.Add(a.Key, a.Value);
+			var store = _manager.Store;
+			if (store.Activity.IsDestroyed)
+				throw new Java.Lang.IllegalStateException("Activity has been destroyed");
+			MainThread.Post(() =>
+			{
+				if (store.Activity.IsDestroyed)
+					return;
+				foreach (var a in _added)
+					store.Add(a.Key, a.Value, 0);
+			});
 			return 0;
 		}
 	}

@@ -28,7 +28,11 @@ namespace Android.App
 			Package = (string)root.Attribute("package") ?? Package;
 			VersionName = (string)root.Attribute(AndroidNs + "versionName") ?? VersionName;
 			VersionCode = (int?)root.Attribute(AndroidNs + "versionCode") ?? VersionCode;
+			Theme = (string)root.Element("application")?.Attribute(AndroidNs + "theme");
 		}
+
+		/// <summary>The application's theme ("@style/x"), which activities without their own take.</summary>
+		public static string Theme { get; }
 
 		public static string Package { get; }
 

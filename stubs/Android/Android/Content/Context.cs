@@ -14,11 +14,11 @@ namespace Android.Content
 		public const string BluetoothService = "bluetooth";
 		public const string ConnectivityService = "connectivity";
 
-		/// <summary>Where this machine keeps what Android keeps on the device's flash.</summary>
-		internal static string StorageRoot
-		{
-			get { return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "android"); }
-		}
+		/// <summary>Where this machine keeps what Android keeps on the device's flash (the device program names the folder).</summary>
+		internal static string StorageRoot { get; set; } = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.DoNotVerify), "android");
+
+		/// <summary>The app's private folder, /data/data/&lt;package&gt;.</summary>
+		internal static string DataDir { get { return Path.Combine(StorageRoot, "data", Manifest.Package); } }
 
 		static readonly Resources _resources = new Resources();
 		static readonly AssetManager _assets = new AssetManager();
@@ -46,7 +46,7 @@ namespace Android.Content
 
 		public ContentResolver ContentResolver { get { return _contentResolver; } }
 
-		public Java.IO.File CacheDir { get { return AppFolder(Path.Combine(StorageRoot, "data", PackageName, "cache")); } }
+		public Java.IO.File CacheDir { get { return AppFolder(Path.Combine(DataDir, "cache")); } }
 
 		/// <summary>The folder of the APK expansion files (OBB).</summary>
 		public Java.IO.File ObbDir { get { return AppFolder(Path.Combine(StorageRoot, "sdcard", "Android", "obb", PackageName)); } }
@@ -157,12 +157,14 @@ namespace Android.Content
 			}
 		}
 
+		/// <summary>Queues the request; the runtime host acts on it after the current message of the main thread.</summary>
 		static void Request(string kind, object what)
 		{
 			lock (SystemRequests)
 			{
 				SystemRequests.Enqueue(new KeyValuePair<string, object>(kind, what));
 			}
+			Android.OS.MainThread.Post(() => { });
 		}
 
 		public void StartActivity(Intent intent)

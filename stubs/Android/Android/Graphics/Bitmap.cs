@@ -31,6 +31,9 @@ namespace Android.Graphics
 		/// <summary>The memory held, which can exceed ByteCount when a larger bitmap is reused.</summary>
 		public int AllocationByteCount { get; private set; }
 
+		/// <summary>The name of the image file the bitmap was decoded from, if any (shown by the device program).</summary>
+		internal string Source { get; set; }
+
 		public Config GetConfig()
 		{
 			return _config;
@@ -43,16 +46,17 @@ namespace Android.Graphics
 
 		public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
 		{
-			return new Bitmap(dstWidth, dstHeight, src._config, src.IsMutable);
+			return new Bitmap(dstWidth, dstHeight, src._config, src.IsMutable) { Source = src.Source };
 		}
 
 		/// <summary>A decoded image of width x height, in the pixels of options.InBitmap if that is given.</summary>
-		internal static Bitmap Decoded(int width, int height, BitmapFactory.Options options)
+		internal static Bitmap Decoded(int width, int height, BitmapFactory.Options options, string source)
 		{
 			var reuse = options?.InBitmap;
 			var bitmap = new Bitmap(width, height, Config.Argb8888, options != null && options.InMutable);
 			if (reuse != null)
 				bitmap.AllocationByteCount = Math.Max(reuse.AllocationByteCount, bitmap.ByteCount);
+			bitmap.Source = source;
 			return bitmap;
 		}
 
@@ -111,7 +115,7 @@ namespace Android.Graphics
 					return null;
 			}
 			int sample = opts == null || opts.InSampleSize < 1 ? 1 : opts.InSampleSize;
-			return Bitmap.Decoded(Math.Max(1, width / sample), Math.Max(1, height / sample), opts);
+			return Bitmap.Decoded(Math.Max(1, width / sample), Math.Max(1, height / sample), opts, ImageHeader.NameOf(stream));
 		}
 
 		public static Bitmap DecodeFile(string pathName, Options opts)
@@ -152,8 +156,11 @@ namespace Android.Graphics
 	/// <summary>Decodes parts of an image.</summary>
 	public sealed class BitmapRegionDecoder : Java.Lang.Object
 	{
-		BitmapRegionDecoder(int width, int height)
+		readonly string _source;
+
+		BitmapRegionDecoder(int width, int height, string source)
 		{
+			_source = source;
 			Width = width;
 			Height = height;
 		}
@@ -166,7 +173,7 @@ namespace Android.Graphics
 		{
 			if (!ImageHeader.TryRead(stream, out int width, out int height, out string mime))
 				throw new IOException("Image format not supported");
-			return new BitmapRegionDecoder(width, height);
+			return new BitmapRegionDecoder(width, height, ImageHeader.NameOf(stream));
 		}
 
 		public static BitmapRegionDecoder NewInstance(string pathName, bool isShareable)
@@ -183,13 +190,19 @@ namespace Android.Graphics
 			if (w <= 0 || h <= 0)
 				throw new ArgumentException("rectangle is outside the image");
 			int sample = options == null || options.InSampleSize < 1 ? 1 : options.InSampleSize;
-			return Bitmap.Decoded(Math.Max(1, w / sample), Math.Max(1, h / sample), options);
+			return Bitmap.Decoded(Math.Max(1, w / sample), Math.Max(1, h / sample), options, _source);
 		}
 	}
 
 	/// <summary>Reads width, height and type from the header of a PNG, JPEG or GIF image.</summary>
 	static class ImageHeader
 	{
+		/// <summary>The file name (without folder and extension) a stream reads, or null.</summary>
+		public static string NameOf(Stream s)
+		{
+			return s is FileStream f ? Path.GetFileNameWithoutExtension(f.Name) : null;
+		}
+
 		public static bool TryRead(Stream s, out int width, out int height, out string mime)
 		{
 			width = height = 0;

@@ -16,6 +16,7 @@ namespace Android.Views
 	{
 		readonly Context _context;
 		IOnClickListener _clickListener;
+		EventHandler _click;
 
 		public View(Context context)
 		{
@@ -24,11 +25,43 @@ namespace Android.Views
 
 		public View(Context context, IAttributeSet attrs) : this(context)
 		{
+			ApplyAttributes(attrs);
 		}
 
 		public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context)
 		{
+			ApplyAttributes(attrs);
 		}
+
+		/// <summary>The layout attributes the view was inflated with, if any.</summary>
+		internal XmlAttributes Attributes { get; private set; }
+
+		/// <summary>The attributes that place the view in its parent (a fragment's view: those of its &lt;fragment&gt; element).</summary>
+		internal XmlAttributes LayoutAttributes { get; set; }
+
+		internal void ApplyAttributes(IAttributeSet attrs)
+		{
+			Attributes = attrs as XmlAttributes;
+			if (Attributes == null)
+				return;
+			LayoutAttributes = Attributes;
+			Id = Attributes.Reference("id");
+			switch (Attributes["visibility"])
+			{
+				case "gone":
+					Visibility = ViewStates.Gone;
+					break;
+				case "invisible":
+					Visibility = ViewStates.Invisible;
+					break;
+			}
+		}
+
+		/// <summary>True once a click listener or handler was set: the view then takes the taps itself.</summary>
+		internal bool Clickable { get; private set; }
+
+		/// <summary>True if a touch handler is set.</summary>
+		internal bool HasTouchHandlers { get { return Touch != null; } }
 
 		public View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
@@ -65,7 +98,15 @@ namespace Android.Views
 		/// <summary>The animation started last.</summary>
 		public Animation Animation { get; private set; }
 
-		public event EventHandler Click;
+		public event EventHandler Click
+		{
+			add
+			{
+				_click += value;
+				Clickable = true;
+			}
+			remove { _click -= value; }
+		}
 
 		public event EventHandler<TouchEventArgs> Touch;
 
@@ -78,14 +119,16 @@ namespace Android.Views
 		public void SetOnClickListener(IOnClickListener l)
 		{
 			_clickListener = l;
+			Clickable = true;
 			if (l == null)
-				Click = null;
+				_click = null;
 		}
 
 		/// <summary>Delivers a click to the listener and the Click handlers; false if there is none.</summary>
 		public bool PerformClick()
 		{
-			var handlers = Click;
+			OnPerformClick();
+			var handlers = _click;
 			_clickListener?.OnClick(this);
 			handlers?.Invoke(this, EventArgs.Empty);
 			return _clickListener != null || handlers != null;
@@ -130,11 +173,11 @@ namespace Android.Views
 		{
 		}
 
-		/// <summary>Starts the animation; with no frames to show, it runs to its end at once.</summary>
+		/// <summary>Starts the animation; with no frames to show, it only ends, after its time.</summary>
 		public void StartAnimation(Animation animation)
 		{
 			Animation = animation;
-			animation.RunToEnd();
+			animation.Start();
 		}
 
 		/// <summary>Places the view; a new size is reported to OnSizeChanged.</summary>
@@ -173,6 +216,35 @@ namespace Android.Views
 
 		protected virtual void OnDetachedFromWindow()
 		{
+		}
+
+		/// <summary>
+		/// The layout pass after each message of the main thread: the shown views (not those
+		/// gone) lay out, so lists ask their adapters for the rows they show.
+		/// </summary>
+		internal static void LayoutTree(View view)
+		{
+			if (view == null || view.Visibility == ViewStates.Gone)
+				return;
+			view.OnLayoutPass();
+			if (view is ViewGroup group)
+				foreach (var child in System.Linq.Enumerable.ToArray(group.Children))
+					LayoutTree(child);
+		}
+
+		internal virtual void OnLayoutPass()
+		{
+		}
+
+		/// <summary>What the view itself does on a click before its listeners hear of it (a check box toggles).</summary>
+		internal virtual void OnPerformClick()
+		{
+		}
+
+		/// <summary>Tells the view and its children that they left the window.</summary>
+		internal virtual void DispatchDetachedFromWindow()
+		{
+			OnDetachedFromWindow();
 		}
 
 		public virtual void DestroyDrawingCache()
@@ -235,17 +307,58 @@ namespace Android.Views
 		{
 		}
 
+		/// <summary>The children in drawing order.</summary>
+		internal IReadOnlyList<View> Children { get { return _children; } }
+
 		public void AddView(View child)
 		{
-			_children.Add(child);
+			AddView(child, _children.Count);
+		}
+
+		/// <summary>Adds the child at index; a child may have one parent only, as on Android.</summary>
+		internal void AddView(View child, int index)
+		{
+			if (child.Parent != null)
+				throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
+			_children.Insert(index, child);
 			child.Parent = this;
+		}
+
+		/// <summary>Takes the children off without telling them they left the window (a list recycling its rows).</summary>
+		internal View[] DetachAllViews()
+		{
+			var children = _children.ToArray();
+			_children.Clear();
+			foreach (var child in children)
+				child.Parent = null;
+			return children;
+		}
+
+		internal void RemoveView(View child)
+		{
+			if (_children.Remove(child))
+			{
+				child.Parent = null;
+				child.DispatchDetachedFromWindow();
+			}
 		}
 
 		public void RemoveAllViews()
 		{
-			foreach (var child in _children)
-				child.Parent = null;
+			var children = _children.ToArray();
 			_children.Clear();
+			foreach (var child in children)
+			{
+				child.Parent = null;
+				child.DispatchDetachedFromWindow();
+			}
+		}
+
+		internal override void DispatchDetachedFromWindow()
+		{
+			foreach (var child in _children)
+				child.DispatchDetachedFromWindow();
+			base.DispatchDetachedFromWindow();
 		}
 
 		internal override View FindViewTraversal(int id)

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using Android.Content;
+using Android.Util;
 using Android.Views;
 
 namespace Android.Widget
@@ -92,6 +93,10 @@ namespace Android.Widget
 		{
 		}
 
+		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
 		public event EventHandler<ItemClickEventArgs> ItemClick;
 
 		/// <summary>Delivers a click on the row at position to the ItemClick handlers.</summary>
@@ -119,16 +124,82 @@ namespace Android.Widget
 		}
 	}
 
+	/// <summary>
+	/// A list whose rows (its children) the adapter makes with GetView when the list is laid out
+	/// after it got the adapter or the adapter changed; the rows it had are passed back as
+	/// convertView, by view type.
+	/// </summary>
 	public class ListView : AdapterView
 	{
+		IListAdapter _adapter;
+		bool _dirty;
+		readonly List<int> _rowTypes = new List<int>();
+
 		public ListView(Context context) : base(context)
 		{
 		}
 
-		public IListAdapter Adapter { get; set; }
+		public ListView(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		public IListAdapter Adapter
+		{
+			get { return _adapter; }
+			set
+			{
+				if (_adapter is BaseAdapter old)
+					old.DataSetChanged -= HandleDataSetChanged;
+				_adapter = value;
+				if (value is BaseAdapter now)
+					now.DataSetChanged += HandleDataSetChanged;
+				RemoveAllViews();
+				_rowTypes.Clear();
+				_dirty = true;
+			}
+		}
 
 		public bool ItemsCanFocus { get; set; }
 
 		public int DividerHeight { get; set; }
+
+		void HandleDataSetChanged(object sender, EventArgs e)
+		{
+			_dirty = true;
+		}
+
+		internal override void OnLayoutPass()
+		{
+			if (_dirty)
+				Populate();
+		}
+
+		void Populate()
+		{
+			_dirty = false;
+			var scrap = new List<KeyValuePair<int, View>>();
+			var old = DetachAllViews();
+			for (int i = 0; i < old.Length && i < _rowTypes.Count; i++)
+				scrap.Add(new KeyValuePair<int, View>(_rowTypes[i], old[i]));
+			_rowTypes.Clear();
+			int count = _adapter == null ? 0 : _adapter.Count;
+			for (int position = 0; position < count; position++)
+			{
+				int type = _adapter.GetItemViewType(position);
+				int k = position < scrap.Count && scrap[position].Key == type && scrap[position].Value != null ? position : scrap.FindIndex(p => p.Key == type && p.Value != null);
+				View convert = null;
+				if (k >= 0)
+				{
+					convert = scrap[k].Value;
+					scrap[k] = new KeyValuePair<int, View>(type, null);
+				}
+				var row = _adapter.GetView(position, convert, this);
+				row.Parent?.RemoveView(row);
+				AddView(row);
+				_rowTypes.Add(type);
+			}
+			foreach (var p in scrap)
+				p.Value?.DispatchDetachedFromWindow();
+		}
 	}
 }

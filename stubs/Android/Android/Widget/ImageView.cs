@@ -18,10 +18,19 @@ namespace Android.Widget
 
 		public ImageView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
+			ApplySource();
 		}
 
 		public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
 		{
+			ApplySource();
+		}
+
+		void ApplySource()
+		{
+			int src = Attributes == null ? 0 : Attributes.Reference("src");
+			if (src != 0)
+				SetImageDrawable(Resources.GetDrawable(src));
 		}
 
 		public Drawable Drawable { get; private set; }
@@ -89,6 +98,10 @@ namespace Android.Widget
 	public class ImageButton : ImageView
 	{
 		public ImageButton(Context context) : base(context)
+		{
+		}
+
+		public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the android.widget layouts the app uses: RelativeLayout, LinearLayout, ScrollView.
+// Stand-in for the android.widget layouts the app uses: RelativeLayout, LinearLayout, FrameLayout, ScrollView.
 using Android.Content;
 using Android.Util;
 using Android.Views;
@@ -25,11 +25,26 @@ namespace Android.Widget
 		public LinearLayout(Context context) : base(context)
 		{
 		}
+
+		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+	}
+
+	public class FrameLayout : ViewGroup
+	{
+		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
 	}
 
 	public class ScrollView : ViewGroup
 	{
 		public ScrollView(Context context) : base(context)
+		{
+		}
+
+		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
 	}

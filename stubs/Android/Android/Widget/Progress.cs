@@ -1,6 +1,7 @@
 // Stand-in for android.widget.ProgressBar, SeekBar, RadioGroup, RadioButton and TimePicker.
 using System;
 using Android.Content;
+using Android.Util;
 using Android.Views;
 
 namespace Android.Widget
@@ -12,6 +13,15 @@ namespace Android.Widget
 
 		public ProgressBar(Context context) : base(context)
 		{
+		}
+
+		public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+			if (attrs is XmlAttributes a)
+			{
+				Max = a.Int("max", _max);
+				Progress = a.Int("progress", 0);
+			}
 		}
 
 		public int Max
@@ -46,7 +56,13 @@ namespace Android.Widget
 
 	public class SeekBar : ProgressBar
 	{
+		bool _fromUser;
+
 		public SeekBar(Context context) : base(context)
+		{
+		}
+
+		public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
 
@@ -54,7 +70,21 @@ namespace Android.Widget
 
 		internal override void OnProgressRefresh(int progress)
 		{
-			ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress, false));
+			ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, progress, _fromUser));
+		}
+
+		/// <summary>The user drags the thumb to the progress.</summary>
+		internal void SeekByUser(int progress)
+		{
+			_fromUser = true;
+			try
+			{
+				Progress = progress;
+			}
+			finally
+			{
+				_fromUser = false;
+			}
 		}
 
 		public class ProgressChangedEventArgs : EventArgs
@@ -78,12 +108,32 @@ namespace Android.Widget
 		{
 		}
 
+		public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+			Checked = attrs is XmlAttributes a && a.Bool("checked", false);
+		}
+
 		public bool Checked { get; set; }
+
+		/// <summary>A tap checks the button; its group then unchecks the others and reports the change.</summary>
+		internal override void OnPerformClick()
+		{
+			if (Checked)
+				return;
+			if (Parent is RadioGroup group)
+				group.Check(Id);
+			else
+				Checked = true;
+		}
 	}
 
 	public class RadioGroup : LinearLayout
 	{
 		public RadioGroup(Context context) : base(context)
+		{
+		}
+
+		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
 
@@ -119,6 +169,13 @@ namespace Android.Widget
 	{
 		public TimePicker(Context context) : base(context)
 		{
+		}
+
+		/// <summary>The user turns the wheels to the time.</summary>
+		internal void SetTimeByUser(int hour, int minute)
+		{
+			CurrentHour = new Java.Lang.Integer(hour);
+			CurrentMinute = new Java.Lang.Integer(minute);
 		}
 
 		public Java.Lang.Integer CurrentHour { get; set; } = new Java.Lang.Integer(0);

@@ -22,14 +22,26 @@ namespace Android.Widget
 
 		public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
+			ApplyTextAttributes();
 		}
 
 		public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
 		{
+			ApplyTextAttributes();
 		}
 
 		public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr)
 		{
+			ApplyTextAttributes();
+		}
+
+		void ApplyTextAttributes()
+		{
+			if (Attributes == null)
+				return;
+			if (Attributes["text"] != null)
+				Text = Attributes.Text("text");
+			Hint = Attributes.Text("hint");
 		}
 
 		public TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -106,11 +118,19 @@ namespace Android.Widget
 		public Button(Context context) : base(context)
 		{
 		}
+
+		public Button(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
+		}
 	}
 
 	public class EditText : TextView
 	{
 		public EditText(Context context) : base(context)
+		{
+		}
+
+		public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
 

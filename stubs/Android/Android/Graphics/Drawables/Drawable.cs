@@ -33,6 +33,9 @@ namespace Android.Graphics.Drawables
 	/// <summary>A frame animation; it only records whether it runs.</summary>
 	public class AnimationDrawable : Drawable
 	{
+		/// <summary>The drawable resource it was made from.</summary>
+		internal string Name { get; set; }
+
 		public bool IsRunning { get; private set; }
 
 		public void Start()

@@ -25,14 +25,16 @@ namespace Android.Support.V4.App
 		}
 	}
 
-	public class Fragment : Java.Lang.Object
+	public class Fragment : Java.Lang.Object, Android.App.IFragmentPeer
 	{
+		Android.App.FragmentRecord _record;
+
 		/// <summary>The activity the fragment is added to, else null.</summary>
 		public FragmentActivity Activity { get; internal set; }
 
 		public FragmentManager FragmentManager { get; internal set; }
 
-		public string Tag { get; internal set; }
+		public string Tag { get { return _record?.Tag; } }
 
 		public Bundle Arguments { get; set; }
 
@@ -63,6 +65,10 @@ namespace Android.Support.V4.App
 		{
 		}
 
+		public virtual void OnActivityCreated(Bundle savedInstanceState)
+		{
+		}
+
 		public virtual void OnStart()
 		{
 		}
@@ -75,9 +81,44 @@ namespace Android.Support.V4.App
 		{
 		}
 
+		public virtual void OnStop()
+		{
+		}
+
+		public virtual void OnDestroyView()
+		{
+		}
+
 		public virtual void OnDestroy()
 		{
 		}
+
+		Android.App.FragmentRecord Android.App.IFragmentPeer.Record { get { return _record; } set { _record = value; } }
+		bool Android.App.IFragmentPeer.Retained { get { return RetainInstance; } }
+		View Android.App.IFragmentPeer.View { get { return View; } set { View = value; } }
+
+		void Android.App.IFragmentPeer.Attach(Android.App.Activity activity, Java.Lang.Object manager)
+		{
+			Activity = (FragmentActivity)activity;
+			FragmentManager = (FragmentManager)manager;
+		}
+
+		void Android.App.IFragmentPeer.Detach()
+		{
+			Activity = null;
+			FragmentManager = null;
+		}
+
+		void Android.App.IFragmentPeer.PerformCreate() { OnCreate(null); }
+		View Android.App.IFragmentPeer.PerformCreateView(LayoutInflater inflater, ViewGroup container) { return OnCreateView(inflater, container, null); }
+		void Android.App.IFragmentPeer.PerformViewCreated(View view) { OnViewCreated(view, null); }
+		void Android.App.IFragmentPeer.PerformActivityCreated() { OnActivityCreated(null); }
+		void Android.App.IFragmentPeer.PerformStart() { OnStart(); }
+		void Android.App.IFragmentPeer.PerformResume() { OnResume(); }
+		void Android.App.IFragmentPeer.PerformPause() { OnPause(); }
+		void Android.App.IFragmentPeer.PerformStop() { OnStop(); }
+		void Android.App.IFragmentPeer.PerformDestroyView() { OnDestroyView(); }
+		void Android.App.IFragmentPeer.PerformDestroy() { OnDestroy(); }
 	}
 
 	public class ListFragment : Fragment
@@ -97,10 +138,11 @@ namespace Android.Support.V4.App
 			}
 		}
 
-		/// <summary>Without a layout of its own a list fragment shows a plain list.</summary>
+		/// <summary>Without a layout of its own a list fragment shows a plain list (id android:id/list).</summary>
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 			ListView = new ListView(Activity);
+			ListView.Id = Android.Content.Res.ResourceTable.ListId;
 			ListView.Adapter = _adapter;
 			ListView.ItemClick += (sender, e) => OnListItemClick(ListView, e.View, e.Position, e.Id);
 			return ListView;
@@ -113,25 +155,16 @@ namespace Android.Support.V4.App
 
 	public class FragmentManager : Java.Lang.Object
 	{
-		readonly FragmentActivity _activity;
-		readonly List<Fragment> _fragments = new List<Fragment>();
-
 		internal FragmentManager(FragmentActivity activity)
 		{
-			_activity = activity;
+			Store = new Android.App.FragmentStore(activity, this);
 		}
+
+		internal Android.App.FragmentStore Store { get; }
 
 		public Fragment FindFragmentByTag(string tag)
 		{
-			return _fragments.Find(f => f.Tag == tag);
-		}
-
-		internal void Add(Fragment fragment, string tag)
-		{
-			fragment.Tag = tag;
-			fragment.FragmentManager = this;
-			fragment.Activity = _activity;
-			_fragments.Add(fragment);
+			return Store.FindByTag(tag) as Fragment;
 		}
 	}
 }

@@ -15,6 +15,25 @@ namespace Android.Support.V4.Widget
 		{
 		}
 
+		public DrawerLayout(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs)
+		{
+		}
+
+		/// <summary>The child that slides in: the one placed with layout_gravity start (or left).</summary>
+		internal Android.Views.View DrawerView
+		{
+			get
+			{
+				foreach (var child in Children)
+				{
+					string gravity = child.LayoutAttributes?["layout_gravity"];
+					if (gravity == "start" || gravity == "left")
+						return child;
+				}
+				return null;
+			}
+		}
+
 		public event EventHandler<DrawerStateChangedEventArgs> DrawerStateChanged;
 		public event EventHandler<DrawerClosedEventArgs> DrawerClosed;
 

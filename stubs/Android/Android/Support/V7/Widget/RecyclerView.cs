@@ -1,4 +1,5 @@
 // Stand-in for the support library's RecyclerView, its adapter, view holder and layout manager, and Toolbar.
+using System.Collections.Generic;
 using Android.Content;
 using Android.Util;
 using Android.Views;
@@ -21,6 +22,11 @@ namespace Android.Support.V7.Widget
 
 		Adapter _adapter;
 		LayoutManager _layout;
+		bool _dirty;
+		readonly List<ViewHolder> _holders = new List<ViewHolder>();
+
+		/// <summary>The holders of the shown items, by position.</summary>
+		internal IReadOnlyList<ViewHolder> Holders { get { return _holders; } }
 
 		/// <summary>The position scrolled to last.</summary>
 		public int ScrollPosition { get; private set; }
@@ -29,9 +35,59 @@ namespace Android.Support.V7.Widget
 		public int ScrollOffsetX { get; private set; }
 		public int ScrollOffsetY { get; private set; }
 
+		/// <summary>A new adapter: the old items go, the new ones are made when the list is laid out.</summary>
 		public void SetAdapter(Adapter adapter)
 		{
+			if (_adapter != null)
+				_adapter.DataSetChanged -= HandleDataSetChanged;
 			_adapter = adapter;
+			if (adapter != null)
+				adapter.DataSetChanged += HandleDataSetChanged;
+			RemoveAllViews();
+			_holders.Clear();
+			_dirty = true;
+		}
+
+		void HandleDataSetChanged(object sender, System.EventArgs e)
+		{
+			_dirty = true;
+		}
+
+		internal override void OnLayoutPass()
+		{
+			if (_dirty)
+				Populate();
+		}
+
+		/// <summary>Binds every item: a holder of its view type from those shown before, else a new one from the adapter.</summary>
+		void Populate()
+		{
+			_dirty = false;
+			var pool = new List<ViewHolder>(_holders);
+			_holders.Clear();
+			DetachAllViews();
+			int count = _adapter == null ? 0 : _adapter.ItemCount;
+			for (int position = 0; position < count; position++)
+			{
+				int type = _adapter.GetItemViewType(position);
+				var holder = pool.Find(h => h.ItemViewType == type);
+				if (holder != null)
+					pool.Remove(holder);
+				else
+				{
+					holder = _adapter.OnCreateViewHolder(this, type);
+					holder.ItemViewType = type;
+				}
+				holder.Position = position;
+				_adapter.OnBindViewHolder(holder, position);
+				AddView(holder.ItemView);
+				_holders.Add(holder);
+			}
+			foreach (var h in pool)
+			{
+				h.Position = -1;
+				h.ItemView.DispatchDetachedFromWindow();
+			}
 		}
 
 		public Adapter GetAdapter()
@@ -94,6 +150,8 @@ namespace Android.Support.V7.Widget
 
 			/// <summary>The adapter position the holder is bound to; -1 while unbound.</summary>
 			public int Position { get; internal set; } = -1;
+
+			internal int ItemViewType { get; set; }
 		}
 
 		public abstract class LayoutManager : Java.Lang.Object
@@ -125,6 +183,10 @@ namespace Android.Support.V7.Widget
 	public class Toolbar : ViewGroup
 	{
 		public Toolbar(Context context) : base(context)
+		{
+		}
+
+		public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
 	}
