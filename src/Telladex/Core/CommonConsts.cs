@@ -120,7 +120,11 @@ namespace Telladex.Core
 
 			public static readonly string REMOTE_LANG_SUBFOLDER = "telladex-comfort-app";
 			public static readonly string REMOTE_IMAGE_SUFFIX = ".images.json";
-			public static readonly string REMOTE_URL = "https://app.cookware.example";
+			/// <summary>
+			/// SOLBENOR_LIBRARY_URL, when set, points the app at another library server, such as the
+			/// stand-in in stubs/LibraryServer.
+			/// </summary>
+			public static readonly string REMOTE_URL = System.Environment.GetEnvironmentVariable("SOLBENOR_LIBRARY_URL") ?? "https://app.cookware.example";
 			public static readonly string ROOT_FILENAME = "telladex-comfort-app.json";
 			public static readonly string FILE_EXTENSION = ".json";
 			public static readonly string LOCAL_FILE_PATTERN = "*" + FILE_EXTENSION;
