@@ -383,24 +383,24 @@ namespace Telladex.Communication
             }
 			else
 			{
-                // Commit JSON files that are newer timestamp
-				foreach (string file in languageFiles)
-				{
-					this.CommitFile(AddTrailingDirectorySeperator(_localPath), AddTrailingDirectorySeperator(_localPathTemp), file);
-				}
-                
                 // Download images based on local images for each image category
                 await DownloadImages(DownloadMethod.DIFF_TIMESTAMP, remoteImage, localImage);
-                CommitFile(AddTrailingDirectorySeperator(_localPath), AddTrailingDirectorySeperator(_localPathTemp), CommonConsts.JSON.LOCAL_IMAGES_FILENAME);
 				this._progressPrecise = 1f;
 				this._progress = (int)(this._progressPrecise * 100f);
-				// Image files downloaded into the temp images folder are moved over the live ones,
-				// replacing files with the same name.
-				DirectoryMove(_localPathTemp + _localPathImages, AddTrailingDirectorySeperator(_localPath) + _localPathImages, true);
             }
+
+            // Commit JSON files that are newer timestamp, once every download is in
+			foreach (string file in languageFiles)
+			{
+				this.CommitFile(AddTrailingDirectorySeperator(_localPath), AddTrailingDirectorySeperator(_localPathTemp), file);
+			}
+            CommitFile(AddTrailingDirectorySeperator(_localPath), AddTrailingDirectorySeperator(_localPathTemp), CommonConsts.JSON.LOCAL_IMAGES_FILENAME);
+			// Image files downloaded into the temp images folder are moved over the live ones,
+			// replacing files with the same name.
+			DirectoryMove(_localPathTemp + _localPathImages, AddTrailingDirectorySeperator(_localPath) + _localPathImages, true);
             
 			// Load master db from temp and commit files
-			if (System.IO.File.Exists(_localPathTemp + _rootFile) && downloadMethod == DownloadMethod.DIFF_TIMESTAMP)
+			if (System.IO.File.Exists(_localPathTemp + _rootFile))
 			{
 				System.IO.File.Delete(_localPath + _rootFile);
 				System.IO.File.Move(_localPathTemp + _rootFile, _localPath + _rootFile);
@@ -408,13 +408,15 @@ namespace Telladex.Communication
         }
 
         /// <summary>
-        /// Images go directly into the live images folder.
+        /// Images go into the temp images folder, which ExecDownload moves over the live one.
         /// </summary>
         private async Task DownloadImages(DownloadMethod method, JSONImage newImages, JSONImage oldImages = null)
         {
             // Download all image categories - images with timestamp newer than local version
             int categoryCount = 0;
-            string destPath = AddTrailingDirectorySeperator(_localPath + _localPathImages);
+            string destPath = AddTrailingDirectorySeperator(_localPathTemp + _localPathImages);
+            if (!Directory.Exists(destPath))
+                Directory.CreateDirectory(destPath);
             foreach (ImageObject imageObject in newImages.Image_Object)
             {
                 // Progress is refreshed but not advanced per image.
@@ -432,8 +434,6 @@ namespace Telladex.Communication
 
                 string folderPath = destPath;
                 EnsureInsideFolder(folderPath, imageObject.Filename);
-                if (!Directory.Exists(folderPath))
-                    Directory.CreateDirectory(folderPath);
                 await DownloadImage(folderPath + imageObject.Filename, _remoteBaseURL + _remotePathChildren + "Images/" + imageObject.Filename);
             }
             // The retry budget is shared by all downloads of a run and is reset only here and when
