@@ -493,7 +493,8 @@ namespace Telladex.Communication
 			try {
 				HttpResponseMessage downloadResult = await _httpClient.GetAsync(fullPathToFile);
 				// JSON files are always written into the temp folder, never directly into the live
-				// folder.
+				// folder. A finished update removed it, so it is made again.
+				Directory.CreateDirectory(_localPathTemp);
 				using (FileStream nativeFile = System.IO.File.Create (_localPathTemp + localRelativePathToFile)) {
 					using (Stream downloadStream = await downloadResult.Content.ReadAsStreamAsync ()) {
                         await downloadStream.CopyToAsync (nativeFile);
