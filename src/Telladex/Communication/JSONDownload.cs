@@ -313,9 +313,9 @@ namespace Telladex.Communication
 
 			if (downloadMethod == DownloadMethod.COMPLETE)
 			{
-				// A complete download works on a full copy of the base folder, which the downloads
-				// then overwrite.
-				DirectoryCopy(AddTrailingDirectorySeperator(basePath), _localPathTemp, true);
+				// A complete download works on a full copy of the local folder (images included),
+				// which the downloads then overwrite; an asset library has no folder to copy.
+				DirectoryCopy(_localPath, _localPathTemp, true);
 			} 
 			else 
 			{
@@ -326,19 +326,12 @@ namespace Telladex.Communication
 			// just above.
 			await DownloadJSONFile(_remoteBaseURL + _rootFile, _rootFile);
 
+			// The list of language files comes from the remote root, not from disk, where the temp
+			// folder also holds the root and images files.
 			string[] languageFiles;
-			if (downloadMethod == DownloadMethod.COMPLETE)
-			{
-				languageFiles = Directory.GetFiles(AddTrailingDirectorySeperator(_localPathTemp), CommonConsts.JSON.LOCAL_FILE_PATTERN, SearchOption.TopDirectoryOnly);
-			}
-			else
-			{
-				// In diff mode the list of language files comes from the remote root, not from
-				// disk.
-				languageFiles = new string[remoteRoot.Langentries.Count];
-				for (int i = 0; i < remoteRoot.Langentries.Count; i++)
-					languageFiles[i] = remoteRoot.Langentries[i].LangFile;
-			}
+			languageFiles = new string[remoteRoot.Langentries.Count];
+			for (int i = 0; i < remoteRoot.Langentries.Count; i++)
+				languageFiles[i] = remoteRoot.Langentries[i].LangFile;
 
             // One more than the language files, for the images file.
             this._progressMaxFilesToDownload = languageFiles.Length + 1;
@@ -376,7 +369,6 @@ namespace Telladex.Communication
 			{         
 				this._progressPrecise = 1f;
 				this._progress = (int)(this._progressPrecise * 100f);
-				DirectoryCopy(AddTrailingDirectorySeperator(basePath) + _localPathImages, AddTrailingDirectorySeperator(_localPathTemp + _localPathImages), true);
 
                 // Download images default categories - new images with timestamp newer than local version
                 await DownloadImages(DownloadMethod.COMPLETE, remoteImage);
