@@ -73,6 +73,7 @@ namespace Android.App
 			Application.Context = new Application();
 			MainThread.Crashed = e => Record("crash: " + e);
 			MainThread.AfterMessage = AfterMessage;
+			MainThread.MarkIdleBaseline();
 			MainThread.Start();
 			MainThread.Invoke(Launch);
 		}
@@ -99,6 +100,13 @@ namespace Android.App
 			}
 			var intent = new Intent(Application.Context, LauncherActivity) { Action = "android.intent.action.MAIN" };
 			StartActivity(intent.AddFlags(ActivityFlags.NewTask));
+		}
+
+		/// <summary>The task is swept from the recent apps: its activities finish (the process and its statics stay, as Android keeps it cached).</summary>
+		internal static void CloseTask()
+		{
+			foreach (var a in Stack)
+				a.Finish();
 		}
 
 		/// <summary>The Home key: the task stops behind the home screen.</summary>

@@ -164,17 +164,20 @@ namespace Android.OS
 			}
 		}
 
-		/// <summary>True while no message is due or running.</summary>
+		/// <summary>Messages due this soon (an animation's end) still count as work to wait for.</summary>
+		const int ShortDelayMillis = 1000;
+
+		/// <summary>True while no message runs or is due soon.</summary>
 		static bool QueueIdle
 		{
 			get
 			{
 				lock (_lock)
-					return !_running && (_queue.Count == 0 || _queue[0].Due > Now);
+					return !_running && (_queue.Count == 0 || _queue[0].Due > Now + ShortDelayMillis);
 			}
 		}
 
-		/// <summary>Worker threads of the pool that run something, not counting the caller.</summary>
+		/// <summary>Worker threads of the pool that run something (not counting the caller) and work items waiting for one.</summary>
 		static int BusyPoolThreads
 		{
 			get
@@ -186,9 +189,19 @@ namespace Android.OS
 			}
 		}
 
+		/// <summary>The pool's own load before the app ran (a test runner keeps some threads busy), which the app's idle state may keep.</summary>
+		static int _baseline;
+
+		/// <summary>Takes the pool's load now, before the app starts, as the load of an idle app.</summary>
+		public static void MarkIdleBaseline()
+		{
+			_baseline = Math.Max(0, BusyPoolThreads);
+		}
+
 		/// <summary>
-		/// Waits until the UI thread has nothing due and no background work runs, for the quiet
-		/// time in a row, or until the longest wait has passed; false then.
+		/// Waits until the UI thread has nothing due soon and no background work runs (the pool
+		/// no busier than before the app started), for the quiet time in a
+		/// row, or until the longest wait has passed; false then.
 		/// </summary>
 		public static bool WaitIdle(int quietMillis, int maxMillis)
 		{
@@ -198,7 +211,7 @@ namespace Android.OS
 			long quietSince = -1;
 			while (Now < end)
 			{
-				if (QueueIdle && BusyPoolThreads <= 0)
+				if (QueueIdle && BusyPoolThreads <= _baseline)
 				{
 					if (quietSince < 0)
 						quietSince = Now;
