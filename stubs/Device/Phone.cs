@@ -27,7 +27,7 @@ namespace Device
 		const int MaxWaitMillis = 10000;
 
 		public const string Help =
-			"commands: tap ID [N] | type ID TEXT | seek ID N | time ID H M | page ID N | menu ID|home | home | launch | back |\n" +
+			"commands: tap ID [N [CHILD]] | type ID TEXT | seek ID N | time ID H M | page ID N | menu ID|home | home | launch | close | back |\n" +
 			"  key volumeup|volumedown | dialog positive|negative|neutral|N | notification ACTION|open | rotate | wait SECONDS |\n" +
 			"  screen | bluetooth on|off | thermo TEMP | thermo rssi DBM | thermo off|on | thermo file CSV |\n" +
 			"  location LAT LON ALTITUDE | quit";
@@ -184,6 +184,9 @@ namespace Device
 				case "launch":
 					ActivityThread.Launch();
 					return null;
+				case "close":
+					ActivityThread.CloseTask();
+					return null;
 				case "back":
 					ActivityThread.Back();
 					return null;
@@ -213,9 +216,9 @@ namespace Device
 				case "tap":
 					if (args.Length == 1)
 						return Tap(view);
-					if (args.Length == 2 && int.TryParse(args[1], out int row))
-						return TapRow(view, row);
-					return "tap ID [N]";
+					if (args.Length >= 2 && int.TryParse(args[1], out int row))
+						return args.Length == 2 ? TapRow(view, row) : TapInRow(view, row, args[2]);
+					return "tap ID [N [CHILD]]";
 				case "type":
 					if (!(view is EditText edit))
 						return args[0] + " is no text field";
@@ -296,6 +299,19 @@ namespace Device
 				default:
 					return "tap ID N needs a list, recycler or pager";
 			}
+		}
+
+		/// <summary>The view named CHILD in row N of a list or recycler view.</summary>
+		static string TapInRow(View view, int n, string child)
+		{
+			var rows = (view as ViewGroup)?.Children;
+			if (!(view is ListView || view is RecyclerView) || n < 0 || n >= rows.Count)
+				return "no row " + n + " in " + child;
+			int id = Android.Content.Res.ResourceTable.GetId("id", child);
+			var target = id == 0 ? null : rows[n].FindViewById(id);
+			if (target == null || target.Visibility != ViewStates.Visible)
+				return "no view " + child + " in row " + n;
+			return Tap(target);
 		}
 
 		static View FirstTakingTaps(View v)

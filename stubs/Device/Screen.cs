@@ -74,7 +74,8 @@ namespace Device
 			_text.Append(' ', depth * 2).Append(line).Append('\n');
 		}
 
-		string Name(View v)
+		/// <summary>The view's name; views not shown are counted too, so a name stays the same while others come and go.</summary>
+		string Name(View v, bool shown)
 		{
 			if (v.Id == 0 || !ResourceTable.TryGetName(v.Id, out _, out string name))
 				return null;
@@ -82,7 +83,8 @@ namespace Device
 			_seen[name] = ++n;
 			if (n > 1)
 				name += "#" + n;
-			_names[name] = v;
+			if (shown)
+				_names[name] = v;
 			return name;
 		}
 
@@ -138,7 +140,8 @@ namespace Device
 				case TimePicker tp:
 					return "time " + tp.CurrentHour.IntValue().ToString("00") + ":" + tp.CurrentMinute.IntValue().ToString("00");
 				case WebView w:
-					return "web " + Quote(PlainText(w.Data));
+					string text = PlainText(w.Data);
+					return "web " + (text.Length == 0 && w.Data != null && w.Data.Contains("<svg") ? "(svg)" : Quote(text));
 				case ListView _:
 					return "list";
 				case RecyclerView _:
@@ -173,11 +176,19 @@ namespace Device
 			return t.Assembly == typeof(View).Assembly || v is TextView || v is ImageView ? "" : " (" + t.Name + ")";
 		}
 
-		void Walk(View v, int depth)
+		void Walk(View v, int depth, bool shown = true)
 		{
-			if (!Shown(v))
+			if (v == null)
 				return;
-			string name = Name(v);
+			shown = shown && Shown(v);
+			string name = Name(v, shown);
+			if (!shown)
+			{
+				if (v is ViewGroup hidden && !(v is AdapterView || v is RecyclerView || v is ViewPager))
+					foreach (var child in hidden.Children)
+						Walk(child, depth, false);
+				return;
+			}
 			string kind = Describe(v);
 			if (name != null || (kind != null && !(v is ViewGroup)))
 			{
@@ -197,8 +208,7 @@ namespace Device
 					return;
 				case DrawerLayout drawer:
 					foreach (var child in drawer.Children)
-						if (child != drawer.DrawerView || drawer.IsDrawerOpen(0))
-							Walk(child, depth + 1);
+						Walk(child, depth + 1, child != drawer.DrawerView || drawer.IsDrawerOpen(0));
 					return;
 				case ViewGroup group:
 					foreach (var child in group.Children)
