@@ -324,8 +324,9 @@ namespace SolbeNor
         }
 
         /// <summary>
-        /// Adapter and connection states are folded into three app states. Every transitional state
-        /// except turning off counts as POWERED_ON.
+        /// Adapter and connection states are folded into three app states. Turning on counts as
+        /// POWERED_OFF, as no scan can start before the radio is on; the other transitional states
+        /// count as POWERED_ON.
         /// </summary>
         private BLEManager.BLE_STATE Convert(State s)
         {
@@ -336,9 +337,9 @@ namespace SolbeNor
                 case State.Connecting:
                 case State.Disconnected:
                 case State.Disconnecting:
-                case State.TurningOn:
                 case State.On:
                     return BLEManager.BLE_STATE.POWERED_ON;
+                case State.TurningOn:
                 case State.Off:
                 case State.TurningOff:
                     return BLEManager.BLE_STATE.POWERED_OFF;
