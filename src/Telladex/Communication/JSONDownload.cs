@@ -214,18 +214,18 @@ namespace Telladex.Communication
 				this._cancelTokenSource = new CancellationTokenSource();
 
 				DownloadMethod downloadMethod = method;
-				// Without a local root, seed from the initial folder when it exists; otherwise
-				// only a complete download can work.
+				// Without a local root, seed from the initial library (the app's assets) when it
+				// exists; otherwise only a complete download can work.
 				if (!File.Exists(_localPath + _rootFile))
 				{
-	                if (!File.Exists(_localPathInitial + _rootFile))
+	                if (!SolbeNor.Utils.DuroLibImageAvailable(_localPathInitial + _rootFile))
 	                    downloadMethod = DownloadMethod.COMPLETE;
 	                else
 	                {
 	                    // Copy initial JSON
 	                    if (!Directory.Exists(_localPath))
 	                        Directory.CreateDirectory(_localPath);
-	                    DirectoryCopy(_localPathInitial, _localPath, true);
+	                    AssetCopy(_localPathInitial, _localPath);
 	                }
 	            }
 
@@ -621,6 +621,25 @@ namespace Telladex.Communication
 					string temppath = Path.Combine(destDirName, subdir.Name);
 					DirectoryCopy(subdir.FullName, temppath, copySubDirs);
 				}
+			}
+		}
+
+		/// <summary>
+		/// Copies an asset library, which has no folder to list, file by file as its root and
+		/// images file name them: languages, images file and images. The root is left to the
+		/// commit, so the copy is not taken for the library before an update is done.
+		/// </summary>
+		private void AssetCopy(string sourceDirName, string destDirName)
+		{
+			List<string> files = _loader.LoadRoot(sourceDirName).Langentries.ConvertAll(x => x.LangFile);
+			files.Add(CommonConsts.JSON.LOCAL_IMAGES_FILENAME);
+			files.AddRange(_loader.LoadImages(sourceDirName).Image_Object.ConvertAll(x => _localPathImages + x.Filename));
+			Directory.CreateDirectory(destDirName + _localPathImages);
+			foreach (string file in files)
+			{
+				using (Stream asset = Android.App.Application.Context.Assets.Open(sourceDirName + file))
+				using (FileStream nativeFile = File.Create(destDirName + file))
+					asset.CopyTo(nativeFile);
 			}
 		}
 

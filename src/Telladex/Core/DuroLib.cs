@@ -164,6 +164,8 @@ namespace Telladex.Core
         // Switch to the new path before reloading the language, so LoadLanguage reads the new
         // files. The path is persisted so the next start uses the same library.
         this._currentBasePath = this._loader.InitialOrDownloadedPath;
+        // The downloaded copy has its root now, so the files are read from local storage.
+        SolbeNor.Utils.CheckStorageLocation(out bool zipExtracted);
 
         TelladexRepository.Instance.LastDuroLibPath.Value = this._currentBasePath;
 
