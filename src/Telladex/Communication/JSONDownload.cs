@@ -44,7 +44,11 @@ namespace Telladex.Communication
 		private string _localPathImages;
 		private string _remoteBaseURL;
 
-		private int _progress;
+		private int _progressValue;
+		/// <summary>
+		/// Each value set is reported through DownloadProgressEvent.
+		/// </summary>
+		private int _progress { get { return _progressValue; } set { _progressValue = value; if (DownloadProgressEvent != null) DownloadProgressEvent(this, value); } }
 		private int _progressMaxFilesToDownload;
 		private float _progressPrecise;
 		private float _progressIncrement;
