@@ -119,7 +119,7 @@ namespace SolbeNor
         /// </summary>
         void HandleLangChanged(object sender, KeyValuePair<string, string> e)
         {
-            (_lv.Adapter as SettingEntryAdapter).NotifyDataSetChanged();
+            (_lv.Adapter as SettingsAdapter).NotifyDataSetChanged();
             SetText();
         }
     }
