@@ -1,6 +1,7 @@
 // Stand-in for the phone's screen: what the user sees of the app, written out as plain text.
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using Android.App;
@@ -169,11 +170,27 @@ namespace Device
 			return Regex.Replace(System.Net.WebUtility.HtmlDecode(text), @"\s+", " ").Trim();
 		}
 
-		/// <summary>A custom view of the app is named after its class.</summary>
+		/// <summary>A custom view of the app is named after its class, with the texts it draws itself.</summary>
 		static string ClassNote(View v)
 		{
 			var t = v.GetType();
-			return t.Assembly == typeof(View).Assembly || v is TextView || v is ImageView ? "" : " (" + t.Name + ")";
+			if (t.Assembly == typeof(View).Assembly || v is TextView || v is ImageView)
+				return "";
+			string note = " (" + t.Name + ")";
+			if (t.GetMethod("OnDraw", BindingFlags.Instance | BindingFlags.NonPublic).DeclaringType.Assembly != typeof(View).Assembly)
+			{
+				try
+				{
+					var texts = v.DrawnTexts();
+					if (texts.Count > 0)
+						note += " drawn " + string.Join(" ", texts.Select(Quote));
+				}
+				catch (System.Exception e)
+				{
+					note += " (draws nothing: " + e.GetType().Name + ")";
+				}
+			}
+			return note;
 		}
 
 		void Walk(View v, int depth, bool shown = true)

@@ -124,14 +124,15 @@ namespace Android.App
 			var a = Foreground;
 			if (a == null)
 				return;
-			View.LayoutTree(a.Window.DecorView);
+			var screen = a.Resources.DisplayMetrics;
+			View.LayoutTree(a.Window.DecorView, screen.WidthPixels, screen.HeightPixels);
 			foreach (var dialog in ShownDialogs(a))
 			{
-				View.LayoutTree(dialog.ContentView);
+				View.LayoutTree(dialog.ContentView, screen.WidthPixels, screen.HeightPixels);
 				if (dialog is AlertDialog alert)
 				{
-					View.LayoutTree(alert.CustomTitle);
-					View.LayoutTree(alert.List);
+					View.LayoutTree(alert.CustomTitle, screen.WidthPixels, screen.HeightPixels);
+					View.LayoutTree(alert.List, screen.WidthPixels, screen.HeightPixels);
 				}
 			}
 		}

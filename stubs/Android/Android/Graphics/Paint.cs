@@ -86,15 +86,18 @@ namespace Android.Graphics
 		Bold = 1,
 	}
 
-	/// <summary>Draws onto a bitmap. The stand-in keeps no pixels, so drawing leaves no trace.</summary>
+	/// <summary>Draws onto a bitmap. The stand-in keeps no pixels; it keeps the texts drawn, in order.</summary>
 	public class Canvas : Java.Lang.Object
 	{
+		internal readonly System.Collections.Generic.List<string> Texts = new System.Collections.Generic.List<string>();
+
 		public void DrawArc(RectF oval, float startAngle, float sweepAngle, bool useCenter, Paint paint)
 		{
 		}
 
 		public void DrawText(string text, float x, float y, Paint paint)
 		{
+			Texts.Add(text);
 		}
 
 		public void DrawCircle(float cx, float cy, float radius, Paint paint)

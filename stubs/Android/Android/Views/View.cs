@@ -214,22 +214,46 @@ namespace Android.Views
 		{
 		}
 
+		/// <summary>The texts the view draws itself (a view of the app that overrides OnDraw), for the device's screen.</summary>
+		internal List<string> DrawnTexts()
+		{
+			var canvas = new Canvas();
+			OnDraw(canvas);
+			return canvas.Texts;
+		}
+
 		protected virtual void OnDetachedFromWindow()
 		{
 		}
 
 		/// <summary>
-		/// The layout pass after each message of the main thread: the shown views (not those
-		/// gone) lay out, so lists ask their adapters for the rows they show.
+		/// The layout pass after each message of the main thread over the shown views (not those
+		/// gone): each is measured in the space its parent offers (all of it when it matches the
+		/// parent, at most all of it when it wraps its content, its own size in dp or px) and
+		/// placed, so the app's views hear of their size; lists ask their adapters for the rows.
 		/// </summary>
-		internal static void LayoutTree(View view)
+		internal static void LayoutTree(View view, int width, int height)
 		{
 			if (view == null || view.Visibility == ViewStates.Gone)
 				return;
+			var attrs = view.LayoutAttributes;
+			view.Measure(Spec(attrs?["layout_width"], width, view), Spec(attrs?["layout_height"], height, view));
+			view.Layout(0, 0, view.MeasuredWidth, view.MeasuredHeight);
 			view.OnLayoutPass();
 			if (view is ViewGroup group)
 				foreach (var child in System.Linq.Enumerable.ToArray(group.Children))
-					LayoutTree(child);
+					LayoutTree(child, view.MeasuredWidth, view.MeasuredHeight);
+		}
+
+		static int Spec(string size, int available, View view)
+		{
+			if (size == null || size == "match_parent" || size == "fill_parent" || size == "0dp")
+				return MeasureSpec.MakeMeasureSpec(available, MeasureSpecMode.Exactly);
+			if (size == "wrap_content")
+				return MeasureSpec.MakeMeasureSpec(available, MeasureSpecMode.AtMost);
+			float scale = size.EndsWith("px") ? 1 : size.EndsWith("sp") ? view.Resources.DisplayMetrics.ScaledDensity : view.Resources.DisplayMetrics.Density;
+			float.TryParse(size.Substring(0, size.Length - 2), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float n);
+			return MeasureSpec.MakeMeasureSpec((int)(n * scale), MeasureSpecMode.Exactly);
 		}
 
 		internal virtual void OnLayoutPass()
