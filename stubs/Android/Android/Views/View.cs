@@ -57,8 +57,8 @@ namespace Android.Views
 			}
 		}
 
-		/// <summary>True once a click listener or handler was set: the view then takes the taps itself.</summary>
-		internal bool Clickable { get; private set; }
+		/// <summary>True once a click listener or handler was set (a radio button from the start): the view then takes the taps itself.</summary>
+		internal bool Clickable { get; set; }
 
 		/// <summary>True if a touch handler is set.</summary>
 		internal bool HasTouchHandlers { get { return Touch != null; } }
@@ -258,6 +258,38 @@ namespace Android.Views
 
 		internal virtual void OnLayoutPass()
 		{
+		}
+
+		/// <summary>The state a view with an id keeps over its activity's recreation (a pager's page, a text field's text), as Android saves the view hierarchy.</summary>
+		internal virtual object SaveState()
+		{
+			return null;
+		}
+
+		internal virtual void RestoreState(object state)
+		{
+		}
+
+		internal static void SaveHierarchyState(View view, Dictionary<int, object> state)
+		{
+			if (view.Id != 0)
+			{
+				var s = view.SaveState();
+				if (s != null)
+					state[view.Id] = s;
+			}
+			if (view is ViewGroup group)
+				foreach (var child in group.Children)
+					SaveHierarchyState(child, state);
+		}
+
+		internal static void RestoreHierarchyState(View view, Dictionary<int, object> state)
+		{
+			if (view.Id != 0 && state.TryGetValue(view.Id, out var s))
+				view.RestoreState(s);
+			if (view is ViewGroup group)
+				foreach (var child in System.Linq.Enumerable.ToArray(group.Children))
+					RestoreHierarchyState(child, state);
 		}
 
 		/// <summary>What the view itself does on a click before its listeners hear of it (a check box toggles).</summary>

@@ -106,11 +106,13 @@ namespace Android.Widget
 	{
 		public RadioButton(Context context) : base(context)
 		{
+			Clickable = true;
 		}
 
 		public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			Checked = attrs is XmlAttributes a && a.Bool("checked", false);
+			Clickable = true;
 		}
 
 		public bool Checked { get; set; }
