@@ -124,6 +124,9 @@ namespace SolbeNor
             var tabTitles = new List<string>();
             if (_cookSetup.Kind == CookKind.RECIPE)
             {
+                // The chosen variant comes back first, as the persons are looked up in its recipe.
+                if (preselectVariant >= 0 && preselectVariant < _cookSetup.CookItem.Variants.Count)
+                    _cookSetup.Variant = _cookSetup.CookItem.Variants[preselectVariant];
                 // Only a positive count overrides the persons; the default -1, or 0, keeps the
                 // setup's own value.
                 if (preselectPersons > 0)
