@@ -124,8 +124,10 @@ namespace SolbeNor
         }
         void PresentedCookItemSettingsChanged(object sender, CookSetup e)
         {
-            // A settings change can alter the phase times and the target, so the labels and the
-            // thermometer target are refreshed.
+            // A settings change can alter the phase times and the target, so the heat-up estimate
+            // (before cooking, as OnResume seeds it), the labels and the thermometer target are refreshed.
+            if (!Cook.Instance.CookProcessActive && !((CookActivity)Activity).CookProcessFinished)
+                e.ControllerState.CurrentHeatUpTime = e.HeatUpTime;
             CurrentPhase(PresentedCookItem.Instance.Setup.ControllerState.CurrentPhase);
             TargetTemperature(e.TargetTemperature);
         }
@@ -492,9 +494,9 @@ namespace SolbeNor
         public void ShowPopupVolumeSlider(string message, string buttonText)
         {
             AudioManager am = (AudioManager)Activity.GetSystemService(Context.AudioService);
-            // Converts the music stream volume to a 0..100 percent for the slider. For example,
+            // Converts the notification stream volume to a 0..100 percent for the slider. For example,
             // level 7 of max 15 gives (7/15)*100 = 46.6, truncated to 46.
-            int current = (int)((((float)am.GetStreamVolume(Stream.Music)) / am.GetStreamMaxVolume(Stream.Music)) * 100);
+            int current = (int)((((float)am.GetStreamVolume(Stream.Notification)) / am.GetStreamMaxVolume(Stream.Notification)) * 100);
             CheckClosePreviousDialog(_dialog);
 
             _dialog = new SliderDialogFragment(AlertKind.AUDIO_VOLUME, AlertButtonKind.OK, current, "%", 0, 100, message, buttonText, null, null, null, null, () =>
@@ -507,7 +509,7 @@ namespace SolbeNor
                     // Writes back only if the slider moved. Converting back truncates, so 46 gives
                     // 0.46*15 = 6.9, which becomes 6. Writing an unchanged value would lower the
                     // original level 7 to 6.
-                    am.SetStreamVolume(Stream.Music, (int)((((float)num) / 100) * am.GetStreamMaxVolume(Stream.Music)), VolumeNotificationFlags.ShowUi);
+                    am.SetStreamVolume(Stream.Notification, (int)((((float)num) / 100) * am.GetStreamMaxVolume(Stream.Notification)), VolumeNotificationFlags.ShowUi);
                 }
 
                 Cook.Instance.NotifyPopUpAccept();
@@ -517,7 +519,7 @@ namespace SolbeNor
                 {
                     // This is the live preview while dragging, with the same conversion and the
                     // same unchanged-value guard. Unlike the accept path, it does not notify core.
-                    am.SetStreamVolume(Stream.Music, (int)((((float)num) / 100) * am.GetStreamMaxVolume(Stream.Music)), VolumeNotificationFlags.ShowUi);
+                    am.SetStreamVolume(Stream.Notification, (int)((((float)num) / 100) * am.GetStreamMaxVolume(Stream.Notification)), VolumeNotificationFlags.ShowUi);
                 }
             });
             _dialog.Show(Activity.FragmentManager, "TAG");
