@@ -86,7 +86,7 @@ namespace Android.Graphics
 		Bold = 1,
 	}
 
-	/// <summary>Draws onto a bitmap. The stand-in keeps no pixels; it keeps the texts drawn, in order.</summary>
+	/// <summary>Draws onto a bitmap. The stand-in keeps no pixels; it keeps the texts and dots drawn, in order.</summary>
 	public class Canvas : Java.Lang.Object
 	{
 		internal readonly System.Collections.Generic.List<string> Texts = new System.Collections.Generic.List<string>();
@@ -100,8 +100,12 @@ namespace Android.Graphics
 			Texts.Add(text);
 		}
 
+		/// <summary>A dot drawn, kept with its colour among the texts: "dot #aarrggbb".</summary>
+		internal const string Dot = "dot #";
+
 		public void DrawCircle(float cx, float cy, float radius, Paint paint)
 		{
+			Texts.Add(Dot + paint.Color.ToArgb().ToString("x8"));
 		}
 
 		public void DrawBitmap(Bitmap bitmap, Rect src, RectF dst, Paint paint)
