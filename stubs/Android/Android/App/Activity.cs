@@ -38,6 +38,9 @@ namespace Android.App
 		/// <summary>Set by the runtime host on a recreated activity: gives the fragments of the old one back in OnCreate.</summary>
 		internal Action RestoreFragments;
 
+		/// <summary>The view states of the activity this one was recreated from, given back after OnStart.</summary>
+		internal Dictionary<int, object> SavedViewState;
+
 		/// <summary>The options menu, made when the activity is first shown.</summary>
 		internal Menu OptionsMenu { get; set; }
 
@@ -201,6 +204,11 @@ namespace Android.App
 			OnStart();
 			State = ActivityState.Started;
 			DispatchFragments(FragmentStore.Started, false);
+			if (SavedViewState != null)
+			{
+				View.RestoreHierarchyState(Window.DecorView, SavedViewState);
+				SavedViewState = null;
+			}
 			if (!restart)
 				OnPostCreate(null);
 		}

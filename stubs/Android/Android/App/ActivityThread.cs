@@ -358,16 +358,19 @@ namespace Android.App
 		/// <summary>
 		/// A configuration change (the device turned): the shown activity is destroyed and made
 		/// anew with the same intent; its retained fragments pass to the new one, the others are
-		/// made again from their class and arguments.
+		/// made again from their class and arguments; its views with an id get their state back.
 		/// </summary>
 		internal static void Recreate(Activity old)
 		{
 			bool resumed = old.State == ActivityState.Resumed;
 			var saved = old.FragmentStores.Select(s => new KeyValuePair<bool, List<KeyValuePair<IFragmentPeer, FragmentRecord>>>(s.IsSupport, s.SaveForRecreation())).ToList();
+			var views = new Dictionary<int, object>();
+			View.SaveHierarchyState(old.Window.DecorView, views);
 			int index = Stack.IndexOf(old);
 			Destroy(old, true);
 			var a = (Activity)Activator.CreateInstance(old.GetType());
 			a.Intent = old.Intent;
+			a.SavedViewState = views;
 			Stack.Insert(index, a);
 			a.RestoreFragments = () =>
 			{

@@ -134,6 +134,16 @@ namespace Android.Widget
 		{
 		}
 
+		internal override object SaveState()
+		{
+			return Text;
+		}
+
+		internal override void RestoreState(object state)
+		{
+			Text = (string)state;
+		}
+
 		public int SelectionStart { get; private set; }
 
 		public int SelectionEnd { get; private set; }

@@ -122,6 +122,17 @@ namespace Android.Support.V4.View
 					_pages[position] = _adapter.InstantiatePage(this, position);
 		}
 
+		internal override object SaveState()
+		{
+			return _currentItem;
+		}
+
+		/// <summary>The page shown before the recreation is shown again.</summary>
+		internal override void RestoreState(object state)
+		{
+			SetCurrentItem((int)state, false);
+		}
+
 		/// <summary>The user swipes to the page.</summary>
 		internal void SwipeTo(int item)
 		{

@@ -37,6 +37,17 @@ namespace Android.Support.V4.Widget
 		public event EventHandler<DrawerStateChangedEventArgs> DrawerStateChanged;
 		public event EventHandler<DrawerClosedEventArgs> DrawerClosed;
 
+		internal override object SaveState()
+		{
+			return _open;
+		}
+
+		internal override void RestoreState(object state)
+		{
+			if ((bool)state)
+				OpenDrawer((int)Android.Views.GravityFlags.Start);
+		}
+
 		public bool IsDrawerOpen(int drawerGravity)
 		{
 			return _open;
