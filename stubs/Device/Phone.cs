@@ -330,14 +330,14 @@ namespace Device
 			return null;
 		}
 
-		/// <summary>An item of the options menu, or "home": the toolbar's home button (up, or the drawer's toggle).</summary>
+		/// <summary>An item of the options menu, or "home" (also "drawer"): the toolbar's home button (up, or the drawer's toggle).</summary>
 		static string Menu(string id)
 		{
 			var a = ActivityThread.Foreground;
 			if (a == null)
 				return "no app on the screen";
 			IMenuItem item;
-			if (id == "home")
+			if (id == "home" || id == "drawer")
 				item = new Android.Views.MenuItem(Android.Resource.Id.Home);
 			else
 			{
