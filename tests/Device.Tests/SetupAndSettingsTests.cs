@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using DM_Control;
 using Telladex.Core;
 using Telladex.Core.Settings;
@@ -66,8 +67,15 @@ namespace Device.Tests
             TelladexRepository.Instance.IntroShown.Value = false.ToString();
             Menu(1);
             Assert.StartsWith("== IntroActivity ==", _phone.Execute("tap infoListView 3"));
-            _phone.Execute("tap introBtnRight");
-            Assert.Contains("\"Herdart\" \"Glaskeramik\"", _phone.Execute("tap introBtnRight"));
+            string language = _phone.Execute("tap introBtnRight");
+            string stove = _phone.Execute("tap introBtnRight");
+            Assert.Contains("\"Herdart\" \"Glaskeramik\"", stove);
+            // One dot for each of the five setup pages, the current one in its own colour.
+            var dots = new[] { language, stove }.Select(screen => Regex.Matches(screen, "dot (#[0-9a-f]{8})").Select(m => m.Groups[1].Value).ToArray()).ToArray();
+            Assert.Equal(5, dots[0].Length);
+            Assert.NotEqual(dots[0][0], dots[0][1]);
+            Assert.Equal(dots[0][1], dots[1][0]);
+            Assert.Equal(dots[0][0], dots[1][1]);
             _phone.Execute("tap introLangLv 0");
             Assert.Contains("\"Herdart\" \"Induktion\"", _phone.Execute("dialog 3"));
             _phone.Execute("tap introLangLv 1");
@@ -118,6 +126,9 @@ namespace Device.Tests
             string manual = Menu(3);
             float celsius = TelladexRepository.Instance.ManualTemperature.TemperatureCelsius;
             Assert.Contains("\"Temperatur\" \"" + Math.Round(TemperatureUnit.CelsiusToFahrenheit(celsius)) + " °F\"", manual);
+            string gauge = _phone.Execute("tap cookviewPager 1");
+            Assert.Contains("(CookThermometerView) drawn \"" + CommonConsts.Thermometer.START_FAHRENHEIT + "°\"", gauge);
+            Assert.Contains("\"" + CommonConsts.Thermometer.END_FAHRENHEIT + "°\"", gauge);
         }
 
         [Fact]
