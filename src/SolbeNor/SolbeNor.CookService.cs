@@ -82,6 +82,8 @@ namespace SolbeNor
 		/// </summary>
 		private Intent _missedPopUpIntent = null;
 
+		private EventHandler<bool> _cookActiveHandler;
+
 		public CookService()
 		{
 		}
@@ -100,7 +102,8 @@ namespace SolbeNor
 
 			// The notification icon and title must be loaded before the first Normal notification
 			// is built. Losing the cook drops the foreground state and removes the notification.
-			Cook.Instance.CookActive += (object sender, bool e) =>
+			// Kept to be removed in OnDestroy, as Cook outlives the service.
+			Cook.Instance.CookActive += _cookActiveHandler = (object sender, bool e) =>
 			{
 				if (e)
 				{
@@ -187,6 +190,7 @@ namespace SolbeNor
 			// Pairs with RegisterReceiver in OnCreate. Leaving the receiver registered would leak
 			// it once the service is destroyed.
 			if (_receiver != null) UnregisterReceiver(_receiver);
+			Cook.Instance.CookActive -= _cookActiveHandler;
 		}
 
 		//IBinder Interface, diret binding, but news come by intent
