@@ -127,7 +127,6 @@ namespace Telladex.Core
 			public static readonly string REMOTE_URL = System.Environment.GetEnvironmentVariable("SOLBENOR_LIBRARY_URL") ?? "https://app.cookware.example";
 			public static readonly string ROOT_FILENAME = "telladex-comfort-app.json";
 			public static readonly string FILE_EXTENSION = ".json";
-			public static readonly string LOCAL_FILE_PATTERN = "*" + FILE_EXTENSION;
 			public static readonly string RECIPE_PREFIX = "R_";
 			public static readonly int DAYS_TO_DOWNLOAD = 3;
 			/// <summary>
