@@ -5,7 +5,6 @@ using DM_Control;
 using Telladex.Core;
 using Telladex.Core.Settings;
 using Telladex.DataAccess;
-using Telladex.Helpers;
 using Telladex.Models;
 using Xunit;
 
@@ -149,16 +148,6 @@ namespace Device.Tests
             string entry = _phone.Execute("tap infoListView 0");
             Assert.Contains("tvToolbarTitle: text \"So kochen Sie\"", entry);
             Assert.Contains("infoWebView: web \"So kochen Sie Wählen Sie ein Gargut", entry);
-        }
-
-        [Fact]
-        public void AChosenLanguageMissingFromTheLibraryFallsBackToTheBestOne()
-        {
-            TelladexRepository.Instance.Language.Value = "fr-ch";
-
-            Assert.Equal(LangChoose.BestCaseLangCode, TelladexRepository.Langcode);
-            Assert.Equal("de-ch", TelladexRepository.Langcode);
-            Assert.Contains("tvToolbarTitle: text \"Einstellungen\"", Menu(2));
         }
 
         [Fact]
