@@ -60,6 +60,7 @@ namespace Android.Media
 	public class MediaPlayer : Java.Lang.Object
 	{
 		System.IO.Stream _data;
+		Android.Net.Uri _source;
 
 		public Stream AudioStreamType { get; private set; } = Stream.Music;
 
@@ -76,6 +77,7 @@ namespace Android.Media
 		public void SetDataSource(Context context, Android.Net.Uri uri)
 		{
 			_data = context.ContentResolver.OpenInputStream(uri);
+			_source = uri;
 		}
 
 		public void Prepare()
@@ -84,9 +86,11 @@ namespace Android.Media
 				throw new Java.Lang.IllegalStateException("no data source");
 		}
 
+		/// <summary>Plays: the user hears it, so the device lists the sound (a resource by its name) among its events.</summary>
 		public void Start()
 		{
 			IsPlaying = true;
+			Android.App.ActivityThread.Record("sound: " + (_source.Scheme == "android.resource" ? Android.Content.Res.ResourceTable.NameOf(int.Parse(_source.Path.TrimStart('/'))) : _source.Path));
 		}
 
 		public void Stop()
