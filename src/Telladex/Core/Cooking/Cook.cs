@@ -269,6 +269,11 @@ namespace Telladex.Core.Cooking
 				case ActivePopUp.COOK_CONTROLLER_CMD:
 					NotifyInstructionButtonPressed();
 					break;
+				case ActivePopUp.COOK_CONTROLLER_ERROR_INSTRUCTION:
+					// The user follows the error's instructions (stove off, pot opened): the
+					// controller pauses until the button is pressed.
+					_controller.ErrorFeedback((int)_lastValidErrorID, ErrorHandling.PAUSED);
+					break;
 				case ActivePopUp.BLE_SCAN:
 					EarlyCookAbort();
 					break;
@@ -298,7 +303,8 @@ namespace Telladex.Core.Cooking
 			if (_repeatSound) {
 				StopSoundRepeats();
 			}
-			_currentPopUp = ActivePopUp.NONE;
+			if (_currentPopUp != ActivePopUp.COOK_CONTROLLER_ERROR_INSTRUCTION)
+				_currentPopUp = ActivePopUp.NONE;
 		}
 
 		public void NotifyNewTelladexDeviceName(string devName)
