@@ -358,9 +358,9 @@ namespace SolbeNor
 			intent.PutExtra(INTENT_PARAM_PREFIX + 0, visibility);
 			LocalBroadcastManager.GetInstance(this).SendBroadcast(intent);
 
-			// Hiding instructions clears the Instruction state. Showing them changes nothing until
-			// InstructionText arrives.
-			if (!visibility)
+			// Hiding instructions clears the Instruction state during a cook (after it, the
+			// notification stays gone). Showing them changes nothing until InstructionText arrives.
+			if (!visibility && Cook.Instance.CookProcessActive)
 			{ // if added -> overwritten by InstructionText()
 				ForegroundNotification(NotificationType.Normal, "", false);
 			}
