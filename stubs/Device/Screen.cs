@@ -170,7 +170,7 @@ namespace Device
 			return Regex.Replace(System.Net.WebUtility.HtmlDecode(text), @"\s+", " ").Trim();
 		}
 
-		/// <summary>A custom view of the app is named after its class, with the texts and dots it draws itself.</summary>
+		/// <summary>A custom view of the app is named after its class, with the texts, dots and pictures it draws itself.</summary>
 		static string ClassNote(View v)
 		{
 			var t = v.GetType();
@@ -183,7 +183,7 @@ namespace Device
 				{
 					var texts = v.DrawnTexts();
 					if (texts.Count > 0)
-						note += " drawn " + string.Join(" ", texts.Select(x => x.StartsWith(Android.Graphics.Canvas.Dot) ? x : Quote(x)));
+						note += " drawn " + string.Join(" ", texts.Select(x => x.StartsWith(Android.Graphics.Canvas.Dot) || x.StartsWith(Android.Graphics.Canvas.Image) ? x : Quote(x)));
 				}
 				catch (System.Exception e)
 				{

@@ -86,7 +86,7 @@ namespace Android.Graphics
 		Bold = 1,
 	}
 
-	/// <summary>Draws onto a bitmap. The stand-in keeps no pixels; it keeps the texts and dots drawn, in order.</summary>
+	/// <summary>Draws onto a bitmap. The stand-in keeps no pixels; it keeps the texts, dots and pictures drawn, in order.</summary>
 	public class Canvas : Java.Lang.Object
 	{
 		internal readonly System.Collections.Generic.List<string> Texts = new System.Collections.Generic.List<string>();
@@ -108,8 +108,12 @@ namespace Android.Graphics
 			Texts.Add(Dot + paint.Color.ToArgb().ToString("x8"));
 		}
 
+		/// <summary>A picture drawn, kept by its file's name among the texts: "image NAME".</summary>
+		internal const string Image = "image ";
+
 		public void DrawBitmap(Bitmap bitmap, Rect src, RectF dst, Paint paint)
 		{
+			Texts.Add(Image + (bitmap.Source ?? "bitmap"));
 		}
 	}
 }
