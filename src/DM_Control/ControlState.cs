@@ -187,6 +187,8 @@ namespace DM_Control
 		SteamingFast					= 71,
 		SteamingSlow					= 72,
 		Cooling							= 73,
+		CondensSteamStart				= 74,
+		CondensSteamPeriod				= 75,
 
 		WaitForReady					= 81,
 		WaitPressureless				= 82,

@@ -328,7 +328,7 @@ namespace DM_Control
             else
             {
                 // Once more than (TIME_BLE_ADVERTISING - TIME_RECONNECT) / SAMPLE_TIME offline
-                // samples have been counted, LOST is reported no matter what timeBeforeOffline
+                // samples have been counted, Reconnect is reported no matter what timeBeforeOffline
                 // says.
                 if (countOfflineSamples > ((TIME_BLE_ADVERTISING - TIME_RECONNECT) / SAMPLE_TIME))
                 {
@@ -337,8 +337,8 @@ namespace DM_Control
                 }
                 else
                 {
-                    // Below TIME_RECONNECT the app only sees CONNECTING. From TIME_RECONNECT on it
-                    // gets DISCONNECTED_CONTINUE and is told how long until offline.
+                    // Below TIME_RECONNECT the app only sees SoonOffline. From TIME_RECONNECT on it
+                    // gets Disconnected and is told how long until offline.
                     if (timeBeforeOffline < TIME_RECONNECT)
                     {
                         // before RECONNECT time advertising (Searching for the Bluetooth-Device) is prefered answer 

@@ -7,12 +7,14 @@ using Android.Webkit;
 using Android.Widget;
 using Telladex.Core;
 using Telladex.Core.I18n;
+using Telladex.DataAccess;
 
 namespace SolbeNor
 {
 	/// <summary>
 	/// Lists the info entries. A tapped entry opens this screen again with INFO_ENTRY set, which
-	/// then shows the entry's content instead of the list.
+	/// then shows the entry's content instead of the list. A long press on the version entry
+	/// switches the controller's cook log on or off.
 	/// </summary>
 	[Activity(Theme = "@style/ThemeDetail", ParentActivity=typeof(MainActivity))]
 	public class InfoActivity : BaseDetailActivity
@@ -36,6 +38,7 @@ namespace SolbeNor
 				_lv = FindViewById<ListView>(Resource.Id.infoListView);
 				_lv.Adapter = new ArrayAdapter<string>(this, Resource.Layout.SettingEntryItem, Resource.Id.tvSettingEntryItem, InfoScreen.Instance.Entries.Values.ToList());
 				_lv.ItemClick += HandleItemClick;
+				_lv.ItemLongClick += HandleItemLongClick;
 			}
 			else
 			{
@@ -78,10 +81,22 @@ namespace SolbeNor
 			StartActivity(intent);
 		}
 
+		void HandleItemLongClick(object sender, AdapterView.ItemLongClickEventArgs e)
+		{
+			if (!InfoScreen.IsVersionEntry(_keys[e.Position]))
+				return;
+			var logging = TelladexRepository.Instance.ControllerLoggingEnabled;
+			logging.Value = (string)logging == bool.TrueString ? bool.FalseString : bool.TrueString;
+		}
+
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
-			if (_lv != null) _lv.ItemClick -= HandleItemClick;
+			if (_lv != null)
+			{
+				_lv.ItemClick -= HandleItemClick;
+				_lv.ItemLongClick -= HandleItemLongClick;
+			}
 		}
 	}
 }

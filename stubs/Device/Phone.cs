@@ -27,7 +27,7 @@ namespace Device
 		const int MaxWaitMillis = 10000;
 
 		public const string Help =
-			"commands: tap ID [N [CHILD]] | type ID TEXT | seek ID N | time ID H M | page ID N | menu ID|home | home | launch | close | back |\n" +
+			"commands: tap ID [N [CHILD]] | hold ID N | type ID TEXT | seek ID N | time ID H M | page ID N | menu ID|home | home | launch | close | back |\n" +
 			"  key volumeup|volumedown | dialog positive|negative|neutral|N | notification ACTION|open | rotate | wait SECONDS |\n" +
 			"  screen | bluetooth on|off | thermo TEMP | thermo rssi DBM | thermo off|on | thermo file CSV |\n" +
 			"  location LAT LON ALTITUDE | quit";
@@ -219,6 +219,12 @@ namespace Device
 					if (args.Length >= 2 && int.TryParse(args[1], out int row))
 						return args.Length == 2 ? TapRow(view, row) : TapInRow(view, row, args[2]);
 					return "tap ID [N [CHILD]]";
+				case "hold":
+					if (!(view is ListView held) || args.Length != 2 || !int.TryParse(args[1], out int n))
+						return "hold ID N (on a list)";
+					if (n < 0 || n >= held.Children.Count)
+						return "no row " + n;
+					return held.PerformItemLongClick(held.Children[n], n, n) ? null : "row " + n + " takes no long press";
 				case "type":
 					if (!(view is EditText edit))
 						return args[0] + " is no text field";

@@ -51,7 +51,6 @@ namespace Device.Tests
                 Do("dialog positive");
             }
             Do("thermo 20");
-            TelladexRepository.Instance.ControllerLoggingEnabled.Value = false.ToString();
             File.Delete(_curve);
             TestPhone.MainScreen();
             if (_paired)
@@ -112,6 +111,18 @@ namespace Device.Tests
             TestPhone.MainScreen();
         }
 
+        /// <summary>Info, a long press on the version entry (the controller's log on or off), then the entry as it shows.</summary>
+        string SwitchLog()
+        {
+            string drawer = Do("menu home");
+            string info = Do("tap list " + Row(drawer, "list", "Info"));
+            int version = Row(info, "infoListView", "Über");
+            Do("hold infoListView " + version);
+            string entry = Do("tap infoListView " + version);
+            TestPhone.MainScreen();
+            return entry;
+        }
+
         /// <summary>A curve "seconds,temperature": from the start temperature rising evenly to the top, then held.</summary>
         void WriteCurve(double start, double perSecond, double top, int holdSeconds)
         {
@@ -153,7 +164,7 @@ namespace Device.Tests
         [Fact]
         public void ACookFollowsTheControllerIntoTheCookPhaseCountsDownOutOfRangeComesBackAndEndsOnAbortWithItsLog()
         {
-            TelladexRepository.Instance.ControllerLoggingEnabled.Value = true.ToString();
+            Assert.Contains("Cook Controller Logging: ON", SwitchLog());
             string logs = CommonConsts.Misc.ANDROID_PATH_SD_RENDAVIO + "telladex-logs";
             int logsBefore = Directory.Exists(logs) ? Directory.GetFiles(logs).Length : 0;
             // A hot pot: 95 °C rising 0.15 °C/s to the potatoes' 119 °C, then held.
@@ -222,6 +233,10 @@ namespace Device.Tests
             Assert.Contains(";Heating;", cookLog);
             Assert.Contains(";LowPowerEnterFromHeating;", cookLog);
             Assert.NotEmpty(File.ReadAllLines(files.Last(f => f.EndsWith("_tempLog.csv"))));
+
+            // A second long press switches the log off again.
+            Assert.DoesNotContain("Cook Controller Logging: ON", SwitchLog());
+            Assert.Equal(bool.FalseString, (string)TelladexRepository.Instance.ControllerLoggingEnabled);
         }
 
         [Fact]

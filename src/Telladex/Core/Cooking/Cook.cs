@@ -791,9 +791,9 @@ namespace Telladex.Core.Cooking
 				StopSoundRepeats();
 			}
 
-			// Commands notify in the background, or show a popup when the app is in front but the
-			// cook view is hidden.
-			if (om.MessageKind == UserMessageKind.Command) {
+			// Commands and the condensation-steam messages notify in the background, or show a
+			// popup when the app is in front but the cook view is hidden.
+			if (om.MessageKind == UserMessageKind.Command || om.MessageID == (int)UserMessages.CondensSteamStart || om.MessageID == (int)UserMessages.CondensSteamPeriod) {
 				if (!_cookInstruction.IsAppInForeground) {
 	
 					LocalNotification.Instance.Notify(LocalNotification.NotificationType.COOK_INSTRUCTION, 0,

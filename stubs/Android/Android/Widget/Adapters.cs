@@ -107,9 +107,35 @@ namespace Android.Widget
 			return handlers != null;
 		}
 
+		public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
+
+		/// <summary>Delivers a long press on the row at position to the ItemLongClick handlers.</summary>
+		public bool PerformItemLongClick(View view, int position, long id)
+		{
+			var handlers = ItemLongClick;
+			handlers?.Invoke(this, new ItemLongClickEventArgs(this, view, position, id));
+			return handlers != null;
+		}
+
 		public class ItemClickEventArgs : EventArgs
 		{
 			public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+			{
+				Parent = parent;
+				View = view;
+				Position = position;
+				Id = id;
+			}
+
+			public AdapterView Parent { get; }
+			public View View { get; }
+			public int Position { get; }
+			public long Id { get; }
+		}
+
+		public class ItemLongClickEventArgs : EventArgs
+		{
+			public ItemLongClickEventArgs(AdapterView parent, View view, int position, long id)
 			{
 				Parent = parent;
 				View = view;
