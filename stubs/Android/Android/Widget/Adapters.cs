@@ -133,20 +133,12 @@ namespace Android.Widget
 			public long Id { get; }
 		}
 
-		public class ItemLongClickEventArgs : EventArgs
+		/// <summary>A long press carries what a click does.</summary>
+		public class ItemLongClickEventArgs : ItemClickEventArgs
 		{
-			public ItemLongClickEventArgs(AdapterView parent, View view, int position, long id)
+			public ItemLongClickEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
 			{
-				Parent = parent;
-				View = view;
-				Position = position;
-				Id = id;
 			}
-
-			public AdapterView Parent { get; }
-			public View View { get; }
-			public int Position { get; }
-			public long Id { get; }
 		}
 	}
 
