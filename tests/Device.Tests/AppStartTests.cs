@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Device;
 using Telladex.Core;
 using Telladex.DataAccess;
@@ -29,6 +30,14 @@ namespace Device.Tests
         public static string StartScreen { get; private set; }
 
         public static string FirstScreen { get; private set; }
+
+        /// <summary>The number of the row showing the text in the list or slider named.</summary>
+        public static int Row(string screen, string list, string text)
+        {
+            var rows = screen.Substring(screen.IndexOf(list + ": ", StringComparison.Ordinal)).Split('\n').Skip(1)
+                .TakeWhile(l => Regex.IsMatch(l, @"^\s+\d+:"));
+            return int.Parse(Regex.Match(rows.First(l => l.Contains("\"" + text + "\"")), @"\d+").Value);
+        }
 
         /// <summary>The app started anew once the intro is done: the main screen.</summary>
         public static string MainScreen()

@@ -75,20 +75,12 @@ namespace Device.Tests
             return screen;
         }
 
-        /// <summary>The number of the row showing the text in the list named.</summary>
-        static int Row(string screen, string list, string text)
-        {
-            var rows = screen.Substring(screen.IndexOf(list + ": ", StringComparison.Ordinal)).Split('\n').Skip(1)
-                .TakeWhile(l => Regex.IsMatch(l, @"^\s+\d+:"));
-            return int.Parse(Regex.Match(rows.First(l => l.Contains("\"" + text + "\"")), @"\d+").Value);
-        }
-
         /// <summary>Settings, devices, scan, and the thermometer found is chosen.</summary>
         void Pair()
         {
             string drawer = Do("menu home");
-            string settings = Do("tap list " + Row(drawer, "list", "Einstellungen"));
-            Do("tap list " + Row(settings, "list", "Geräte"));
+            string settings = Do("tap list " + TestPhone.Row(drawer, "list", "Einstellungen"));
+            Do("tap list " + TestPhone.Row(settings, "list", "Geräte"));
             Do("menu action_search");
             string found = WaitFor("\"Duro", 10);
             Do("tap list " + Regex.Match(found, "(\\d+): \"Duro( \\d+)?\"").Groups[1].Value);
@@ -100,9 +92,9 @@ namespace Device.Tests
         void Unpair()
         {
             string drawer = Do("menu home");
-            string settings = Do("tap list " + Row(drawer, "list", "Einstellungen"));
-            string devices = Do("tap list " + Row(settings, "list", "Geräte"));
-            Do("tap list " + Row(devices, "list", TelladexRepository.Instance.SelectedBLEDevice.PeripheralCustomName) + " settingsEntryButton");
+            string settings = Do("tap list " + TestPhone.Row(drawer, "list", "Einstellungen"));
+            string devices = Do("tap list " + TestPhone.Row(settings, "list", "Geräte"));
+            Do("tap list " + TestPhone.Row(devices, "list", TelladexRepository.Instance.SelectedBLEDevice.PeripheralCustomName) + " settingsEntryButton");
             Do("dialog negative");
             Assert.Null(TelladexRepository.Instance.SelectedBLEDevice);
             // A phone that had never paired forgets the thermometer's name as well, as it found it.
@@ -115,8 +107,8 @@ namespace Device.Tests
         string SwitchLog()
         {
             string drawer = Do("menu home");
-            string info = Do("tap list " + Row(drawer, "list", "Info"));
-            int version = Row(info, "infoListView", "Über");
+            string info = Do("tap list " + TestPhone.Row(drawer, "list", "Info"));
+            int version = TestPhone.Row(info, "infoListView", "Über");
             Do("hold infoListView " + version);
             string entry = Do("tap infoListView " + version);
             TestPhone.MainScreen();
@@ -141,7 +133,7 @@ namespace Device.Tests
             Do("thermo " + temperature.ToString(CultureInfo.InvariantCulture));
             Do("tap sliderButton#2");
             string vegetables = Do("tap fragSliderRecyclerView#2 1");
-            Do("tap fragSliderRecyclerView#2 " + Row(vegetables, "fragSliderRecyclerView#2", "Kartoffeln"));
+            Do("tap fragSliderRecyclerView#2 " + TestPhone.Row(vegetables, "fragSliderRecyclerView#2", "Kartoffeln"));
             Do("page cookviewPager 2");
             return WaitFor(Instruction(UserMessages.TurnOn, 10), 10);
         }

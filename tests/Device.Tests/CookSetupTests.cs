@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using SolbeNor;
 using Telladex.DataAccess;
 using Xunit;
@@ -25,14 +24,6 @@ namespace Device.Tests
             TestPhone.MainScreen();
         }
 
-        /// <summary>The number of the row showing the text in the list or slider named.</summary>
-        static int Row(string screen, string list, string text)
-        {
-            var rows = screen.Substring(screen.IndexOf(list + ": ", StringComparison.Ordinal)).Split('\n').Skip(1)
-                .TakeWhile(l => Regex.IsMatch(l, @"^\s+\d+:"));
-            return int.Parse(Regex.Match(rows.First(l => l.Contains("\"" + text + "\"")), @"\d+").Value);
-        }
-
         /// <summary>The screen once it shows the text (the radio hears the thermometer once a second).</summary>
         string WaitFor(string text)
         {
@@ -47,7 +38,7 @@ namespace Device.Tests
         {
             _phone.Execute("menu home");
             string settings = _phone.Execute("tap list 2");
-            _phone.Execute("tap list " + Row(settings, "list", "Geräte"));
+            _phone.Execute("tap list " + TestPhone.Row(settings, "list", "Geräte"));
             _phone.Execute("bluetooth off");
             Assert.Contains("system: android.bluetooth.adapter.action.REQUEST_ENABLE", _phone.Execute("menu action_search"));
 
@@ -71,7 +62,7 @@ namespace Device.Tests
         {
             _phone.Execute("tap sliderButton#2");
             string vegetables = _phone.Execute("tap fragSliderRecyclerView#2 1");
-            _phone.Execute("tap fragSliderRecyclerView#2 " + Row(vegetables, "fragSliderRecyclerView#2", "Kartoffeln"));
+            _phone.Execute("tap fragSliderRecyclerView#2 " + TestPhone.Row(vegetables, "fragSliderRecyclerView#2", "Kartoffeln"));
             _phone.Execute("tap list 1");
             _phone.Execute("page cookviewPager 1");
             _phone.Execute("tap list 0");
@@ -93,8 +84,8 @@ namespace Device.Tests
         public void ARecipesAmountsAndEffortFollowThePersons()
         {
             string recipes = _phone.Execute("tap sliderButton");
-            string mainDishes = _phone.Execute("tap fragSliderRecyclerView " + Row(recipes, "fragSliderRecyclerView", "HAUPTGERICHTE"));
-            string four = _phone.Execute("tap fragSliderRecyclerView " + Row(mainDishes, "fragSliderRecyclerView", "Pilzrisotto"));
+            string mainDishes = _phone.Execute("tap fragSliderRecyclerView " + TestPhone.Row(recipes, "fragSliderRecyclerView", "HAUPTGERICHTE"));
+            string four = _phone.Execute("tap fragSliderRecyclerView " + TestPhone.Row(mainDishes, "fragSliderRecyclerView", "Pilzrisotto"));
             Assert.Contains("\"4\" (checked)", four);
             Assert.Contains("\"300 g Risottoreis\"", four);
 
