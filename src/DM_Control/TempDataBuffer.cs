@@ -153,10 +153,9 @@ namespace DM_Control
                 dmc.ControlLoopSupervision((float)newTemp, this.inBufferTimestamp, isConnected && realValue);
                 NotifyTemperature((float)newTemp);
             }
-
-			// If the loop has been silent for a sample period plus jitter, push now and realign
-			// the timer to this reading.
-			if (lastTime.Subtract(lastPush).TotalMilliseconds > 1000 * CONTROLLER_SAMPLE_TIME + TIMER_EXECUTION_JITTER_TOLERANCE)
+			// Once the controller runs, if the loop has been silent for a sample period plus jitter,
+			// push now and realign the timer to this reading.
+			else if (lastTime.Subtract(lastPush).TotalMilliseconds > 1000 * CONTROLLER_SAMPLE_TIME + TIMER_EXECUTION_JITTER_TOLERANCE)
             {
 				PushNewTempValue(this);
 				t_controlLoop.Change(1000 * CONTROLLER_SAMPLE_TIME, 1000 * CONTROLLER_SAMPLE_TIME);

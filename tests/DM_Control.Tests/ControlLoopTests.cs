@@ -42,6 +42,24 @@ namespace DM_Control.Tests
         }
 
         [Fact]
+        public void TheBufferPassesTheFirstReadingOnOnce()
+        {
+            var sim = Induction();
+            int pushed = 0;
+            TemperatureNotificationEventHandler count = (s, e) => pushed++;
+            TempDataBuffer.Instance.TemperatureNotification += count;
+            TempDataBuffer.Instance.Start(sim.Controller);
+            // The thermometer's first reading comes more than a sample period after the start.
+            System.Threading.Thread.Sleep(6000);
+            TempDataBuffer.Instance.StoreNewTemperature(20);
+            TempDataBuffer.Instance.Stop();
+            TempDataBuffer.Instance.TemperatureNotification -= count;
+
+            Assert.True(sim.Started);
+            Assert.Equal(1, pushed);
+        }
+
+        [Fact]
         public void EstimatesBeforeCookingFollowTheProcessData()
         {
             DM_Control Controller(Cooling cooling)
