@@ -1106,13 +1106,13 @@ namespace DM_Control
               }
               break;
           }
-          // time to target temperature regarding cooling speed
-          double timeDiff = (pt - tempIn) / currentGrad / FACTOR_OFFLINE_SAFETY;
+          // time to target temperature regarding cooling speed; none when it is reached already,
+          // whatever the gradient (a zero one right after reconnecting would give 0 / 0)
+          double timeDiff = pt == tempIn ? 0 : (pt - tempIn) / currentGrad / FACTOR_OFFLINE_SAFETY;
           // and regarding remaining time of cooking process
           timeDiff = Math.Min(timeDiff, elapsedRemaining / FACTOR_OFFLINE_SAFETY);
-          // The tolerated offline time is clamped after the safety division. A zero gradient, or a
-          // predicted temperature equal to the input, gives infinity or NaN before the clamps. Max
-          // followed by Min bounds an infinity, but a NaN is not replaced by the min/max pair.
+          // The tolerated offline time is clamped after the safety division. A zero gradient gives
+          // an infinity before the clamps, which Max followed by Min bounds.
           timeDiff = Math.Max(timeDiff, TIME_TOLERATED_OFFLINE_MIN);
           timeDiff = Math.Min(timeDiff, TIME_TOLERATED_OFFLINE_MAX);
           // The first offline sample seeds the timer with the raw prediction; later samples go

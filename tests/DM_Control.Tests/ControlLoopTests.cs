@@ -101,6 +101,20 @@ namespace DM_Control.Tests
         }
 
         [Fact]
+        public void LosingTheConnectionRightAfterComingBackCountsDownAgain()
+        {
+            var sim = Induction();
+            sim.Run(200);
+            sim.Run(300, connected: false);
+            // Back for one reading near the cook temperature, then out of range again.
+            sim.Run(5);
+            sim.Run(10, connected: false);
+            var lost = sim.ConnectionMessages.Last();
+            Assert.True(lost.MessageID == (int)ConnectionMessages.Disconnected && lost.TimeInfo > 0);
+            Assert.Equal(DM_State.Heating, sim.States.Last());
+        }
+
+        [Fact]
         public void HeatingNotOnIsReportedAndTheUsersAnswerIsTakenIn()
         {
             var sim = Induction();
