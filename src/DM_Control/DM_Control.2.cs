@@ -199,16 +199,18 @@ namespace DM_Control
             WaveWarmRestart();
 
             through1.Time = time;
-            // The troughs start above any reachable temperature, so the first sample always
-            // becomes the new trough.
+            // The troughs start above any reachable temperature, so in a fall the first sample
+            // always becomes the new trough.
             through1.Temp = TEMP_MAX_ABSOLUTE + TEMP_TARGET_TOLERANCE; // initial restart value in order to avoid immediate detection
             through2.Time = time;
             through2.Temp = TEMP_MAX_ABSOLUTE + TEMP_TARGET_TOLERANCE; // initial restart value in order to avoid immediate detection
 
-            // A gradient of zero counts as rising.
+            // A gradient of zero counts as rising; a rise starts from the current sample, which
+            // is its trough.
             if (currentGrad >= 0)
             {
                 waveState = Wave_State.FirstRise;
+                through1.Temp = currentTemp;
             }
             else
             {
