@@ -197,12 +197,13 @@ namespace DM_Control
           topPoint.Time = time;
           topPoint.Temp = currentTemp;
           // A foot temperature of 0, or a foot at the same instant as the top, would make the ramp
-          // meaningless. The foot temperature is replaced by the regression's zero intercept in
-          // that case, and its time is left as is.
+          // meaningless. The foot is replaced by the regression's zero intercept in that case, the
+          // regression's value at time 0.
           if (footPoint.Temp == 0 || topPoint.Time == footPoint.Time)
           {
             // footPoint was missed, correct it by estimating backwards in time using linear regression
             footPoint.Temp = LSE_Temperature.GetZeroIntercept();
+            footPoint.Time = 0;
           }
 
         }

@@ -113,8 +113,7 @@ namespace DM_Control
                if (gradTopPoint.Temp != 0 && gradFootPoint.Temp != 0)
                 {
                     // Dividing by the time difference would give infinity or NaN if both points
-                    // shared a time; the top point detection replaces the foot temperature in that
-                    // case, but the time stays equal.
+                    // shared a time; the top point detection moves the foot to time 0 in that case.
                     gradPoint = (gradTopPoint.Temp - gradFootPoint.Temp) / (gradTopPoint.Time - gradFootPoint.Time);
                     resOvs = RATIO_GRAD_TEMP_OVS_CAST * gradPoint;
                     if (targetTemperature < TEMP_THRESHOLD_LOW_COOK)
@@ -174,8 +173,9 @@ namespace DM_Control
                 if ((gradFootPoint.Temp == 0) || (gradFootPoint.Time == gradTopPoint.Time))
                 {
                     // If no usable foot point exists, the zero intercept of the temperature fit
-                    // stands in as the foot temperature.
+                    // stands in as the foot, at time 0.
                     gradFootPoint.Temp = LSE_Temperature.GetZeroIntercept();
+                    gradFootPoint.Time = 0;
                 }                
             }
 
