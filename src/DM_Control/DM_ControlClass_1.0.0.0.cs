@@ -141,15 +141,15 @@ namespace DM_Control
 
         protected virtual void NotifyCookTime(int time_sec)
         {
-            // The comparison is made with the raw value, but the value stored is the clamped one.
-            // For example, in a state at or before cook_completed, raw values of 10 s and 20 s are
-            // both sent as 30 s.
+            // The value is clamped before the comparison, so it is compared as it is sent. For
+            // example, in a state at or before cook_completed, raw values of 10 s and 20 s are
+            // both sent as 30 s, once.
+            if (state<= DM_State.cook_completed)
+            {
+                time_sec = Math.Max(30, time_sec);
+            }
             if ((CookTimeNotification != null) && (time_sec != cookTimeNotified))
             {
-                if (state<= DM_State.cook_completed)
-                {
-                    time_sec = Math.Max(30, time_sec);
-                }
                 var ea = new TimeNotificationEventArgs();
                 ea.Time_sec = time_sec;
                 CookTimeNotification(this, ea);
@@ -174,12 +174,12 @@ namespace DM_Control
 
         protected virtual void NotifyHeatUpTime(int time_sec)
         {
+            if (state<= DM_State.steam_up)
+            {
+                time_sec = Math.Max(30, time_sec);
+            }
             if ((HeatUpTimeNotification != null) && (time_sec != heatTimeNotified))
             {
-                if (state<= DM_State.steam_up)
-                {
-                    time_sec = Math.Max(30, time_sec);
-                }
                 var ea = new TimeNotificationEventArgs();
                 ea.Time_sec = time_sec;
                 HeatUpTimeNotification(this, ea);
@@ -543,8 +543,8 @@ namespace DM_Control
                 }
             }
 
-            // go by falback step
-            return currentPowerLevel - powerLevelStep;
+            // go by falback step, down to off at most
+            return Math.Max(currentPowerLevel - powerLevelStep, 0);
         }
 
         private int CheckDecreaseLevelByGradient(double gradient)
