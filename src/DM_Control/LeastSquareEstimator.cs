@@ -228,9 +228,9 @@ namespace DM_Control
 
         public double GetBack_nElements(int countBack)
         {
-            if (countBack > MAX_N_POINTS)
+            if (countBack >= MAX_N_POINTS)
             {   // it is not allowed to request more elements than storage size
-                string message = string.Format("{0} exceeds the maximum upper bound of {1}.", countBack, MAX_N_POINTS);
+                string message = string.Format("{0} exceeds the maximum upper bound of {1}.", countBack, MAX_N_POINTS - 1);
                 throw new ArgumentOutOfRangeException(message);
             }
 
@@ -252,8 +252,9 @@ namespace DM_Control
 		/// <returns></returns>
 		public int GetNumOfRegressionPoints()
 		{
-			// Equal front and end are taken as a full buffer, returning MAX_N_POINTS.
-			if (ringFront > ringEnd)
+			// Equal front and end are taken as a full buffer, returning MAX_N_POINTS, once a
+			// sample is stored.
+			if (ringFront > ringEnd || old_nPoints == 0)
 				return ringFront - ringEnd;
 			else
 				return ringFront + MAX_N_POINTS - ringEnd;
