@@ -78,8 +78,8 @@ namespace DM_Control
 
 		public void ResetPrediction()
 		{
-			// Adds one more to the already incremented default.
-			this.predictionValue = this.defaultPrediction + 1;
+			// The stored default is already one above the given value, as after construction.
+			this.predictionValue = this.defaultPrediction;
 			this.started = false;
 		}
 
