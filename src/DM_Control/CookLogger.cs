@@ -71,8 +71,8 @@ namespace DM_Control
         private object lockTemp = new object();
 
         /// <summary>
-        /// Passed as the row flag of WriteLine2TempLog: false puts a BLE reading in the second
-        /// column, true puts a trigger reading in the third.
+        /// Passed as the row flag of WriteLine2TempLog: false puts a BLE reading in the third
+        /// column, true puts a trigger reading in the second.
         /// </summary>
         private readonly bool IS_BLE_VALUE = false;
         private readonly bool IS_TRIGGER_VALUE = true;
@@ -248,8 +248,8 @@ namespace DM_Control
 
             string s = "" + seconds;
 
-            // The empty field keeps BLE and trigger temperatures in separate columns:
-            // time;BLE;trigger;foreground.
+            // The empty field keeps trigger and BLE temperatures in separate columns:
+            // time;trigger;BLE;foreground.
             if (row) s += ";;" + temp + ";" + _appIsForeground;
             else s += ";" + temp + ";;" + _appIsForeground;
 
