@@ -250,8 +250,8 @@ namespace DM_Control
 
             // The empty field keeps trigger and BLE temperatures in separate columns:
             // time;trigger;BLE;foreground.
-            if (row) s += ";;" + temp + ";" + _appIsForeground;
-            else s += ";" + temp + ";;" + _appIsForeground;
+            if (row) s += ";" + temp + ";;" + _appIsForeground;
+            else s += ";;" + temp + ";" + _appIsForeground;
 
             lock (lockTemp)
                 using (StreamWriter sr = new StreamWriter(_tempLog, true))

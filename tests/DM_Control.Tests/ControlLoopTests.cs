@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -57,6 +58,22 @@ namespace DM_Control.Tests
 
             Assert.True(sim.Started);
             Assert.Equal(1, pushed);
+        }
+
+        [Fact]
+        public void TheTemperatureLogKeepsTriggerAndBLEReadingsInTheirColumns()
+        {
+            var sim = Induction();
+            string logs = Directory.CreateTempSubdirectory().FullName;
+            CookLogger.Instance.StartNew(logs);
+            CookLogger.Instance.SetController(sim.Controller);
+            TempDataBuffer.Instance.Start(sim.Controller);
+            TempDataBuffer.Instance.StoreNewTemperature(20);
+            TempDataBuffer.Instance.Stop();
+
+            // time;trigger;BLE;foreground: the BLE reading comes first, then the one passed on.
+            Assert.Equal(new[] { "-1;;20;True", "-1;20;;True" },
+                File.ReadAllLines(Directory.GetFiles(logs, "*_tempLog.csv").Single()));
         }
 
         [Fact]
