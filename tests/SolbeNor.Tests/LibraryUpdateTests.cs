@@ -38,11 +38,12 @@ namespace SolbeNor.Tests
             AppDomain.CurrentDomain.ProcessExit += (s, e) => Stop();
         }
 
-        public static void Start()
+        /// <summary>Serves the stand-in's folder, or another one that a test wrote.</summary>
+        public static void Start(string folder = null)
         {
             if (_process != null)
                 return;
-            var start = new ProcessStartInfo("python3", "-m http.server " + Port + " --bind 127.0.0.1 --directory \"" + Folder + "\"")
+            var start = new ProcessStartInfo("python3", "-m http.server " + Port + " --bind 127.0.0.1 --directory \"" + (folder ?? Folder) + "\"")
             {
                 RedirectStandardError = true,
                 RedirectStandardOutput = true,
@@ -220,6 +221,23 @@ namespace SolbeNor.Tests
             LibraryServer.Start();
             await DuroLib.Instance.DoUpdate(DownloadMethod.DIFF_TIMESTAMP);
             AssertTheNewerLibrary();
+        }
+
+        [Fact]
+        public async Task AnImageTheServerDoesNotHaveFailsTheUpdateAndKeepsTheOldLibrary()
+        {
+            // The server's newer library names the new image, which it answers with not found.
+            string folder = Directory.CreateTempSubdirectory("solbenor-server-").FullName;
+            Directory.CreateDirectory(Path.Combine(folder, "telladex-comfort-app"));
+            foreach (string file in new[] { "telladex-comfort-app.json", "telladex-comfort-app/de-ch.json", "telladex-comfort-app/images.json" })
+                File.Copy(Path.Combine(LibraryServer.Folder, file), Path.Combine(folder, file));
+            LibraryServer.Stop();
+            LibraryServer.Start(folder);
+
+            var error = await Assert.ThrowsAsync<JSONDownloadException>(() => DuroLib.Instance.DoUpdate(DownloadMethod.DIFF_TIMESTAMP));
+
+            Assert.Equal(JSONDownloadExceptionType.ERROR_MAX_RETRIES_REACHED, error.ExType);
+            AssertTheShippedLibrary();
         }
     }
 }

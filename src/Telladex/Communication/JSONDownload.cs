@@ -451,6 +451,8 @@ namespace Telladex.Communication
             }
             try {
                 HttpResponseMessage downloadResult = await _httpClient.GetAsync(localRelativePathToFile);
+                // An error status such as not found is retried like a failed request, not stored.
+                downloadResult.EnsureSuccessStatusCode();
                 // File.Create truncates an existing file, so a partial download replaces the
                 // previous copy.
                 using (FileStream nativeFile = System.IO.File.Create (fullPathToFile)) {
@@ -488,6 +490,8 @@ namespace Telladex.Communication
 			}
 			try {
 				HttpResponseMessage downloadResult = await _httpClient.GetAsync(fullPathToFile);
+				// An error status such as not found is retried like a failed request, not stored.
+				downloadResult.EnsureSuccessStatusCode();
 				// JSON files are always written into the temp folder, never directly into the live
 				// folder. A finished update removed it, so it is made again.
 				Directory.CreateDirectory(_localPathTemp);
