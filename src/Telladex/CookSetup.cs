@@ -59,13 +59,11 @@ namespace Telladex
 					set
 					{
 						_persons = value;
-						// Variant must already be set here, because Variant.Recipe is read without
-						// a null check right after this call.
 						UpdateRecipeFilling();
 						// Filling is recomputed before the instruction is looked up; if no
-						// instruction matches the new person count, the previous
-						// CurrentInstruction is kept.
-						var corr = Variant.Recipe.Instructions.FirstOrDefault((item) => item.NumberOfPersons == _persons);
+						// instruction matches the new person count, or there is no variant or
+						// recipe, the previous CurrentInstruction is kept.
+						var corr = Variant?.Recipe?.Instructions.FirstOrDefault((item) => item.NumberOfPersons == _persons);
 						if (corr != null)
 							_currentInstruction = corr;
 					}
@@ -239,9 +237,9 @@ namespace Telladex
 						Persons = TelladexRepository.Instance.Potsize.PreferredAmountOfPersons;
                         if (!AvailablePersonsForCurrentPot.Contains(Persons))
                         {
-                            // First() throws when no instruction fits the current pot, for example
-                            // when every filling for this pot size is the too-small code.
-                            Persons = AvailablePersonsForCurrentPot.First();
+                            // When no instruction fits the current pot, for example when every
+                            // filling for this pot size is the too-small code, the count stays.
+                            Persons = AvailablePersonsForCurrentPot.DefaultIfEmpty(Persons).First();
                         }
 						break;
 					case CookKind.MANUAL:
