@@ -407,16 +407,15 @@ namespace Telladex.Models
                     // fall through to the manual parsing below.
                     if (!float.TryParse(amount, out rangeMiddle))
                     {
-                        var withoutSpaces = amount.Replace(" ", "");
-                        // Spaces are removed before splitting, so a mixed number like "1 1/2"
-                        // reaches FractionToDouble as "11/2" and reads as 5.5.
-                        var split = withoutSpaces.Split('-');
+                        // Only the ends of each part are trimmed, so a mixed number like "1 1/2"
+                        // keeps the space FractionToDouble splits on.
+                        var split = amount.Split('-');
                         if (split.Length == 2)
                         {
                             try
                             {
-                                Min = (float)FractionToDouble(split[0]);
-                                Max = (float)FractionToDouble(split[1]);
+                                Min = (float)FractionToDouble(split[0].Trim());
+                                Max = (float)FractionToDouble(split[1].Trim());
                                 // Plural or singular follows the upper bound, so "1/2-1" is
                                 // singular and "1-2" is plural.
                                 if (Max > 1)
@@ -440,7 +439,7 @@ namespace Telladex.Models
                         {
                             try
                             {
-                                Min = (float)FractionToDouble(withoutSpaces);
+                                Min = (float)FractionToDouble(amount);
                                 if (Min > 1)
                                 {
                                     Singular = false;
