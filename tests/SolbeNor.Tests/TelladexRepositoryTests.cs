@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using DM_Control;
 using SQLite;
+using Telladex.Core;
 using Telladex.Core.Settings;
 using Telladex.DataAccess;
+using Telladex.Models;
+using Telladex.Models.JSON;
 using Telladex.Models.SQLiteTables;
 using Xunit;
 
@@ -70,6 +74,18 @@ namespace SolbeNor.Tests
             TelladexRepository.Instance.Potsize.Value = ((int)PotSize.DM22_8_L).ToString();
 
             Assert.Equal(PotSize.DM22_8_L, (PotSize)TestHome.Reopened().Potsize);
+        }
+
+        [Fact]
+        public void ACookItemsDataIsDeletedWhileItsFavouritesCategoryIsEmpty()
+        {
+            var carrots = new DuroLibCookItem("9101", "Karotten", "icon", "iconFull", new List<Variant>()) { Kind = CookKind.SINGLE };
+            TelladexRepository.Instance.SaveCookItemExtraData(carrots, false);
+            Assert.Null(DuroLib.Instance.FavoriteCategoryCookTimes.Children);
+
+            TelladexRepository.Instance.DeleteCookItemExtraData(carrots);
+
+            Assert.False(TelladexRepository.Instance.LoadCookItemExtraData(carrots, out _));
         }
     }
 }

@@ -887,11 +887,12 @@ namespace Telladex.DataAccess
 				_listSavedCookItemExtraData.Remove (dv);
 			}
 
+			// Children is null while the favourites category has none.
 			var favLists = (c.Kind == CookKind.RECIPE ?
-				DuroLib.Instance.FavoriteCategoryRecipes.Children.Where (x => x.Item == c) :
-				DuroLib.Instance.FavoriteCategoryCookTimes.Children.Where (x => x.Item == c));
+				DuroLib.Instance.FavoriteCategoryRecipes.Children?.Where (x => x.Item == c) :
+				DuroLib.Instance.FavoriteCategoryCookTimes.Children?.Where (x => x.Item == c));
 
-			if (favLists.Any ()) {
+			if (favLists != null && favLists.Any ()) {
 				var node = favLists.First ().RemoveNode ();
 				DuroLibFavoritesChanged.Invoke (this, null);
 			}
