@@ -31,9 +31,9 @@ namespace Telladex.Helpers
 			int time = seconds.Value;
 			TimeSpan span = new TimeSpan(0, 0, time);
 			StringBuilder niceTimeString = new StringBuilder();
-			// Above 24 hours only whole hours are shown, e.g. 90000 s gives "25 h", because
+			// From 24 hours on only whole hours are shown, e.g. 90000 s gives "25 h", because
 			// span.Hours would wrap past a day.
-			if (span.TotalHours > 24)
+			if (span.TotalHours >= 24)
 			{
 				return ((int)span.TotalHours).ToString() + spacer + "h";
 			}
@@ -76,7 +76,7 @@ namespace Telladex.Helpers
 			int time = seconds.Value;
 			TimeSpan span = new TimeSpan(0, 0, time);
 
-			if (span.TotalHours > 24)
+			if (span.TotalHours >= 24)
 			{
 				number = ((int)span.TotalHours).ToString();
 				unit = "h";
