@@ -20,9 +20,9 @@ namespace Telladex.Core.Settings
         public void SetMostAppropriate(float altitude)
         {
             // Snaps a measured altitude to the nearest fixed step, for example 1240 becomes 1000
-            // and 1300 becomes 1500. The "-1" automatic key is among the candidates, so a reading
-            // near zero below -0.5 would choose it.
+            // and 1300 becomes 1500. The "-1" automatic key is no step, so it is left out.
             List<KeyValuePair<string, I18nString>> keyValue = Altitudes.ToList();
+            keyValue.RemoveAt(AUTOMATIC_SETTING_INDEX);
             List<int> intValue = new List<int>();
             foreach (var pair in keyValue)
             {
