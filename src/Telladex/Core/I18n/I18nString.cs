@@ -40,11 +40,12 @@ namespace Telladex.Core.I18n
         }
 
         /// <summary>
-        /// This text is returned as given and is never re-read on a language change.
+        /// This text is returned as given, filled with the args if any, and is never re-read on a
+        /// language change.
         /// </summary>
         public I18nString(string text, params object[] args)
         {
-            _translated = text;
+            _translated = args.Length == 0 ? text : string.Format(text, args);
             _translateEnabled = false;
         }
 
