@@ -1277,12 +1277,13 @@ namespace Telladex.Core.Cooking
 				_repeatSoundCanceler.Cancel();
 			}
 			_repeatSoundCanceler = new CancellationTokenSource();
+			var token = _repeatSoundCanceler.Token;
 
 			Task.Factory.StartNew(async () => {
 				try {
-					while (_repeatSound) {
+					while (_repeatSound && !token.IsCancellationRequested) {
 						_cookInstruction.PlaySound(soundPath);
-						await Task.Delay(10000, _repeatSoundCanceler.Token);
+						await Task.Delay(10000, token);
 					}
 				} catch (Exception) {
 				}
