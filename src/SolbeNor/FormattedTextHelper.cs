@@ -37,17 +37,16 @@ namespace SolbeNor
         public static ICharSequence GetTemperature(Context c, float temperatureCelsius)
         {
             SpannableString cookTempUnitStr;
-            // Rounded to a whole number; UInt32 conversion throws for values below zero, e.g. -5
-            // °C, though Fahrenheit values above 0 still work.
+            // Rounded to a whole number, below zero too, e.g. -5 °C.
             if ((TemperatureUnit.Unit)Telladex.DataAccess.TelladexRepository.Instance.TemperatureType == TemperatureUnit.Unit.CELSIUS)
             {
                 // Example: 119.6 gives "120 " followed by the unit abbreviation in a smaller
                 // style.
-                cookTempUnitStr = new SpannableString(Convert.ToUInt32(temperatureCelsius).ToString()+" ");
+                cookTempUnitStr = new SpannableString(Convert.ToInt32(temperatureCelsius).ToString()+" ");
             }
             else
             {
-                cookTempUnitStr = new SpannableString(Convert.ToUInt32(TemperatureUnit.CelsiusToFahrenheit(temperatureCelsius)).ToString()+" ");
+                cookTempUnitStr = new SpannableString(Convert.ToInt32(TemperatureUnit.CelsiusToFahrenheit(temperatureCelsius)).ToString()+" ");
             }
 
             cookTempUnitStr.SetSpan(new TextAppearanceSpan(c, Resource.Style.HomeTextMenu),
@@ -75,8 +74,6 @@ namespace SolbeNor
         /// </summary>
         public static ICharSequence GetDuration(Context c, TimeSpan ts)
         {
-            // Exactly 24 hours has Hours equal to 0 and falls through to the minute branch,
-            // showing 0 min.
             if (ts.TotalHours > 24)
             {
                 SpannableString _h = new SpannableString(((int)ts.TotalHours).ToString());
@@ -97,7 +94,7 @@ namespace SolbeNor
 
                 return TextUtils.ConcatFormatted(h, h_txt);
             }
-            else if (ts.Hours > 0)
+            else if (ts.TotalHours >= 1)
             {
                 // TotalHours truncated rather than Hours, so a span with days and hours still
                 // shows the full count.
