@@ -58,8 +58,9 @@ namespace SolbeNor
         void HandleLangChanged(object sender, System.Collections.Generic.KeyValuePair<string, string> e)
         {
             // Converting _introText again picks up the newly selected language for the same text
-            // key.
-            _tv.TextFormatted = Android.Text.Html.FromHtml(_introText);
+            // key; a page made without text stays empty, as in OnCreateView.
+            if (_introText != null)
+                _tv.TextFormatted = Android.Text.Html.FromHtml(_introText);
         }
     }
 }
