@@ -45,10 +45,10 @@ namespace SolbeNor
                     case BLEManager.BLE_STATE_TRANSITION.START_SCANNING:
                         // The refresh action is hidden during a scan so a second scan cannot be
                         // started; it returns when scanning stops.
-                        _refreshMenuItem.SetVisible(false);
+                        _refreshMenuItem?.SetVisible(false);
                         break;
                     case BLEManager.BLE_STATE_TRANSITION.STOP_SCANNING:
-                        _refreshMenuItem.SetVisible(true);
+                        _refreshMenuItem?.SetVisible(true);
                         break;
                 }
             });
@@ -89,8 +89,8 @@ namespace SolbeNor
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
             MenuInflater.Inflate(Resource.Menu.devicemenu, menu);
-            // Kept for HandleBLEStateChange; a state event before the menu exists would find it
-            // still null.
+            // Kept for HandleBLEStateChange, which skips a state event that comes before the menu
+            // exists.
             _refreshMenuItem = menu.FindItem(Resource.Id.action_search);
 
 			_refreshMenuItem.SetTitle((string)new I18nString (General.Refresh, "Aktualisieren"));
