@@ -57,8 +57,8 @@ namespace Android.Views
 			}
 		}
 
-		/// <summary>True once a click listener or handler was set (a radio button from the start): the view then takes the taps itself.</summary>
-		internal bool Clickable { get; set; }
+		/// <summary>True once a click listener or handler was set (a radio button from the start), or as set: the view then takes the taps itself.</summary>
+		public bool Clickable { get; set; }
 
 		/// <summary>True if a touch handler is set.</summary>
 		internal bool HasTouchHandlers { get { return Touch != null; } }
