@@ -44,9 +44,10 @@ namespace SolbeNor
             label.Text = _values[position].KindTitle;
             description.Text = _values[position].ValueTitle;
             icon.SetImageDrawable(ResourceGen.GetDrawableByName(_values[position].KindImagePath));
-            // The default style is reset on every call so that recycled rows do not keep a
-            // disabled or enabled style.
+            // The default style and click handling are reset on every call so that recycled rows
+            // do not keep a disabled or enabled style, nor take the taps of a disabled row.
             label.SetTextAppearance(_context, Resource.Style.SettingEntry);
+            row.Clickable = false;
 
             var item = _values[position];
             if (item is StoveType || item is StoveLevels || item is TelladexDevice)
@@ -54,6 +55,8 @@ namespace SolbeNor
                 View devider = row.FindViewById<View>(Resource.Id.devider);
                 devider.Visibility = ViewStates.Invisible;
             }
+            else
+                row.FindViewById<View>(Resource.Id.devider).Visibility = ViewStates.Visible;
 
             // These rows show no icon. The transparent colour resource is used as an empty image.
             if (item is StoveLevels || item is StoveBoost || item is SettingPotSize)

@@ -116,6 +116,18 @@ namespace Device.Tests
         }
 
         [Fact]
+        public void TheStoveLevelsThatAGasStoveDisablesCanBeChosenAgainOnceTheStoveIsChanged()
+        {
+            Menu(2);
+            _phone.Execute("tap list 3");
+            Assert.Contains("\"Herdart\" \"Gas\"", _phone.Execute("dialog 2"));
+            Assert.DoesNotContain("-- dialog --", _phone.Execute("tap list 4"));
+            _phone.Execute("tap list 3");
+            _phone.Execute("dialog 3");
+            Assert.Contains("tvTitle: text \"Herdstufen\"", _phone.Execute("tap list 4"));
+        }
+
+        [Fact]
         public void TheTemperatureUnitChangesTheShownValues()
         {
             Menu(2);
