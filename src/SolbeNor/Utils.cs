@@ -424,6 +424,8 @@ namespace SolbeNor
                 var separator = view.FindViewById<View>(Resource.Id.separator_line);
                 separator.Visibility = ViewStates.Invisible;
             }
+            // Only the hint row takes its taps itself; any other row leaves them to the list.
+            view.Clickable = false;
             if (this_ is ManualSieveHint)
             {
                 txtSettingKind.SetTextAppearance(_context, Resource.Style.TextApp_Info_Body);
