@@ -449,6 +449,7 @@ namespace SolbeNor
     public class CookManualListFragment : Android.Support.V4.App.ListFragment
     {
         private CookManualAdapter _adapter;
+        private EventHandler<KeyValuePair<string, string>> _settingChanged;
 
         public override void OnCreate(Bundle savedInstanceState)
         {
@@ -460,7 +461,9 @@ namespace SolbeNor
             ListAdapter = _adapter;
 
             // wenn in der DB was ändert, dann wird die Liste neu geladen
-            TelladexRepository.Instance.StoredCookManualSettings.SettingChanged += delegate
+            // The handler is kept so OnDestroy can remove it; the repository would otherwise keep
+            // every fragment made.
+            _settingChanged = delegate
             {
                 // The handler can fire after the fragment is detached, when Activity is null.
                 if (Activity != null)
@@ -471,6 +474,13 @@ namespace SolbeNor
                         });
                 }
             };
+            TelladexRepository.Instance.StoredCookManualSettings.SettingChanged += _settingChanged;
+        }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            TelladexRepository.Instance.StoredCookManualSettings.SettingChanged -= _settingChanged;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
