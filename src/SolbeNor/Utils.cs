@@ -104,7 +104,10 @@ namespace SolbeNor
             {
                 ExtractZip();
                 zipExtracted = true;
-                AndroidConsts.Instance.StorageLocation = DuroLibStorageLocation.LOCAL_STORAGE;
+                // Local storage is taken only with its root file on disk, which ExtractZip writes
+                // last; a failed extraction leaves the location found before.
+                if (File.Exists(CommonConsts.JSON.LOCAL_LIB_DOWNLOADED + CommonConsts.JSON.ROOT_FILENAME))
+                    AndroidConsts.Instance.StorageLocation = DuroLibStorageLocation.LOCAL_STORAGE;
                 return AndroidConsts.Instance.StorageLocation;
             }
             if (!File.Exists(CommonConsts.JSON.LOCAL_LIB_DOWNLOADED + CommonConsts.JSON.ROOT_FILENAME))
