@@ -27,13 +27,9 @@ namespace SolbeNor
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            var row = convertView;
-            if (row == null)
-            {
-                row = _context.LayoutInflater.Inflate(Resource.Layout.MainMenuItem, parent, false);
-            }
-            // Views that are recycled through convertView keep the colour and style from their
-            // earlier use, because nothing here resets them.
+            // Every row is inflated fresh rather than reusing convertView, because the red colour,
+            // the disabled style and the cleared click handling set below are never undone.
+            var row = _context.LayoutInflater.Inflate(Resource.Layout.MainMenuItem, parent, false);
             var label = (TextView) row.FindViewById(Resource.Id.txtSerial);
             var icon = (ImageView) row.FindViewById(Resource.Id.imgDevice);
             // if is first element
