@@ -199,12 +199,15 @@ namespace SolbeNor
 							break;
 						default:
 							// A dialog is shown only while visible; otherwise the error is just
-							// written to the status text.
-							if(this.IsVisible) {
-								ShowError();
+							// written to the status text. Both go to the screen the retained
+							// fragment is attached to now, which after a rotation is no longer this
+							// one.
+							var live = (UpdateActivity)_data.Activity ?? this;
+							if(live.IsVisible) {
+								live.ShowError();
 							} else {
 								_data.StatusText = "Update error";
-								this._statusText.Text = _data.StatusText;
+								live._statusText.Text = _data.StatusText;
 							}
 							break;
 						}
@@ -212,12 +215,13 @@ namespace SolbeNor
 				}
 				catch(Exception) {
 					DebugPrinter.WriteLine ("should never happen to get here other exceptions than JSONDownloadException.");
-					if(this.IsVisible) {
-						RunOnUiThread(ShowError);
+					var live = (UpdateActivity)_data.Activity ?? this;
+					if(live.IsVisible) {
+						RunOnUiThread(live.ShowError);
 					} else {
 						RunOnUiThread(() => {
 							_data.StatusText = "Update error";
-							this._statusText.Text = _data.StatusText;
+							live._statusText.Text = _data.StatusText;
 						});
 					}
 

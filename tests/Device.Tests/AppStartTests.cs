@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Device;
 using Telladex.Core;
@@ -24,6 +27,21 @@ namespace Device.Tests
             FirstScreen = phone.Screen();
             return phone;
         });
+
+        /// <summary>
+        /// The phone is offline: the app's library server is a loopback port where nothing
+        /// listens, so an update check or download fails alike on every machine. The app reads
+        /// SOLBENOR_LIBRARY_URL once, so it is set when the test assembly loads.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void TakeThePhoneOffline()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Environment.SetEnvironmentVariable("SOLBENOR_LIBRARY_URL", "http://127.0.0.1:" + port + "/");
+        }
 
         public static Phone Phone { get { return _phone.Value; } }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using DM_Control;
 using Telladex.Core;
+using Telladex.Core.I18n;
 using Telladex.Core.Settings;
 using Telladex.DataAccess;
 using Telladex.Models;
@@ -160,6 +161,26 @@ namespace Device.Tests
             string entry = _phone.Execute("tap infoListView 0");
             Assert.Contains("tvToolbarTitle: text \"So kochen Sie\"", entry);
             Assert.Contains("infoWebView: web \"So kochen Sie Wählen Sie ein Gargut", entry);
+        }
+
+        [Fact]
+        public void AnUpdateThatFailsAfterARotationAsksToTryAgainOnTheRotatedScreen()
+        {
+            // The start's update check is let end first: five seconds after the start it is
+            // aborted, and any download then running with it.
+            _phone.Execute("wait 8");
+            Menu(1);
+            Assert.Contains("statusText: text \"Update läuft...\"", _phone.Execute("tap infoListView 2"));
+            _phone.Execute("rotate");
+            // Offline, the download fails once its retries are spent.
+            string screen = "";
+            for (int waited = 0; waited < 90 && !screen.Contains("-- dialog --"); waited++)
+                screen = _phone.Execute("wait 1");
+            _phone.Execute("rotate");
+            Assert.Contains("popup_text: text \"" + Texts.General.Messages.UpdateErrorRetry() + "\"", screen);
+            Assert.Contains("buttons: negative \"Nein\", positive \"Ja\"", screen);
+            _phone.Execute("dialog negative");
+            Assert.StartsWith("== InfoActivity ==", _phone.Execute("back"));
         }
 
         [Fact]
