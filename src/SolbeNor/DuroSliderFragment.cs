@@ -85,10 +85,14 @@ namespace SolbeNor
 			SliderButton = view.FindViewById<RelativeLayout> (Resource.Id.sliderButton);
 			SliderButton.Touch += HandleTouch;
 
-			// These subscriptions are made in OnViewCreated but removed only in OnDestroy, so a
-			// view recreated on a retained fragment adds handlers again.
+			// These subscriptions are made in OnViewCreated but removed only in OnDestroy, and a
+			// view recreated on this retained fragment comes here again, so each handler is
+			// removed before it is added.
+			Telladex.DataAccess.TelladexRepository.Instance.Language.SettingChanged -= HandleLangChanged;
 			Telladex.DataAccess.TelladexRepository.Instance.Language.SettingChanged += HandleLangChanged;
+			Telladex.Core.DuroLib.Instance.DownloadedNewDuroLib -= DuroLib_Instance_DownloadedNewDuroLib;
 			Telladex.Core.DuroLib.Instance.DownloadedNewDuroLib += DuroLib_Instance_DownloadedNewDuroLib;
+			Telladex.DataAccess.TelladexRepository.Instance.DuroLibFavoritesChanged -= TelladexRepository_Instance_DuroLibFavoritesChanged;
 			Telladex.DataAccess.TelladexRepository.Instance.DuroLibFavoritesChanged += TelladexRepository_Instance_DuroLibFavoritesChanged;
 
 			RecyclerView.Visibility = _sliderVisibility;
