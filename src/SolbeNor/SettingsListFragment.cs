@@ -29,11 +29,9 @@ namespace SolbeNor
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            // The instance is retained across rotation, so the SettingChanged subscription and the
-            // adapter survive it.
+            // The instance is retained across rotation, so the SettingChanged subscription survives
+            // it; the adapter is made with each view, for the activity it is shown in.
             RetainInstance = true;
-            _adapter = new SettingsAdapter(Activity, TelladexRepository.Instance.StoredMainSettings.AllSettings, false);
-            ListAdapter = _adapter;
             TelladexRepository.Instance.StoredMainSettings.SettingChanged += HandleSettingChanged;
         }
 
@@ -74,6 +72,8 @@ namespace SolbeNor
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
+            _adapter = new SettingsAdapter(Activity, TelladexRepository.Instance.StoredMainSettings.AllSettings, false);
+            ListAdapter = _adapter;
             // The list divider is hidden because rows draw their own divider view, which
             // SettingsAdapter hides per type.
             ListView.DividerHeight = 0;
