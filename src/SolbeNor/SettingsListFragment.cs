@@ -50,7 +50,9 @@ namespace SolbeNor
                     {
                         var update = await UpdateCheck.IsUpdateAvailable(e.Value);
 
-                        if (update)
+                        // The user may have left the screen while the check ran; a fragment no
+                        // longer attached has no manager to show the question with.
+                        if (update && Activity != null)
                         {
                             var mess = new I18nString(Texts.General.Messages.UpdateAvailable, "Es ist ein Sortiment-Update verfügbar, wollen Sie dieses runterladen?");
                             TextDialogFragment frag2 = new TextDialogFragment(AlertKind.ADVICE, AlertButtonKind.NO_YES, mess, null, null, null,
