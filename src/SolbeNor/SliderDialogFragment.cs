@@ -107,7 +107,6 @@ namespace SolbeNor
 			ll.Visibility = ViewStates.Visible;
 
 			_seekbarCurrentNumLabel = v.FindViewById<TextView> (Resource.Id.tvNumber);
-			// The first label has a space before the suffix, but later updates do not.
 			_seekbarCurrentNumLabel.Text = _current + " " + _suffix;
 
 			_sb = v.FindViewById<SeekBar> (Resource.Id.sb);
@@ -125,7 +124,7 @@ namespace SolbeNor
 		{
 			// Turns progress back into the real value. For example, progress 3 with min 5 gives 8.
 			_current = e.Progress + _min;
-			_seekbarCurrentNumLabel.Text = _current + _suffix;
+			_seekbarCurrentNumLabel.Text = _current + " " + _suffix;
 
 			if (_changed != null)
 			{
