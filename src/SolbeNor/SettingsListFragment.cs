@@ -29,11 +29,9 @@ namespace SolbeNor
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            // The instance is retained across rotation, so the SettingChanged subscription and the
-            // adapter survive it.
+            // The instance is retained across rotation, so the SettingChanged subscription survives
+            // it; the adapter is made with each view, for the activity it is shown in.
             RetainInstance = true;
-            _adapter = new SettingsAdapter(Activity, TelladexRepository.Instance.StoredMainSettings.AllSettings, false);
-            ListAdapter = _adapter;
             TelladexRepository.Instance.StoredMainSettings.SettingChanged += HandleSettingChanged;
         }
 
@@ -52,7 +50,9 @@ namespace SolbeNor
                     {
                         var update = await UpdateCheck.IsUpdateAvailable(e.Value);
 
-                        if (update)
+                        // The user may have left the screen while the check ran; a fragment no
+                        // longer attached has no manager to show the question with.
+                        if (update && Activity != null)
                         {
                             var mess = new I18nString(Texts.General.Messages.UpdateAvailable, "Es ist ein Sortiment-Update verfügbar, wollen Sie dieses runterladen?");
                             TextDialogFragment frag2 = new TextDialogFragment(AlertKind.ADVICE, AlertButtonKind.NO_YES, mess, null, null, null,
@@ -74,6 +74,8 @@ namespace SolbeNor
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
+            _adapter = new SettingsAdapter(Activity, TelladexRepository.Instance.StoredMainSettings.AllSettings, false);
+            ListAdapter = _adapter;
             // The list divider is hidden because rows draw their own divider view, which
             // SettingsAdapter hides per type.
             ListView.DividerHeight = 0;

@@ -104,7 +104,10 @@ namespace SolbeNor
             {
                 ExtractZip();
                 zipExtracted = true;
-                AndroidConsts.Instance.StorageLocation = DuroLibStorageLocation.LOCAL_STORAGE;
+                // Local storage is taken only with its root file on disk, which ExtractZip writes
+                // last; a failed extraction leaves the location found before.
+                if (File.Exists(CommonConsts.JSON.LOCAL_LIB_DOWNLOADED + CommonConsts.JSON.ROOT_FILENAME))
+                    AndroidConsts.Instance.StorageLocation = DuroLibStorageLocation.LOCAL_STORAGE;
                 return AndroidConsts.Instance.StorageLocation;
             }
             if (!File.Exists(CommonConsts.JSON.LOCAL_LIB_DOWNLOADED + CommonConsts.JSON.ROOT_FILENAME))
@@ -424,6 +427,8 @@ namespace SolbeNor
                 var separator = view.FindViewById<View>(Resource.Id.separator_line);
                 separator.Visibility = ViewStates.Invisible;
             }
+            // Only the hint row takes its taps itself; any other row leaves them to the list.
+            view.Clickable = false;
             if (this_ is ManualSieveHint)
             {
                 txtSettingKind.SetTextAppearance(_context, Resource.Style.TextApp_Info_Body);
@@ -447,6 +452,7 @@ namespace SolbeNor
     public class CookManualListFragment : Android.Support.V4.App.ListFragment
     {
         private CookManualAdapter _adapter;
+        private EventHandler<KeyValuePair<string, string>> _settingChanged;
 
         public override void OnCreate(Bundle savedInstanceState)
         {
@@ -458,7 +464,9 @@ namespace SolbeNor
             ListAdapter = _adapter;
 
             // wenn in der DB was ändert, dann wird die Liste neu geladen
-            TelladexRepository.Instance.StoredCookManualSettings.SettingChanged += delegate
+            // The handler is kept so OnDestroy can remove it; the repository would otherwise keep
+            // every fragment made.
+            _settingChanged = delegate
             {
                 // The handler can fire after the fragment is detached, when Activity is null.
                 if (Activity != null)
@@ -469,6 +477,13 @@ namespace SolbeNor
                         });
                 }
             };
+            TelladexRepository.Instance.StoredCookManualSettings.SettingChanged += _settingChanged;
+        }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            TelladexRepository.Instance.StoredCookManualSettings.SettingChanged -= _settingChanged;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
