@@ -244,7 +244,8 @@ namespace SolbeNor
             {
                 lock (_reusableBitmaps)
                 {
-                    foreach (var reusable in _reusableBitmaps)
+                    // A copy is enumerated, so entries can be removed from the set on the way.
+                    foreach (var reusable in _reusableBitmaps.ToArray())
                     {
                         // Called under the _reusableBitmaps lock but not the counter lock.
                         if (GetDisplayCount(reusable.Key) == 0)
@@ -266,10 +267,6 @@ namespace SolbeNor
                             }
                             else
                             {
-                                // This removes from the list while the foreach is still
-                                // enumerating it, so the next step of the loop throws
-                                // InvalidOperationException. The reuse path avoids that only
-                                // because it breaks right after removing.
                                 _reusableBitmaps.Remove(reusable);
                             }
                         }
