@@ -407,17 +407,25 @@ namespace SolbeNor
                     imageView.SetScaleType(ImageView.ScaleType.Center);
                     imageView.SetImageResource(Resource.Drawable.ic_refresh_white_48dp);
                 }
-                // StartNew with an async lambda returns a Task<Task>, so errors inside are not
-                // observed here. The view is updated without checking its Tag.
+                // StartNew with an async lambda returns a Task<Task> that nobody awaits, so a
+                // failed decode is caught inside and ends like one that gives no bitmap: the
+                // placeholder is replaced and BitmapLoaded is raised. The view is updated without
+                // checking its Tag.
                 Task.Factory.StartNew(async () => {
-                    if (topCrop)
+                    try
                     {
-                        bitmap = await BitmapLoader.LoadScaledImgTopCropAsync(p.X, p.Y, path);
+                        if (topCrop)
+                        {
+                            bitmap = await BitmapLoader.LoadScaledImgTopCropAsync(p.X, p.Y, path);
+                        }
+                        else
+                        {
+                            bitmap = await BitmapLoader.LoadScaledImgAsync(p.X, p.Y, path);
+                        }
                     }
-                    else
+                    catch (System.Exception)
                     {
-                        bitmap = await BitmapLoader.LoadScaledImgAsync(p.X, p.Y, path);
-                    }                    
+                    }
                     // switch to UI thread
                     a.RunOnUiThread(() => {
                         this.BitmapLoaded?.Invoke(path);
@@ -426,7 +434,8 @@ namespace SolbeNor
                     });
                     // Caching happens off the UI thread and can run before or after the UI
                     // callback.
-                    AddBitmapToMemoryCache(imageKey, bitmap);
+                    if (bitmap != null)
+                        AddBitmapToMemoryCache(imageKey, bitmap);
                 });
             }
         }
@@ -465,13 +474,19 @@ namespace SolbeNor
                     imageView.SetImageResource(Resource.Drawable.ic_refresh_white_48dp);
                 }
                 Task.Factory.StartNew(async () => {
-                    if (topCrop)
+                    try
                     {
-                        bitmap = await BitmapLoader.LoadScaledImgTopCropAsync(p.X, p.Y, s1, s2);
+                        if (topCrop)
+                        {
+                            bitmap = await BitmapLoader.LoadScaledImgTopCropAsync(p.X, p.Y, s1, s2);
+                        }
+                        else
+                        {
+                            bitmap = await BitmapLoader.LoadScaledImgAsync(p.X, p.Y, s1, s2);
+                        }
                     }
-                    else
+                    catch (System.Exception)
                     {
-                        bitmap = await BitmapLoader.LoadScaledImgAsync(p.X, p.Y, s1, s2);
                     }
                     // switch to UI thread
                     a.RunOnUiThread(() => {
@@ -479,7 +494,8 @@ namespace SolbeNor
                         imageView.SetScaleType(originalScaleType);
                         imageView.SetImageBitmap(bitmap);
                     });
-                    AddBitmapToMemoryCache(imageKey, bitmap);
+                    if (bitmap != null)
+                        AddBitmapToMemoryCache(imageKey, bitmap);
                 });
             }
         }
