@@ -409,8 +409,8 @@ namespace SolbeNor
                 }
                 // StartNew with an async lambda returns a Task<Task> that nobody awaits, so a
                 // failed decode is caught inside and ends like one that gives no bitmap: the
-                // placeholder is replaced and BitmapLoaded is raised. The view is updated without
-                // checking its Tag.
+                // placeholder is replaced and BitmapLoaded is raised. The view is given the bitmap
+                // only if its Tag still asks for this key.
                 Task.Factory.StartNew(async () => {
                     try
                     {
@@ -430,7 +430,8 @@ namespace SolbeNor
                     a.RunOnUiThread(() => {
                         this.BitmapLoaded?.Invoke(path);
                         imageView.SetScaleType(originalScaleType);
-                        imageView.SetImageBitmap(bitmap);
+                        if (imageView.Tag?.ToString() == imageKey)
+                            imageView.SetImageBitmap(bitmap);
                     });
                     // Caching happens off the UI thread and can run before or after the UI
                     // callback.
@@ -492,7 +493,8 @@ namespace SolbeNor
                     a.RunOnUiThread(() => {
                         this.BitmapLoaded?.Invoke(path);
                         imageView.SetScaleType(originalScaleType);
-                        imageView.SetImageBitmap(bitmap);
+                        if (imageView.Tag?.ToString() == imageKey)
+                            imageView.SetImageBitmap(bitmap);
                     });
                     if (bitmap != null)
                         AddBitmapToMemoryCache(imageKey, bitmap);
