@@ -319,6 +319,12 @@ namespace SolbeNor
 
                 AddBitmapToMemoryCache(imageKey, bitmap);
             }
+            else
+            {
+                // The loaders close the streams they read; a cached bitmap leaves them unread.
+                s1.Dispose();
+                s2.Dispose();
+            }
         }
 
         public void PreLoadBitmap(Stream s1, Stream s2, string path, Android.Graphics.Point p, bool topCrop = true)
@@ -339,6 +345,12 @@ namespace SolbeNor
                 }
 
                 AddBitmapToMemoryCache(imageKey, bitmap);
+            }
+            else
+            {
+                // The loaders close the streams they read; a cached bitmap leaves them unread.
+                s1.Dispose();
+                s2.Dispose();
             }
         }
 
@@ -442,7 +454,7 @@ namespace SolbeNor
         }
 
         /// <summary>
-        /// This overload consumes s1 and s2 only on a cache miss. On a hit they are left unread.
+        /// This overload consumes s1 and s2 only on a cache miss. On a hit they are closed unread.
         /// </summary>
         public void LoadBitmap(Stream s1, Stream s2, string path, Activity a, ImageView imageView, Android.Graphics.Point p, bool topCrop = true, bool sharePortLand = false, bool loadPlaceHolder = true)
         {
@@ -463,6 +475,8 @@ namespace SolbeNor
             bitmap = GetBitmapFromMemCache(imageKey);
             if (bitmap != null)
             {
+                s1.Dispose();
+                s2.Dispose();
                 imageView.SetImageBitmap(bitmap);
                 this.BitmapLoaded?.Invoke(path);
             }
