@@ -203,7 +203,9 @@ namespace SolbeNor
         /// </summary>
         public static async Task<Bitmap> LoadScaledImgTopCropAsync(int reqWidth, int reqHeight, Resources res, int drawableResource)
         {
-            var options = new Android.Graphics.BitmapFactory.Options { InJustDecodeBounds = true };
+            // Unscaled, so the bounds are the source pixels the region decoder crops in, not the
+            // sizes scaled from the resource's density to the screen's.
+            var options = new Android.Graphics.BitmapFactory.Options { InJustDecodeBounds = true, InScaled = false };
             await Android.Graphics.BitmapFactory.DecodeResourceAsync(res, drawableResource, options);
 
             options.InSampleSize = CalculateInSampleSize(options, reqWidth, reqHeight);

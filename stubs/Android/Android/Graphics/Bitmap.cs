@@ -86,6 +86,8 @@ namespace Android.Graphics
 		public class Options : Java.Lang.Object
 		{
 			public bool InJustDecodeBounds;
+			/// <summary>Scale a resource to the screen's density (the stand-in's resources are decoded unscaled either way).</summary>
+			public bool InScaled = true;
 			public int InSampleSize;
 			public bool InMutable;
 			public Bitmap InBitmap;
