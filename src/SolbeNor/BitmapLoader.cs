@@ -224,7 +224,7 @@ namespace SolbeNor
 
             CalcOffsets(options, reqWidth, reqHeight, out offsetLeft, out offsetBottom);
 
-            return Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 Bitmap bitmap;
                 using (var inputStream = Android.App.Application.Context.ContentResolver.OpenInputStream(uri))
@@ -235,7 +235,7 @@ namespace SolbeNor
                     bitmap = decoder.DecodeRegion(new Rect(offsetLeft, 0, options.OutWidth - offsetLeft, options.OutHeight - offsetBottom), options);
                 }
                 return Bitmap.CreateScaledBitmap(bitmap, reqWidth, reqHeight, true);
-            }).Result;
+            });
         }
 
         public static async Task<Bitmap> LoadScaledImgTopCropAsync(int reqWidth, int reqHeight, string path)
@@ -252,7 +252,7 @@ namespace SolbeNor
 
             CalcOffsets(options, reqWidth, reqHeight, out offsetLeft, out offsetBottom);
 
-            return Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 Bitmap bitmap;
                 using (var decoder = BitmapRegionDecoder.NewInstance(path, false))
@@ -260,7 +260,7 @@ namespace SolbeNor
                     bitmap = decoder.DecodeRegion(new Rect(offsetLeft, 0, options.OutWidth - offsetLeft, options.OutHeight - offsetBottom), options);
                 }
                 return Bitmap.CreateScaledBitmap(bitmap, reqWidth, reqHeight, true);
-            }).Result;
+            });
         }
 
         /// <summary>
@@ -282,7 +282,7 @@ namespace SolbeNor
 
             CalcOffsets(options, reqWidth, reqHeight, out offsetLeft, out offsetBottom);
 
-            var bitmap = Task.Factory.StartNew(() =>
+            var bitmap = await Task.Factory.StartNew(() =>
             {
                 Bitmap bitmap2;
                 using (var decoder = BitmapRegionDecoder.NewInstance(s2, false))
@@ -290,7 +290,7 @@ namespace SolbeNor
                     bitmap2 = decoder.DecodeRegion(new Rect(offsetLeft, 0, options.OutWidth - offsetLeft, options.OutHeight - offsetBottom), options);
                 }
                 return Bitmap.CreateScaledBitmap(bitmap2, reqWidth, reqHeight, true);
-            }).Result;
+            });
 
             // s2 is disposed only after the region decode and scaling have finished with it.
             s2.Dispose();
