@@ -114,7 +114,7 @@ namespace SolbeNor
 								// Coordinates are formatted with the invariant culture so the
 								// decimal point stays a dot in every locale; the "#" format also
 								// drops trailing zeros.
-								var res = await httpClient.GetAsync("http://maps.googleapis.com/maps/api/elevation/json?locations=" + loc.Latitude.ToString("#.###########", CultureInfo.InvariantCulture) + "," + loc.Longitude.ToString("#.###########", CultureInfo.InvariantCulture));
+								var res = await httpClient.GetAsync("https://maps.googleapis.com/maps/api/elevation/json?locations=" + loc.Latitude.ToString("#.###########", CultureInfo.InvariantCulture) + "," + loc.Longitude.ToString("#.###########", CultureInfo.InvariantCulture));
 								var content = await res.Content.ReadAsStringAsync();
 								if (!string.IsNullOrWhiteSpace(content))
 								{
