@@ -102,6 +102,8 @@ namespace SolbeNor
 				if (loc.HasAltitude)
 				{
 					SaveAltitude(loc.Altitude);
+					LocationServices.FusedLocationApi.RemoveLocationUpdates(_googleApiClient, this);
+					_googleApiClient.Disconnect();
 				}
 				else
 				{
@@ -131,7 +133,7 @@ namespace SolbeNor
 							{
 							}
 							// Updates are removed and the client disconnected after the lookup
-							// whether it succeeded or failed.
+							// whether it succeeded or failed, as after a fix with altitude.
 							LocationServices.FusedLocationApi.RemoveLocationUpdates(_googleApiClient, this);
 							_googleApiClient.Disconnect();
 						});
