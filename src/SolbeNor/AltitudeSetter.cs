@@ -85,7 +85,9 @@ namespace SolbeNor
 		public void SetAltitude(Context c)
 		{
 			// A fresh client and request are created on every call, replacing any earlier ones
-			// held by the singleton.
+			// held by the singleton; an earlier client is disconnected, which ends its updates.
+			if (_googleApiClient != null)
+				_googleApiClient.Disconnect();
 			_locRequest = new LocationRequest();
 			_googleApiClient = new GoogleApiClient.Builder(c)
 				.AddApi(LocationServices.API)
