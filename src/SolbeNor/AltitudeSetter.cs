@@ -109,6 +109,7 @@ namespace SolbeNor
 				}
 				else
 				{
+					var client = _googleApiClient;
 					Task.Factory.StartNew(async () =>
 						{ 
 							try
@@ -134,10 +135,10 @@ namespace SolbeNor
 							catch (Exception)
 							{
 							}
-							// Updates are removed and the client disconnected after the lookup
-							// whether it succeeded or failed, as after a fix with altitude.
-							LocationServices.FusedLocationApi.RemoveLocationUpdates(_googleApiClient, this);
-							_googleApiClient.Disconnect();
+							// Updates are removed and the client of this fix disconnected after the
+							// lookup whether it succeeded or failed, as after a fix with altitude.
+							LocationServices.FusedLocationApi.RemoveLocationUpdates(client, this);
+							client.Disconnect();
 						});
 				}
 			}
