@@ -44,9 +44,10 @@ namespace SolbeNor
             // -1 never clashes with a real ID, because IDs start at 0 and only increase.
             if (workTask == null)
                 return -1;
-            // Captured now, so that on completion this task removes its own entry even after the
-            // counter has moved on.
-            long taskID = _taskIDCounter;
+            // Taken and counted on in one step, so starts on two threads get two IDs; captured
+            // now, so that on completion this task removes its own entry even after the counter
+            // has moved on.
+            long taskID = Interlocked.Increment(ref _taskIDCounter) - 1;
             async Task NotifiyingTask()
             {
                 try
@@ -63,11 +64,13 @@ namespace SolbeNor
 
             var cancelsrc = new CancellationTokenSource();
             // The entry is added before the task starts, so the removal on completion always finds
-            // it.
-            _tasks.Add(new KeyValuePair<long, CancellationTokenSource>(_taskIDCounter, cancelsrc));
+            // it. The list is used under its lock, as tasks end and remove their entries on pool
+            // threads.
+            lock (_tasks)
+                _tasks.Add(new KeyValuePair<long, CancellationTokenSource>(taskID, cancelsrc));
             Task.Factory.StartNew(NotifiyingTask, cancelsrc.Token);
-            // Returns the ID just used, then increments: the first call returns 0, the next 1.
-            return _taskIDCounter++;
+            // Returns the ID taken above: the first call returns 0, the next 1.
+            return taskID;
         }
 
         /// <summary>
@@ -77,11 +80,14 @@ namespace SolbeNor
         public bool IsBackgroundTaskRunning(long taskID)
         {
             // True only while the ID's entry is listed; an unknown or finished ID gives false.
-            if (_tasks.Where((x) => x.Key == taskID).Any())
+            lock (_tasks)
             {
-                return true;
+                if (_tasks.Where((x) => x.Key == taskID).Any())
+                {
+                    return true;
+                }
+                return false;
             }
-            return false;
         }
 
         /// <summary>
@@ -90,12 +96,15 @@ namespace SolbeNor
         /// <param name="taskID">Task ID.</param>
         public void StopBackgroundTask(long taskID)
         {
-            var t = _tasks.Where((x) => x.Key == taskID);
-            if (t.Any())
+            lock (_tasks)
             {
-                var a = t.First();
-                a.Value.Cancel();
-                _tasks.Remove(a);
+                var t = _tasks.Where((x) => x.Key == taskID);
+                if (t.Any())
+                {
+                    var a = t.First();
+                    a.Value.Cancel();
+                    _tasks.Remove(a);
+                }
             }
         }
 
