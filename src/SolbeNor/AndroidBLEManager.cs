@@ -454,10 +454,9 @@ namespace SolbeNor
                     case Android.Bluetooth.ProfileState.Disconnected:
                         DebugPrinter.WriteLine("disconnected");
 
-                        // This lock is on the callback object, while Disconnect's fallback locks
-                        // the manager. The two do not exclude each other, so the flag check is the
-                        // only guard against a second NotifyDisconnection.
-                        lock (this)
+                        // Locks the manager, as Disconnect's fallback does, so only one of the
+                        // two passes the flag check and calls NotifyDisconnection.
+                        lock (_manager)
                         {
                             if (_manager._receivedDisconnectedEvent == false)
                             {
