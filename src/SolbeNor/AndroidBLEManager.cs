@@ -352,14 +352,14 @@ namespace SolbeNor
         private void NotifyDisconnection()
         {
             DebugPrinter.WriteLine("NotifyDisconnection");
-            // The state is taken from the adapter, but listeners are always told POWERED_ON with
+            // The state is taken from the adapter, and listeners are told it with
             // CONNECTION_CANCELED.
             BLEManager.BLEState = this.Convert(_adapter.State);
             if (BLEStateChange != null)
             {
                 BLEStateChange(_manager, new BLEStateEventArgs()
                 {
-                    CurrentState = BLEManager.BLE_STATE.POWERED_ON,
+                    CurrentState = BLEManager.BLEState,
                     StateTransition = BLEManager.BLE_STATE_TRANSITION.CONNECTION_CANCELED
                 });
             }
