@@ -85,7 +85,9 @@ namespace SolbeNor
 		public void SetAltitude(Context c)
 		{
 			// A fresh client and request are created on every call, replacing any earlier ones
-			// held by the singleton.
+			// held by the singleton; an earlier client is disconnected, which ends its updates.
+			if (_googleApiClient != null)
+				_googleApiClient.Disconnect();
 			_locRequest = new LocationRequest();
 			_googleApiClient = new GoogleApiClient.Builder(c)
 				.AddApi(LocationServices.API)
@@ -102,9 +104,12 @@ namespace SolbeNor
 				if (loc.HasAltitude)
 				{
 					SaveAltitude(loc.Altitude);
+					LocationServices.FusedLocationApi.RemoveLocationUpdates(_googleApiClient, this);
+					_googleApiClient.Disconnect();
 				}
 				else
 				{
+					var client = _googleApiClient;
 					Task.Factory.StartNew(async () =>
 						{ 
 							try
@@ -114,7 +119,7 @@ namespace SolbeNor
 								// Coordinates are formatted with the invariant culture so the
 								// decimal point stays a dot in every locale; the "#" format also
 								// drops trailing zeros.
-								var res = await httpClient.GetAsync("http://maps.googleapis.com/maps/api/elevation/json?locations=" + loc.Latitude.ToString("#.###########", CultureInfo.InvariantCulture) + "," + loc.Longitude.ToString("#.###########", CultureInfo.InvariantCulture));
+								var res = await httpClient.GetAsync("https://maps.googleapis.com/maps/api/elevation/json?locations=" + loc.Latitude.ToString("#.###########", CultureInfo.InvariantCulture) + "," + loc.Longitude.ToString("#.###########", CultureInfo.InvariantCulture));
 								var content = await res.Content.ReadAsStringAsync();
 								if (!string.IsNullOrWhiteSpace(content))
 								{
@@ -130,10 +135,10 @@ namespace SolbeNor
 							catch (Exception)
 							{
 							}
-							// Updates are removed and the client disconnected after the lookup
-							// whether it succeeded or failed.
-							LocationServices.FusedLocationApi.RemoveLocationUpdates(_googleApiClient, this);
-							_googleApiClient.Disconnect();
+							// Updates are removed and the client of this fix disconnected after the
+							// lookup whether it succeeded or failed, as after a fix with altitude.
+							LocationServices.FusedLocationApi.RemoveLocationUpdates(client, this);
+							client.Disconnect();
 						});
 				}
 			}

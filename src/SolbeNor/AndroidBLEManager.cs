@@ -352,14 +352,14 @@ namespace SolbeNor
         private void NotifyDisconnection()
         {
             DebugPrinter.WriteLine("NotifyDisconnection");
-            // The state is taken from the adapter, but listeners are always told POWERED_ON with
+            // The state is taken from the adapter, and listeners are told it with
             // CONNECTION_CANCELED.
             BLEManager.BLEState = this.Convert(_adapter.State);
             if (BLEStateChange != null)
             {
                 BLEStateChange(_manager, new BLEStateEventArgs()
                 {
-                    CurrentState = BLEManager.BLE_STATE.POWERED_ON,
+                    CurrentState = BLEManager.BLEState,
                     StateTransition = BLEManager.BLE_STATE_TRANSITION.CONNECTION_CANCELED
                 });
             }
@@ -454,10 +454,9 @@ namespace SolbeNor
                     case Android.Bluetooth.ProfileState.Disconnected:
                         DebugPrinter.WriteLine("disconnected");
 
-                        // This lock is on the callback object, while Disconnect's fallback locks
-                        // the manager. The two do not exclude each other, so the flag check is the
-                        // only guard against a second NotifyDisconnection.
-                        lock (this)
+                        // Locks the manager, as Disconnect's fallback does, so only one of the
+                        // two passes the flag check and calls NotifyDisconnection.
+                        lock (_manager)
                         {
                             if (_manager._receivedDisconnectedEvent == false)
                             {

@@ -244,7 +244,8 @@ namespace SolbeNor
             {
                 lock (_reusableBitmaps)
                 {
-                    foreach (var reusable in _reusableBitmaps)
+                    // A copy is enumerated, so entries can be removed from the set on the way.
+                    foreach (var reusable in _reusableBitmaps.ToArray())
                     {
                         // Called under the _reusableBitmaps lock but not the counter lock.
                         if (GetDisplayCount(reusable.Key) == 0)
@@ -266,10 +267,6 @@ namespace SolbeNor
                             }
                             else
                             {
-                                // This removes from the list while the foreach is still
-                                // enumerating it, so the next step of the loop throws
-                                // InvalidOperationException. The reuse path avoids that only
-                                // because it breaks right after removing.
                                 _reusableBitmaps.Remove(reusable);
                             }
                         }
@@ -322,6 +319,12 @@ namespace SolbeNor
 
                 AddBitmapToMemoryCache(imageKey, bitmap);
             }
+            else
+            {
+                // The loaders close the streams they read; a cached bitmap leaves them unread.
+                s1.Dispose();
+                s2.Dispose();
+            }
         }
 
         public void PreLoadBitmap(Stream s1, Stream s2, string path, Android.Graphics.Point p, bool topCrop = true)
@@ -342,6 +345,12 @@ namespace SolbeNor
                 }
 
                 AddBitmapToMemoryCache(imageKey, bitmap);
+            }
+            else
+            {
+                // The loaders close the streams they read; a cached bitmap leaves them unread.
+                s1.Dispose();
+                s2.Dispose();
             }
         }
 
@@ -410,32 +419,42 @@ namespace SolbeNor
                     imageView.SetScaleType(ImageView.ScaleType.Center);
                     imageView.SetImageResource(Resource.Drawable.ic_refresh_white_48dp);
                 }
-                // StartNew with an async lambda returns a Task<Task>, so errors inside are not
-                // observed here. The view is updated without checking its Tag.
+                // StartNew with an async lambda returns a Task<Task> that nobody awaits, so a
+                // failed decode is caught inside and ends like one that gives no bitmap: the
+                // placeholder is replaced and BitmapLoaded is raised. The view is given the bitmap
+                // only if its Tag still asks for this key.
                 Task.Factory.StartNew(async () => {
-                    if (topCrop)
+                    try
                     {
-                        bitmap = await BitmapLoader.LoadScaledImgTopCropAsync(p.X, p.Y, path);
+                        if (topCrop)
+                        {
+                            bitmap = await BitmapLoader.LoadScaledImgTopCropAsync(p.X, p.Y, path);
+                        }
+                        else
+                        {
+                            bitmap = await BitmapLoader.LoadScaledImgAsync(p.X, p.Y, path);
+                        }
                     }
-                    else
+                    catch (System.Exception)
                     {
-                        bitmap = await BitmapLoader.LoadScaledImgAsync(p.X, p.Y, path);
-                    }                    
+                    }
                     // switch to UI thread
                     a.RunOnUiThread(() => {
                         this.BitmapLoaded?.Invoke(path);
                         imageView.SetScaleType(originalScaleType);
-                        imageView.SetImageBitmap(bitmap);
+                        if (imageView.Tag?.ToString() == imageKey)
+                            imageView.SetImageBitmap(bitmap);
                     });
                     // Caching happens off the UI thread and can run before or after the UI
                     // callback.
-                    AddBitmapToMemoryCache(imageKey, bitmap);
+                    if (bitmap != null)
+                        AddBitmapToMemoryCache(imageKey, bitmap);
                 });
             }
         }
 
         /// <summary>
-        /// This overload consumes s1 and s2 only on a cache miss. On a hit they are left unread.
+        /// This overload consumes s1 and s2 only on a cache miss. On a hit they are closed unread.
         /// </summary>
         public void LoadBitmap(Stream s1, Stream s2, string path, Activity a, ImageView imageView, Android.Graphics.Point p, bool topCrop = true, bool sharePortLand = false, bool loadPlaceHolder = true)
         {
@@ -456,6 +475,8 @@ namespace SolbeNor
             bitmap = GetBitmapFromMemCache(imageKey);
             if (bitmap != null)
             {
+                s1.Dispose();
+                s2.Dispose();
                 imageView.SetImageBitmap(bitmap);
                 this.BitmapLoaded?.Invoke(path);
             }
@@ -468,21 +489,29 @@ namespace SolbeNor
                     imageView.SetImageResource(Resource.Drawable.ic_refresh_white_48dp);
                 }
                 Task.Factory.StartNew(async () => {
-                    if (topCrop)
+                    try
                     {
-                        bitmap = await BitmapLoader.LoadScaledImgTopCropAsync(p.X, p.Y, s1, s2);
+                        if (topCrop)
+                        {
+                            bitmap = await BitmapLoader.LoadScaledImgTopCropAsync(p.X, p.Y, s1, s2);
+                        }
+                        else
+                        {
+                            bitmap = await BitmapLoader.LoadScaledImgAsync(p.X, p.Y, s1, s2);
+                        }
                     }
-                    else
+                    catch (System.Exception)
                     {
-                        bitmap = await BitmapLoader.LoadScaledImgAsync(p.X, p.Y, s1, s2);
                     }
                     // switch to UI thread
                     a.RunOnUiThread(() => {
                         this.BitmapLoaded?.Invoke(path);
                         imageView.SetScaleType(originalScaleType);
-                        imageView.SetImageBitmap(bitmap);
+                        if (imageView.Tag?.ToString() == imageKey)
+                            imageView.SetImageBitmap(bitmap);
                     });
-                    AddBitmapToMemoryCache(imageKey, bitmap);
+                    if (bitmap != null)
+                        AddBitmapToMemoryCache(imageKey, bitmap);
                 });
             }
         }
