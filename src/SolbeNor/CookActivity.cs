@@ -487,7 +487,10 @@ namespace SolbeNor
 
         public void Bound()
         {
-
+            // A new activity (the notification, a rotation) is bound only after OnResume, so a
+            // process page shown by then is reported here, as HandlePageSelected would.
+            if (_cookProcessVisibility && !CookProcessFinished)
+                Binder.CookService.CookProcessVisibility(true);
         }
         /// <summary>
         /// The retained flag, not view visibility, decides the direction. During the hide animation

@@ -232,6 +232,24 @@ namespace Device.Tests
         }
 
         [Fact]
+        public void ACookOpenedAgainFromItsNotificationAsksBeforeAnAbort()
+        {
+            Do("thermo 25");
+            Do("tap sliderButton#2");
+            string vegetables = Do("tap fragSliderRecyclerView#2 1");
+            Do("tap fragSliderRecyclerView#2 " + TestPhone.Row(vegetables, "fragSliderRecyclerView#2", "Kartoffeln"));
+            Do("page cookviewPager 2");
+            string screen = WaitFor(Instruction(UserMessages.TurnOn, 10), 10);
+            for (int i = 0; i < 10 && screen.Contains("-- dialog --"); i++)
+                screen = Do("wait 1");
+
+            // Back on the main screen the cook goes on; its notification opens a new cook screen on it.
+            Assert.StartsWith("== MainActivity ==", Do("back"));
+            Do("notification open");
+            Assert.Contains("popup_text: text \"Möchten Sie den Kochvorgang wirklich abbrechen?\"", Do("tap fragment_cook_process_abort"));
+        }
+
+        [Fact]
         public void AMisfunctionShowsItsErrorPopupAndTheInstructionsPauseTheControllerWhileFixedGoesOn()
         {
             // A cold pot heating fast and evenly: the controller suspects a dry start.
