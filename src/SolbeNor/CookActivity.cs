@@ -119,6 +119,9 @@ namespace SolbeNor
             {
                 _data = new RetainedFragment();
                 FragmentManager.BeginTransaction().Add(_data, "cookretaindata").Commit();
+                // Run now, so its OnCreate sets the "not set" values before LoadViews reads them
+                // and does not reset the choices written after.
+                FragmentManager.ExecutePendingTransactions();
                 // A new fragment starts with the pager hidden. The pager is only shown once the
                 // background is ready (see OnStart and HandleBitmapLoaded).
                 _data.CookPagerVisible = false;

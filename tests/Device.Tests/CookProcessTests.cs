@@ -232,12 +232,13 @@ namespace Device.Tests
         }
 
         [Fact]
-        public void ACookOpenedAgainFromItsNotificationAsksBeforeAnAbort()
+        public void ACookOpenedAgainFromItsNotificationKeepsItsVariantAndAsksBeforeAnAbort()
         {
             Do("thermo 25");
             Do("tap sliderButton#2");
             string vegetables = Do("tap fragSliderRecyclerView#2 1");
             Do("tap fragSliderRecyclerView#2 " + TestPhone.Row(vegetables, "fragSliderRecyclerView#2", "Kartoffeln"));
+            Do("tap list 1");
             Do("page cookviewPager 2");
             string screen = WaitFor(Instruction(UserMessages.TurnOn, 10), 10);
             for (int i = 0; i < 10 && screen.Contains("-- dialog --"); i++)
@@ -245,7 +246,10 @@ namespace Device.Tests
 
             // Back on the main screen the cook goes on; its notification opens a new cook screen on it.
             Assert.StartsWith("== MainActivity ==", Do("back"));
-            Do("notification open");
+            screen = Do("notification open");
+            Assert.Contains("next_phase_time: text \"5:00\"", screen);
+            Assert.Equal("gewürfelt", Cook.Instance.CookSetup.Variant.Caption);
+            Assert.Equal(TimeSpan.FromMinutes(5), Cook.Instance.CookSetup.CookTime);
             Assert.Contains("popup_text: text \"Möchten Sie den Kochvorgang wirklich abbrechen?\"", Do("tap fragment_cook_process_abort"));
         }
 

@@ -170,6 +170,18 @@ namespace Android.App
 
 		internal FragmentStore Store { get; }
 
+		/// <summary>Committed transactions not run yet.</summary>
+		internal List<System.Action> Pending { get; } = new List<System.Action>();
+
+		/// <summary>Runs the committed transactions now, not in their later message.</summary>
+		public bool ExecutePendingTransactions()
+		{
+			var pending = Pending.ToArray();
+			foreach (var run in pending)
+				run();
+			return pending.Length > 0;
+		}
+
 		public Fragment FindFragmentByTag(string tag)
 		{
 			return Store.FindByTag(tag) as Fragment;
@@ -186,7 +198,7 @@ namespace Android.App
 		}
 	}
 
-	/// <summary>Fragments to add; committed, they are added in a later message of the main thread, as on Android.</summary>
+	/// <summary>Fragments to add; committed, they are added in a later message of the main thread (or by ExecutePendingTransactions), as on Android.</summary>
 	public class FragmentTransaction : Java.Lang.Object
 	{
 		readonly FragmentManager _manager;
@@ -208,13 +220,16 @@ namespace Android.App
 			var store = _manager.Store;
 			if (store.Activity.IsDestroyed)
 				throw new Java.Lang.IllegalStateException("Activity has been destroyed");
-			MainThread.Post(() =>
+			System.Action run = null;
+			run = () =>
 			{
-				if (store.Activity.IsDestroyed)
+				if (!_manager.Pending.Remove(run) || store.Activity.IsDestroyed)
 					return;
 				foreach (var a in _added)
 					store.Add(a.Key, a.Value, 0);
-			});
+			};
+			_manager.Pending.Add(run);
+			MainThread.Post(run);
 			return 0;
 		}
 	}
