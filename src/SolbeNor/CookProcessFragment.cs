@@ -432,6 +432,7 @@ namespace SolbeNor
                 {
                     Cook.Instance.NotifyPopUpClose();
                 });
+                _dialog.ID = id;
                 // Every popup uses the same fragment tag, and _dialog is the only handle kept to
                 // it.
                 _dialog.Show(Activity.FragmentManager, "TAG");
@@ -452,6 +453,7 @@ namespace SolbeNor
             {
                 Cook.Instance.NotifyPopUpClose();
             });
+            _dialog.ID = -1;
             _dialog.Show(Activity.FragmentManager, "TAG");
         }
 
@@ -466,6 +468,7 @@ namespace SolbeNor
             {
                 Cook.Instance.NotifyPopUpClose();
             }, path);
+            _dialog.ID = -1;
             _dialog.Show(Activity.FragmentManager, "TAG");
         }
 
@@ -488,6 +491,7 @@ namespace SolbeNor
                 _dialog.DisableOutSideDismiss();
             }
 
+            _dialog.ID = -1;
             _dialog.Show(Activity.FragmentManager, "TAG");
         }
 

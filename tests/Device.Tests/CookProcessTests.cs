@@ -254,6 +254,21 @@ namespace Device.Tests
         }
 
         [Fact]
+        public void TheConnectionLostPopupReplacesAnOpenAbortQuestionWithItsOwnButton()
+        {
+            string screen = StartPotatoes(95);
+            for (int i = 0; i < 10 && screen.Contains("-- dialog --"); i++)
+                screen = Do("wait 1");
+            Assert.Contains("buttons: negative \"Nein\", positive \"Ja\"", Do("tap fragment_cook_process_abort"));
+
+            Do("thermo off");
+            string lost = DuroLib.Instance.CurrentLanguage.Messages.Single(m => m.ID == 100203).Text;
+            screen = WaitFor("popup_text: text \"" + lost + "\"", 30);
+            Assert.Contains("buttons: positive \"OK\"", screen);
+            Do("thermo on");
+        }
+
+        [Fact]
         public void AMisfunctionShowsItsErrorPopupAndTheInstructionsPauseTheControllerWhileFixedGoesOn()
         {
             // A cold pot heating fast and evenly: the controller suspects a dry start.
