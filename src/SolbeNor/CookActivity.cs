@@ -224,6 +224,7 @@ namespace SolbeNor
                         Xamarin.Insights.Track(trackID, dict);
                     }
                     this.Finish();
+                    return;
                 }
             }
 
@@ -417,8 +418,12 @@ namespace SolbeNor
             _imgViewBg.Click -= HandleImgBackgroundClick;
 
             BitmapCache.Instance.BitmapLoaded -= HandleBitmapLoaded;
-            _vp.PageSelected -= HandlePageSelected;
-            _vp.PageScrollStateChanged -= HandlePageScrollStateChanged;
+            // No pager when the first LoadViews finished for a setup that failed.
+            if (_vp != null)
+            {
+                _vp.PageSelected -= HandlePageSelected;
+                _vp.PageScrollStateChanged -= HandlePageScrollStateChanged;
+            }
 
             PresentedCookItem.Instance.PresentedCookItemChanged -= PresentedCookItemChanged;
             PresentedCookItem.Instance.PresentedCookItemSettingsChanged -= PresentedCookItemSettingsChanged;
