@@ -80,6 +80,7 @@ namespace SolbeNor
             //cancel previous 
             if (_currentTempAnimCancelSource != null) _currentTempAnimCancelSource.Cancel();
             _currentTempAnimCancelSource = new CancellationTokenSource();
+            var token = _currentTempAnimCancelSource.Token;
 
             Func<Task> animUpdate = async () =>
             {
@@ -97,7 +98,7 @@ namespace SolbeNor
 
                         // Cancellation throws here, and the catch ends the loop, so a newer
                         // reading replaces this animation part way through.
-                        await Task.Delay(_currentTempAnimWaitTime, _currentTempAnimCancelSource.Token);
+                        await Task.Delay(_currentTempAnimWaitTime, token);
                     }
                     catch (Exception)
                     {
@@ -180,6 +181,7 @@ namespace SolbeNor
         {
             if (_heatingAnimCancelSource != null) _heatingAnimCancelSource.Cancel();
             _heatingAnimCancelSource = new CancellationTokenSource();
+            var token = _heatingAnimCancelSource.Token;
 
             Task.Factory.StartNew(async () =>
             {
@@ -193,7 +195,7 @@ namespace SolbeNor
                         // SetCurrentTemperature.
                         _currentTemperature = 38 + ((i += 1) % 4) * 2;
                         InvalidateOnMainThread();
-                        await Task.Delay(750, _heatingAnimCancelSource.Token);
+                        await Task.Delay(750, token);
                     }
                     catch (Exception)
                     {
