@@ -39,6 +39,7 @@ namespace SolbeNor
 			view.Background = new ColorDrawable (Color.White);
 
 			// reaction on variant-change
+			PresentedCookItem.Instance.Setup.VariantChanged -= HandleVariantChanged;
 			PresentedCookItem.Instance.Setup.VariantChanged += HandleVariantChanged;
 
 			return view;
