@@ -415,24 +415,27 @@ namespace SolbeNor
 
 		/// <summary>
 		/// Any failure, such as a missing raw resource, is swallowed, so the sound is skipped. The
-		/// player is stopped on completion but never released.
+		/// player is stopped and released on completion, or released on the failure.
 		/// </summary>
 		public void PlaySound(string path)
 		{
+			MediaPlayer mp = null;
 			try
 			{
-				var mp = new MediaPlayer();
+				mp = new MediaPlayer();
 				mp.SetAudioStreamType(Android.Media.Stream.Notification);
 				mp.SetDataSource(Android.App.Application.Context, ResourceGen.GetRawResourceUriByName(path));
 				mp.Completion += (object sender, EventArgs e) => {
 					var localMediaPlayer = sender as MediaPlayer;
 					localMediaPlayer.Stop();
+					localMediaPlayer.Release();
 				};
 				mp.Prepare();
 				mp.Start();
 			}
 			catch (Exception)
 			{
+				if (mp != null) mp.Release();
 			}
 		}
 

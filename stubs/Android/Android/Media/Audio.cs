@@ -98,6 +98,14 @@ namespace Android.Media
 			IsPlaying = false;
 		}
 
+		/// <summary>Frees the player and its sound; it is not used again.</summary>
+		public void Release()
+		{
+			IsPlaying = false;
+			_data?.Dispose();
+			_data = null;
+		}
+
 		protected override void Dispose(bool disposing)
 		{
 			_data?.Dispose();
