@@ -381,9 +381,10 @@ namespace SolbeNor
         protected override void OnResume()
         {
             base.OnResume();
-            // The service is notified only when bound. The local flag is set either way so the
-            // volume keys work before the binding completes.
-            if (_vp.CurrentItem == _processPageID && IsBound) //if cook process currently visible
+            // The service is notified only when bound, and not of a finished process (as in
+            // HandlePageSelected). The local flag is set either way so the volume keys work
+            // before the binding completes.
+            if (_vp.CurrentItem == _processPageID && IsBound && !CookProcessFinished) //if cook process currently visible
             {
                 Binder.CookService.CookProcessVisibility(true);
             }

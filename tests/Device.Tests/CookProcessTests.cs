@@ -115,8 +115,8 @@ namespace Device.Tests
             return entry;
         }
 
-        /// <summary>A curve "seconds,temperature": from the start temperature rising evenly to the top, then held.</summary>
-        void WriteCurve(double start, double perSecond, double top, int holdSeconds)
+        /// <summary>A curve "seconds,temperature": from the start temperature rising evenly to the top, then held; with a bottom, then falling as evenly to it, held as long.</summary>
+        void WriteCurve(double start, double perSecond, double top, int holdSeconds, double bottom = 0)
         {
             var lines = new List<string> { "seconds,temperature" };
             int t = 0;
@@ -124,6 +124,10 @@ namespace Device.Tests
                 lines.Add(t++ + "," + temperature.ToString("0.00", CultureInfo.InvariantCulture));
             for (int i = 0; i < holdSeconds; i++)
                 lines.Add(t++ + "," + top.ToString(CultureInfo.InvariantCulture));
+            for (double temperature = top; temperature > bottom && bottom > 0; temperature -= perSecond)
+                lines.Add(t++ + "," + temperature.ToString("0.00", CultureInfo.InvariantCulture));
+            for (int i = 0; i < holdSeconds && bottom > 0; i++)
+                lines.Add(t++ + "," + bottom.ToString(CultureInfo.InvariantCulture));
             File.WriteAllLines(_curve, lines);
         }
 
@@ -266,6 +270,40 @@ namespace Device.Tests
             screen = WaitFor("popup_text: text \"" + lost + "\"", 30);
             Assert.Contains("buttons: positive \"OK\"", screen);
             Do("thermo on");
+        }
+
+        [Fact]
+        public void AFinishedCookStaysFinishedWhenItsScreenComesBack()
+        {
+            // A hot pot for a one-minute cook, held, then the steam let off.
+            WriteCurve(95, 0.3, 119, 60, 90);
+            Do("thermo 95");
+            Do("tap sliderButton#2");
+            string vegetables = Do("tap fragSliderRecyclerView#2 1");
+            Do("tap fragSliderRecyclerView#2 " + TestPhone.Row(vegetables, "fragSliderRecyclerView#2", "Kartoffeln"));
+            Do("page cookviewPager 1");
+            Do("tap list 0");
+            Do("time timePicker 0 1");
+            Do("dialog positive");
+            Do("page cookviewPager 2");
+            WaitFor(Instruction(UserMessages.TurnOn, 10), 10);
+            Do("notification OK");
+            Do("thermo file " + _curve);
+
+            // The user follows each instruction until the cook ends.
+            var end = DateTime.Now.AddSeconds(420);
+            string screen = Do("screen");
+            while (Cook.Instance.CookProcessActive && DateTime.Now < end)
+                screen = Do(screen.Contains("fragment_cook_process_instruction_layout_btn: button") && !screen.Contains("-- dialog --")
+                    ? "tap fragment_cook_process_instruction_layout_btn" : "wait 1");
+            Assert.False(Cook.Instance.CookProcessActive);
+
+            // Away and back to the finished cook's screen: no new cook starts.
+            Do("home");
+            Assert.StartsWith("== CookActivity ==", Do("launch"));
+            screen = Do("wait 3");
+            Assert.False(Cook.Instance.CookProcessActive);
+            Assert.DoesNotContain(Instruction(UserMessages.TurnOn, 10), screen);
         }
 
         [Fact]
