@@ -157,7 +157,11 @@ namespace SolbeNor
             if (Cook.Instance.CookSetup.Kind!=PresentedCookItem.Instance.Setup.Kind || Cook.Instance.CookSetup.CookItem!=PresentedCookItem.Instance.Setup.CookItem)
                 if (intent != null)
                     if (intent.GetBooleanExtra(CookActivity.INTENT_LOAD_CURRENT_COOKED_ITEM, false))
+                    {
+                        // The retained choices are those of the item shown, not of the cooked one.
+                        _data.ChosenVariantPosition = _data.ChosenAmountPosition = _data.ChosenPersons = -1;
                         LoadViews(intent);
+                    }
             
         }
         void LoadViews(Intent i)

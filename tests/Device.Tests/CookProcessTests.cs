@@ -236,7 +236,7 @@ namespace Device.Tests
         }
 
         [Fact]
-        public void ACookOpenedAgainFromItsNotificationKeepsItsVariantAndAsksBeforeAnAbort()
+        public void ACookOpenedAgainFromItsNotificationOrAnotherFoodKeepsItsVariantAndAsksBeforeAnAbort()
         {
             Do("thermo 25");
             Do("tap sliderButton#2");
@@ -255,6 +255,17 @@ namespace Device.Tests
             Assert.Equal("gewürfelt", Cook.Instance.CookSetup.Variant.Caption);
             Assert.Equal(TimeSpan.FromMinutes(5), Cook.Instance.CookSetup.CookTime);
             Assert.Contains("popup_text: text \"Möchten Sie den Kochvorgang wirklich abbrechen?\"", Do("tap fragment_cook_process_abort"));
+
+            // Another food's cook page offers the running cook, which it then shows as it runs.
+            Do("dialog negative");
+            Do("back");
+            Do("tap sliderButton#2");
+            vegetables = Do("tap fragSliderRecyclerView#2 1");
+            Do("tap fragSliderRecyclerView#2 " + TestPhone.Row(vegetables, "fragSliderRecyclerView#2", "Karotten"));
+            Assert.Contains("fragment_cook_process_ongoing_btn: button", Do("page cookviewPager 2"));
+            screen = Do("tap fragment_cook_process_ongoing_btn");
+            Assert.Contains("next_phase_time: text \"5:00\"", screen);
+            Assert.Equal("gewürfelt", Cook.Instance.CookSetup.Variant.Caption);
         }
 
         [Fact]
