@@ -119,6 +119,9 @@ namespace SolbeNor
             {
                 _data = new RetainedFragment();
                 FragmentManager.BeginTransaction().Add(_data, "cookretaindata").Commit();
+                // Run now, so its OnCreate sets the "not set" values before LoadViews reads them
+                // and does not reset the choices written after.
+                FragmentManager.ExecutePendingTransactions();
                 // A new fragment starts with the pager hidden. The pager is only shown once the
                 // background is ready (see OnStart and HandleBitmapLoaded).
                 _data.CookPagerVisible = false;
@@ -154,7 +157,11 @@ namespace SolbeNor
             if (Cook.Instance.CookSetup.Kind!=PresentedCookItem.Instance.Setup.Kind || Cook.Instance.CookSetup.CookItem!=PresentedCookItem.Instance.Setup.CookItem)
                 if (intent != null)
                     if (intent.GetBooleanExtra(CookActivity.INTENT_LOAD_CURRENT_COOKED_ITEM, false))
+                    {
+                        // The retained choices are those of the item shown, not of the cooked one.
+                        _data.ChosenVariantPosition = _data.ChosenAmountPosition = _data.ChosenPersons = -1;
                         LoadViews(intent);
+                    }
             
         }
         void LoadViews(Intent i)
@@ -221,6 +228,7 @@ namespace SolbeNor
                         Xamarin.Insights.Track(trackID, dict);
                     }
                     this.Finish();
+                    return;
                 }
             }
 
@@ -377,9 +385,10 @@ namespace SolbeNor
         protected override void OnResume()
         {
             base.OnResume();
-            // The service is notified only when bound. The local flag is set either way so the
-            // volume keys work before the binding completes.
-            if (_vp.CurrentItem == _processPageID && IsBound) //if cook process currently visible
+            // The service is notified only when bound, and not of a finished process (as in
+            // HandlePageSelected). The local flag is set either way so the volume keys work
+            // before the binding completes.
+            if (_vp.CurrentItem == _processPageID && IsBound && !CookProcessFinished) //if cook process currently visible
             {
                 Binder.CookService.CookProcessVisibility(true);
             }
@@ -414,8 +423,12 @@ namespace SolbeNor
             _imgViewBg.Click -= HandleImgBackgroundClick;
 
             BitmapCache.Instance.BitmapLoaded -= HandleBitmapLoaded;
-            _vp.PageSelected -= HandlePageSelected;
-            _vp.PageScrollStateChanged -= HandlePageScrollStateChanged;
+            // No pager when the first LoadViews finished for a setup that failed.
+            if (_vp != null)
+            {
+                _vp.PageSelected -= HandlePageSelected;
+                _vp.PageScrollStateChanged -= HandlePageScrollStateChanged;
+            }
 
             PresentedCookItem.Instance.PresentedCookItemChanged -= PresentedCookItemChanged;
             PresentedCookItem.Instance.PresentedCookItemSettingsChanged -= PresentedCookItemSettingsChanged;
@@ -487,7 +500,10 @@ namespace SolbeNor
 
         public void Bound()
         {
-
+            // A new activity (the notification, a rotation) is bound only after OnResume, so a
+            // process page shown by then is reported here, as HandlePageSelected would.
+            if (_cookProcessVisibility && !CookProcessFinished)
+                Binder.CookService.CookProcessVisibility(true);
         }
         /// <summary>
         /// The retained flag, not view visibility, decides the direction. During the hide animation
