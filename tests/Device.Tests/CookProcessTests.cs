@@ -131,13 +131,15 @@ namespace Device.Tests
             File.WriteAllLines(_curve, lines);
         }
 
-        /// <summary>The potatoes' process page with the pot at the temperature given: the cook starts with its first reading.</summary>
-        string StartPotatoes(double temperature)
+        /// <summary>The potatoes' process page with the pot at the temperature given, after the setup commands given: the cook starts with its first reading.</summary>
+        string StartPotatoes(double temperature, params string[] setup)
         {
             Do("thermo " + temperature.ToString(CultureInfo.InvariantCulture));
             Do("tap sliderButton#2");
             string vegetables = Do("tap fragSliderRecyclerView#2 1");
             Do("tap fragSliderRecyclerView#2 " + TestPhone.Row(vegetables, "fragSliderRecyclerView#2", "Kartoffeln"));
+            foreach (string command in setup)
+                Do(command);
             Do("page cookviewPager 2");
             return WaitFor(Instruction(UserMessages.TurnOn, 10), 10);
         }
@@ -238,13 +240,7 @@ namespace Device.Tests
         [Fact]
         public void ACookOpenedAgainFromItsNotificationOrAnotherFoodKeepsItsVariantAndAsksBeforeAnAbort()
         {
-            Do("thermo 25");
-            Do("tap sliderButton#2");
-            string vegetables = Do("tap fragSliderRecyclerView#2 1");
-            Do("tap fragSliderRecyclerView#2 " + TestPhone.Row(vegetables, "fragSliderRecyclerView#2", "Kartoffeln"));
-            Do("tap list 1");
-            Do("page cookviewPager 2");
-            string screen = WaitFor(Instruction(UserMessages.TurnOn, 10), 10);
+            string screen = StartPotatoes(25, "tap list 1");
             for (int i = 0; i < 10 && screen.Contains("-- dialog --"); i++)
                 screen = Do("wait 1");
 
@@ -260,7 +256,7 @@ namespace Device.Tests
             Do("dialog negative");
             Do("back");
             Do("tap sliderButton#2");
-            vegetables = Do("tap fragSliderRecyclerView#2 1");
+            string vegetables = Do("tap fragSliderRecyclerView#2 1");
             Do("tap fragSliderRecyclerView#2 " + TestPhone.Row(vegetables, "fragSliderRecyclerView#2", "Karotten"));
             Assert.Contains("fragment_cook_process_ongoing_btn: button", Do("page cookviewPager 2"));
             screen = Do("tap fragment_cook_process_ongoing_btn");
@@ -288,16 +284,7 @@ namespace Device.Tests
         {
             // A hot pot for a one-minute cook, held, then the steam let off.
             WriteCurve(95, 0.3, 119, 60, 90);
-            Do("thermo 95");
-            Do("tap sliderButton#2");
-            string vegetables = Do("tap fragSliderRecyclerView#2 1");
-            Do("tap fragSliderRecyclerView#2 " + TestPhone.Row(vegetables, "fragSliderRecyclerView#2", "Kartoffeln"));
-            Do("page cookviewPager 1");
-            Do("tap list 0");
-            Do("time timePicker 0 1");
-            Do("dialog positive");
-            Do("page cookviewPager 2");
-            WaitFor(Instruction(UserMessages.TurnOn, 10), 10);
+            StartPotatoes(95, "page cookviewPager 1", "tap list 0", "time timePicker 0 1", "dialog positive");
             Do("notification OK");
             Do("thermo file " + _curve);
 
