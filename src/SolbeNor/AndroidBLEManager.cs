@@ -122,7 +122,7 @@ namespace SolbeNor
             //Run stuff without checking... we want to continue.
             Task.Factory.StartNew(async () =>
             {
-                await Task.Delay((int)BLEManager.BLE_SCANNING_DURATION);
+                await Task.Delay(BLEManager.BLE_SCANNING_DURATION);
                 _adapter.StopLeScan(this);
                 //If we are still scanning, then we set the state change to SCANNING->POWER_ON
                 if (BLEManager.BLEState == BLEManager.BLE_STATE.SCANNING || BLEManager.BLEState == BLEManager.BLE_STATE.POWERED_ON)
@@ -180,7 +180,7 @@ namespace SolbeNor
                         // The connect attempt is abandoned after three times the connection
                         // timeout if Connected never arrived. Cancelling the previous source stops
                         // an older timer from tearing down this attempt.
-                        await Task.Delay((int)BLEManager.BLE_CONNECTION_TIMEOUT * 3, _startTimeOutCancel.Token);
+                        await Task.Delay(BLEManager.BLE_CONNECTION_TIMEOUT * 3, _startTimeOutCancel.Token);
                         if (_isConnecting)
                         {
                             DebugPrinter.WriteLine("DISCONNECT1: Start timeout");
@@ -524,7 +524,7 @@ namespace SolbeNor
                                     // Discovery gets twice the connect timeout (6× vs 3×). The
                                     // token is read after the delay starts, so a newer source
                                     // replacing it does not cancel this wait.
-                                    await Task.Delay((int)BLEManager.BLE_CONNECTION_TIMEOUT * 6,
+                                    await Task.Delay(BLEManager.BLE_CONNECTION_TIMEOUT * 6,
                                         _manager._discoverTimeOutCancel.Token);
                                     if (!_manager._discoveredServices)
                                     {
@@ -584,7 +584,7 @@ namespace SolbeNor
                         {
                             try
                             {
-                                await Task.Delay((int)BLEManager.BLE_CONNECTION_TIMEOUT * 6, _manager._notificationTimeOutCancel.Token);
+                                await Task.Delay(BLEManager.BLE_CONNECTION_TIMEOUT * 6, _manager._notificationTimeOutCancel.Token);
                                 if (!_manager._receivedNotifications)
                                 {
                                     DebugPrinter.WriteLine("DISCONNECT4: No notifications received");

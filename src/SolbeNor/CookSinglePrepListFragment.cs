@@ -78,14 +78,14 @@ namespace SolbeNor
 					PresentedCookItem.Instance.Setup.Variant.Duration = t;
 					_adapter.NotifyDataSetChanged ();
 				});
-				inst.Show (((Android.App.Activity)Activity).FragmentManager, "TAG");
+				inst.Show (Activity.FragmentManager, "TAG");
 			} else if (_itemList [position].Kind == ListItemType.RowKind.TITLE_FILLING) {
 				var kind = AlertKind.INFO;
 				var button = AlertButtonKind.OK;
 				var msg = new I18nString (Texts.General.Messages.PotFillingsInfo, "Info über Füllmengen.");
 
 				var inst = new TextDialogFragment (kind, button, msg, drawablePath: CommonConsts.Images.POT_FILLING_SCALE);
-				inst.Show (((Android.App.Activity)Activity).FragmentManager, "TAG");
+				inst.Show (Activity.FragmentManager, "TAG");
 			} else if (_itemList [position].Kind == ListItemType.RowKind.FILLING_ENTRY) {
 				// Writes the clicked level into the shared setup, then redraws so the hook moves
 				// to the new row.

@@ -388,7 +388,7 @@ namespace SolbeNor
             // end angles of the outer arc.
             _labelStep = (CommonConsts.Thermometer.END_ANGLE_OUTER - CommonConsts.Thermometer.START_ANGLE) / (CommonConsts.Thermometer.LABEL_COUNT - 1);
 
-            if ((int)(TemperatureUnit.Unit)TelladexRepository.Instance.TemperatureType == (int)TemperatureUnit.Unit.CELSIUS)
+            if ((TemperatureUnit.Unit)TelladexRepository.Instance.TemperatureType == TemperatureUnit.Unit.CELSIUS)
             {
                 _firstTemp = CommonConsts.Thermometer.START_CELSIUS;
                 _lastTemp = CommonConsts.Thermometer.END_CELSIUS;
