@@ -57,63 +57,63 @@ namespace SolbeNor
                 cpf.ButtonText(text3); 
                 break; 
             case CookActionIntentEnum.ShowPopupSingleButton: 
-                string title4 = i.GetStringExtra ("PARAM_0"); 
-                string description4 = i.GetStringExtra ("PARAM_1"); 
+                string message4 = i.GetStringExtra ("PARAM_0"); 
+                string buttonText4 = i.GetStringExtra ("PARAM_1"); 
                 // Unlike the double-button popup, this one reads PARAM_2 as an int, with -1 when
                 // absent, so it reaches a different ShowPopup overload.
-                int resId4 = i.GetIntExtra ("PARAM_2", -1);
-                cpf.ShowPopup (title4, description4, resId4); 
+                int id4 = i.GetIntExtra ("PARAM_2", -1);
+                cpf.ShowPopup (message4, buttonText4, id4); 
                 break; 
             case CookActionIntentEnum.ShowPopupDoubleButton: 
-                string title5 = i.GetStringExtra ("PARAM_0"); 
-                string description5 = i.GetStringExtra ("PARAM_1"); 
+                string message5 = i.GetStringExtra ("PARAM_0"); 
+                string buttonLeftText5 = i.GetStringExtra ("PARAM_1"); 
                 // PARAM_2 is read as a string here, so the sender must put a string, not an int,
                 // under this key for this command.
-                string resId5 = i.GetStringExtra ("PARAM_2");              
-                cpf.ShowPopup (title5, description5, resId5); 
+                string buttonRightText5 = i.GetStringExtra ("PARAM_2");              
+                cpf.ShowPopup (message5, buttonLeftText5, buttonRightText5); 
                 break; 
             case CookActionIntentEnum.ShowPopupWithImage: 
-                string title7 = i.GetStringExtra ("PARAM_0");
-                string description7 = i.GetStringExtra ("PARAM_1"); 
-                string path2_extended = i.GetStringExtra ("PARAM_2");
-                cpf.ShowPopupWithImage (title7, description7, path2_extended); 
+                string message7 = i.GetStringExtra ("PARAM_0");
+                string path7 = i.GetStringExtra ("PARAM_1"); 
+                string buttonText7 = i.GetStringExtra ("PARAM_2");
+                cpf.ShowPopupWithImage (message7, path7, buttonText7); 
                 break; 
             case CookActionIntentEnum.ShowPopupWithActivityIndication: 
-                string title8 = i.GetStringExtra ("PARAM_0");
-                string description8 = i.GetStringExtra ("PARAM_1"); 
-                // Defaults to false, so a missing flag leaves the activity indicator off.
-                bool enabled = i.GetBooleanExtra ("PARAM_2", false);
-                cpf.ShowPopupWithActivityIndication (title8, description8, enabled); 
+                string message8 = i.GetStringExtra ("PARAM_0");
+                string buttonText8 = i.GetStringExtra ("PARAM_1"); 
+                // Defaults to false: without the flag a tap outside the popup still closes it.
+                bool sticky = i.GetBooleanExtra ("PARAM_2", false);
+                cpf.ShowPopupWithActivityIndication (message8, buttonText8, sticky); 
                 break;
             case CookActionIntentEnum.ShowPopupVolumeSlider:
-                string title9 = i.GetStringExtra("PARAM_0");
-                string desc9 = i.GetStringExtra("PARAM_1");
-                cpf.ShowPopupVolumeSlider(title9, desc9);
+                string message9 = i.GetStringExtra("PARAM_0");
+                string buttonText9 = i.GetStringExtra("PARAM_1");
+                cpf.ShowPopupVolumeSlider(message9, buttonText9);
                 break;
             case CookActionIntentEnum.ShowPopupBLEDeviceRename:
                 string title10 = i.GetStringExtra("PARAM_0");
-                string description10 = i.GetStringExtra("PARAM_1");
-                string origName10 = i.GetStringExtra("PARAM_2");
-                string bleAddress10 = i.GetStringExtra("PARAM_3");
-                cpf.ShowPopupBLEDeviceRename(title10, description10, origName10, bleAddress10);
+                string message10 = i.GetStringExtra("PARAM_1");
+                string buttonText10 = i.GetStringExtra("PARAM_2");
+                string oldName10 = i.GetStringExtra("PARAM_3");
+                cpf.ShowPopupBLEDeviceRename(title10, message10, buttonText10, oldName10);
                 break;
             case CookActionIntentEnum.ShowPopupBLEDevicePicker:
-                string title11 = i.GetStringExtra("PARAM_0");
-                string description11 = i.GetStringExtra("PARAM_1");
+                string message11 = i.GetStringExtra("PARAM_0");
+                string buttonText11 = i.GetStringExtra("PARAM_1");
                 // The List constructor throws if PARAM_2 is absent, because the extra then comes
-                // back null; the sender must always include the address list.
-                List<string> addresses = new List<string>(i.GetStringArrayListExtra("PARAM_2"));
+                // back null; the sender must always include the name list.
+                List<string> names = new List<string>(i.GetStringArrayListExtra("PARAM_2"));
                 // A missing selection index defaults to the first entry, 0.
                 int initSelectedDevice = i.GetIntExtra("PARAM_3", 0);
-                cpf.ShowPopupBLEDevicePicker(title11, description11, addresses, initSelectedDevice);
+                cpf.ShowPopupBLEDevicePicker(message11, buttonText11, names, initSelectedDevice);
                 break;
             case CookActionIntentEnum.ShowPopupPotSizePicker:
-                string title12 = i.GetStringExtra("PARAM_0");
-                string description12 = i.GetStringExtra("PARAM_1");
+                string message12 = i.GetStringExtra("PARAM_0");
+                string buttonText12 = i.GetStringExtra("PARAM_1");
                 // Like the device picker, PARAM_2 must be present or copying the list throws.
                 List<string> potSizes = new List<string>(i.GetStringArrayListExtra("PARAM_2"));
                 int selectedItem = i.GetIntExtra("PARAM_3", 0);
-                cpf.ShowPopupPotSizePicker(title12, description12, potSizes, selectedItem);
+                cpf.ShowPopupPotSizePicker(message12, buttonText12, potSizes, selectedItem);
                 break;
             case CookActionIntentEnum.ShowCookProcessAfter:
                 cpf.ShowCookProcessAfter();
