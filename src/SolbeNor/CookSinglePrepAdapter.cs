@@ -112,12 +112,12 @@ namespace SolbeNor
 				// follows keeps the TextView's default appearance.
 				cookTime.SetSpan (new TextAppearanceSpan (_context, Resource.Style.tasFontOpenSans_Small_Grey), 0, cookTime.Length (), SpanTypes.InclusiveInclusive);
 
-				var _cookTime = TextUtils.StringOrSpannedStringFormatted (cookTime);
+				var cookTimeText = TextUtils.StringOrSpannedStringFormatted (cookTime);
 				// Reads the current variant's Duration on every bind, so NotifyDataSetChanged is
 				// enough to show an edited cook time.
-				var _time = TextUtils.StringOrSpannedStringFormatted (FormattedTextHelper.GetDuration (_context, PresentedCookItem.Instance.Setup.Variant.Duration));
+				var durationText = TextUtils.StringOrSpannedStringFormatted (FormattedTextHelper.GetDuration (_context, PresentedCookItem.Instance.Setup.Variant.Duration));
 
-				text.TextFormatted = TextUtils.ConcatFormatted (new Java.Lang.ICharSequence[] { _cookTime, _time });
+				text.TextFormatted = TextUtils.ConcatFormatted (new Java.Lang.ICharSequence[] { cookTimeText, durationText });
 				break;
 			case CookSinglePrepListFragment.ListItemType.RowKind.WATER_HINT:
 				if (view == null) // no view to re-use, create new
@@ -156,11 +156,11 @@ namespace SolbeNor
 					view = _context.LayoutInflater.Inflate (Resource.Layout.CookSingle_PrepItem, parent, false);
 				text = view.FindViewById<TextView> (Resource.Id.tvTextStart);
 				icon = view.FindViewById<ImageView> (Resource.Id.ivIconEnd);
-				I18nString out_settString;
+				I18nString fillingText;
 				// Settings are keyed by the numeric PotFilling value as a string; if the key is
-				// missing, TryGetValue leaves out_settString null.
-				Telladex.DataAccess.TelladexRepository.Instance.ManualFoodAmount.AvailableSettings.TryGetValue (((int)listItem.Filling).ToString (), out out_settString);
-				text.Text = (string)out_settString;
+				// missing, TryGetValue leaves fillingText null.
+				Telladex.DataAccess.TelladexRepository.Instance.ManualFoodAmount.AvailableSettings.TryGetValue (((int)listItem.Filling).ToString (), out fillingText);
+				text.Text = (string)fillingText;
 
 				// Only the entry equal to the current setup's Filling gets the highlight colour
 				// and hook icon; every other entry clears both, so recycled rows lose a stale
