@@ -68,7 +68,7 @@ namespace SolbeNor
 		/// Get the view-type of the current position
 		/// </summary>
 		/// <param name="position">Position.</param>
-		/// <returns>ViewTye.</returns>
+		/// <returns>The ViewType value as int.</returns>
 		public override int GetItemViewType (int position)
 		{
 			if (position == 0)

@@ -25,10 +25,10 @@ namespace SolbeNor
 		/// Initializes a new instance of the <see cref="SolbeNor.CookSinglePrepAdapter"/> class.
 		/// </summary>
 		/// <param name='ctx'>
-		/// Ctx.
+		/// Activity whose layout inflater builds the rows.
 		/// </param>
 		/// <param name='vals'>
-		/// Values.
+		/// Rows to show, in list order.
 		/// </param>
 		public CookSinglePrepAdapter (Activity ctx, List<CookSinglePrepListFragment.ListItemType> vals) : base(ctx, Resource.Layout.CookSingle_PrepItem, vals)
 		{

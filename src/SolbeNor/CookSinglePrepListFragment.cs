@@ -142,7 +142,7 @@ namespace SolbeNor
 			/// Initializes a new instance of the
 			///  <see cref="SolbeNor.CookSinglePrepListFragment+ListItemType"/> class.
 			/// </summary>
-			/// <param name="t">Type.</param>
+			/// <param name="t">Kind of row.</param>
 			/// <param name="f">The filling.</param>
 			public ListItemType (RowKind t, PotFilling f)
 			{
