@@ -99,7 +99,7 @@ namespace SolbeNor
 
             // Scanning filtered by service UUIDs is only used above API 20. Older versions scan
             // everything and rely on the name check in OnLeScan.
-            if ((int)Build.VERSION.SdkInt <= 20)
+            if (Utils.IsKitKat)
             {
                 _adapter.StartLeScan(this);
             }
@@ -150,7 +150,7 @@ namespace SolbeNor
                 _isConnecting = true;
                 // On API 20 and below ConnectGatt is issued on the UI thread. If Activity is null
                 // there, no connect happens at all, yet the timeout below still runs.
-                if ((int)Build.VERSION.SdkInt <= 20)
+                if (Utils.IsKitKat)
                 {
                     if (Activity != null)
                     {
