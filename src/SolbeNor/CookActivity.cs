@@ -407,7 +407,7 @@ namespace SolbeNor
             // process page is still current.
             if (IsBound)
             {
-                Binder.CookService.CookProcessVisibility(false); ;
+                Binder.CookService.CookProcessVisibility(false);
             }
             this.Window.ClearFlags(Android.Views.WindowManagerFlags.KeepScreenOn);
             _cookProcessVisibility = false;
