@@ -154,8 +154,8 @@ namespace SolbeNor
             // ClearTop reuses an existing CookActivity instance instead of stacking a new one on
             // top. The extras tell it to show the current process.
             intent.SetFlags(ActivityFlags.ClearTop);
-            intent.PutExtra("SHOWPROCESS", true);
-            intent.PutExtra("LOADCURRENTCOOKEDITEM", true);
+            intent.PutExtra(CookActivity.INTENT_SHOW_PROCESS, true);
+            intent.PutExtra(CookActivity.INTENT_LOAD_CURRENT_COOKED_ITEM, true);
             Activity.StartActivity(intent);
         }
         void HandleInstructionViewClick(object sender, EventArgs e)
@@ -200,7 +200,7 @@ namespace SolbeNor
             // The receiver is registered before the early return below. Service broadcasts
             // therefore still reach this fragment while another cooking process is shown as
             // ongoing.
-            LocalBroadcastManager.GetInstance(Activity).RegisterReceiver(_receiver, new IntentFilter("COOK_SERVICE_INTENT"));
+            LocalBroadcastManager.GetInstance(Activity).RegisterReceiver(_receiver, new IntentFilter(CookService.INTENT));
 
             // if a cooking process is active and the cooking item is not the presented item then show the ongoing process dialogue(intialized in OnViewCreated)
             if (Cook.Instance.CookProcessActive && Cook.Instance.CookSetup != PresentedCookItem.Instance.Setup)
