@@ -18,20 +18,20 @@ namespace SolbeNor
 		/// </summary>
 		public static ISpanned TextWithTrailingImg(string text, float textSize, string imgpath)
 		{
-			SpannableStringBuilder testRender = new SpannableStringBuilder();
+			SpannableStringBuilder builder = new SpannableStringBuilder();
 			ISpanned spannedText = Html.FromHtml(text); 
 
-			testRender.Append(spannedText, 0, spannedText.Length()).Append(@"   ");
+			builder.Append(spannedText, 0, spannedText.Length()).Append(@"   ");
 
-			var pawPrintDrawable = ResourceGen.GetDrawableByName (imgpath);
+			var imgDrawable = ResourceGen.GetDrawableByName (imgpath);
 
 
 			//http://stackoverflow.com/questions/7263358/how-to-use-an-image-resource-with-imagespan-instead-of-drawable
             //http://stackoverflow.com/questions/19974430/android-textview-leading-space-before-a-drawable
-            pawPrintDrawable.Bounds = new Rect(0, 0, (int)(textSize * 1.2f), (int)(textSize * 1.2f));
-            testRender.SetSpan(new ImageSpan(pawPrintDrawable), testRender.Length() - 1, testRender.Length(), 0);
-			pawPrintDrawable.Dispose ();
-			return testRender;
+            imgDrawable.Bounds = new Rect(0, 0, (int)(textSize * 1.2f), (int)(textSize * 1.2f));
+            builder.SetSpan(new ImageSpan(imgDrawable), builder.Length() - 1, builder.Length(), 0);
+			imgDrawable.Dispose ();
+			return builder;
 		}
 
         public static ICharSequence GetTemperature(Context c, float temperatureCelsius)
