@@ -144,9 +144,9 @@ namespace SolbeNor
 					WRefLandBg = new WeakReference<Bitmap> (bgBmp);
 				}
 
-				Bitmap newchildbmp;
-				if (WRefPortBg != null && WRefPortBg.TryGetTarget (out newchildbmp)) { 
-					newchildbmp.Dispose ();
+				Bitmap otherBmp;
+				if (WRefPortBg != null && WRefPortBg.TryGetTarget (out otherBmp)) { 
+					otherBmp.Dispose ();
 					WRefPortBg = null;
 
 					System.GC.Collect ();
@@ -159,9 +159,9 @@ namespace SolbeNor
 				}
 
 
-				Bitmap newchildbmp;
-				if (WRefLandBg != null && WRefLandBg.TryGetTarget (out newchildbmp)) {
-					newchildbmp.Dispose ();
+				Bitmap otherBmp;
+				if (WRefLandBg != null && WRefLandBg.TryGetTarget (out otherBmp)) {
+					otherBmp.Dispose ();
 					WRefLandBg = null;
 
 					System.GC.Collect ();
