@@ -494,14 +494,14 @@ namespace SolbeNor
         {
             base.OnDraw(canvas);
             // Used as the circle radius in DrawCircle. For Height 60 it is 10.
-            var height = Height / 6f; //diameter
-            var width = Width / 2f;
+            var radius = Height / 6f;
+            var hCenter = Width / 2f;
             var vCenter = Height / 2f;
             // Spacing between dot centers, 5 times that value. For Height 60 it is 50.
-            var center = height * 5f; //distance between circle center circle center
+            var spacing = radius * 5f; //distance between circle center circle center
             // This centers the row: for 5 dots, the first sits 2 spacings left of the middle, at
             // Width/2 - 100 for Height 60.
-            var startPos = width - center * (_vp.Adapter.Count - _adjustStart - _adjustEnd - 1) / 2f;
+            var startPos = hCenter - spacing * (_vp.Adapter.Count - _adjustStart - _adjustEnd - 1) / 2f;
             var len = _vp.Adapter.Count - _adjustStart - _adjustEnd;
             // No dots are drawn when the current page is one of the ignored pages. With 7 pages
             // and adjustments of 1 and 1, pages 0 and 6 show nothing.
@@ -511,9 +511,9 @@ namespace SolbeNor
             {
                 // Dot i stands for pager page i + adjustStart.
                 if (i+_adjustStart == _vp.CurrentItem)
-                    canvas.DrawCircle(startPos + center * i, vCenter, height, _circlePaintActive);
+                    canvas.DrawCircle(startPos + spacing * i, vCenter, radius, _circlePaintActive);
                 else
-                    canvas.DrawCircle(startPos + center * i, vCenter, height, _circlePaint);
+                    canvas.DrawCircle(startPos + spacing * i, vCenter, radius, _circlePaint);
             }
         }
     }
