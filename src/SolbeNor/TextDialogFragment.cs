@@ -67,8 +67,8 @@ namespace SolbeNor
 
 			if (alertKind == AlertKind.INFO_ACTIVITY_INDICATION)
 			{
-				var activity = v.FindViewById<ProgressBar>(Resource.Id.activityControler);
-				activity.Visibility = ViewStates.Visible;
+				var activityIndicator = v.FindViewById<ProgressBar>(Resource.Id.activityControler);
+				activityIndicator.Visibility = ViewStates.Visible;
 			}
 
 			// An empty or null path keeps the image view hidden.
