@@ -7,8 +7,8 @@ namespace SolbeNor {
     public class TimePickerDialogReceiver : BaseDialogReceiver {
         private TimePickerDialogFragment.PickedTime _timeHandler;
 
-        public TimePickerDialogReceiver (Action pos, Action neg, Action cancel, TimePickerDialogFragment.PickedTime num) : base (pos, neg, cancel) {
-            _timeHandler = num;
+        public TimePickerDialogReceiver (Action pos, Action neg, Action cancel, TimePickerDialogFragment.PickedTime picked) : base (pos, neg, cancel) {
+            _timeHandler = picked;
         }
 
         protected override void OnReceiveResult (int resultCode, Android.OS.Bundle resultData) {
