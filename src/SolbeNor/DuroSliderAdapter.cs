@@ -254,7 +254,7 @@ namespace SolbeNor
 					// Leaves that are not cook items do nothing beyond the debug print.
 					if (thisNode.Item is DuroLibCookItem)
 					{
-						DuroLibCookItem tmp = thisNode.Item as DuroLibCookItem;
+						DuroLibCookItem cookItem = thisNode.Item as DuroLibCookItem;
 
 						#region cooking menu stuff
 
@@ -262,10 +262,10 @@ namespace SolbeNor
 
 						// SHOWPROCESS is set only when the tapped item is the one already cooking,
 						// so the cook screen can show the running process.
-						if (Telladex.Core.Cooking.Cook.Instance.CookProcessActive && tmp == Telladex.Core.Cooking.Cook.Instance.CookSetup.CookItem)
+						if (Telladex.Core.Cooking.Cook.Instance.CookProcessActive && cookItem == Telladex.Core.Cooking.Cook.Instance.CookSetup.CookItem)
 							intent.PutExtra ("SHOWPROCESS", true);
 
-						PresentedCookItem.Instance.SetUpComingCookItem (thisNode.Item.Kind, tmp);
+						PresentedCookItem.Instance.SetUpComingCookItem (thisNode.Item.Kind, cookItem);
 
 						_hostActivity.StartActivity (intent);
 
