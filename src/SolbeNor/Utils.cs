@@ -367,11 +367,11 @@ namespace SolbeNor
 
     public class NoDuroLibException : ApplicationException
     {
-        public NoDuroLibException() : base(MulitLangMessage)
+        public NoDuroLibException() : base(ReinstallMessage)
         {
         }
 
-        private static string MulitLangMessage
+        private static string ReinstallMessage
         {
             get
             {
@@ -414,36 +414,36 @@ namespace SolbeNor
             txtSettingValue.Text = _values[position].ValueTitle;
             resImage.SetImageDrawable(ResourceGen.GetDrawableByName(_values[position].KindImagePath));
 
-            SettingKind this_ = _values[position];
-            if (this_ is ManualSieveHint || this_ is ManualSieve)
+            SettingKind setting = _values[position];
+            if (setting is ManualSieveHint || setting is ManualSieve)
             {
                 txtSettingKind.SetTextAppearance(_context, Resource.Style.TextApp_D4_Meal_Value);
                 // Sieve rows show no icon; the transparent color resource hides the one set just
                 // above.
                 resImage.SetImageResource(Android.Resource.Color.Transparent);
             }
-            if (this_ is ManualFoodKind || this_ is ManualSieve)
+            if (setting is ManualFoodKind || setting is ManualSieve)
             {
                 var separator = view.FindViewById<View>(Resource.Id.separator_line);
                 separator.Visibility = ViewStates.Invisible;
             }
             // Only the hint row takes its taps itself; any other row leaves them to the list.
             view.Clickable = false;
-            if (this_ is ManualSieveHint)
+            if (setting is ManualSieveHint)
             {
                 txtSettingKind.SetTextAppearance(_context, Resource.Style.TextApp_Info_Body);
                 view.SetOnClickListener(null);
             }
-            else if (this_ is ManualTemperature)
+            else if (setting is ManualTemperature)
             {
                 // Temperature values are stored as text and parsed here; a non-numeric value
                 // throws.
-                txtSettingValue.TextFormatted = FormattedTextHelper.GetTemperature(_context, float.Parse(this_.Value));
+                txtSettingValue.TextFormatted = FormattedTextHelper.GetTemperature(_context, float.Parse(setting.Value));
             }
-            else if (this_ is ManualDuration)
+            else if (setting is ManualDuration)
             {
                 // Duration is stored as whole seconds in text form.
-                txtSettingValue.TextFormatted = FormattedTextHelper.GetDuration(_context, TimeSpan.FromSeconds(int.Parse(this_.Value)));
+                txtSettingValue.TextFormatted = FormattedTextHelper.GetDuration(_context, TimeSpan.FromSeconds(int.Parse(setting.Value)));
             }
             return view;
         }
