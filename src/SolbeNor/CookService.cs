@@ -326,7 +326,7 @@ namespace SolbeNor
 			}
 
 			var cb = CookNotification.SetContentText(Html.FromHtml(text))
-				.SetStyle(new NotificationCompat.BigTextStyle().BigText((Java.Lang.ICharSequence)Html.FromHtml(text)).SetBigContentTitle(_notificationTitle));
+				.SetStyle(new NotificationCompat.BigTextStyle().BigText(Html.FromHtml(text)).SetBigContentTitle(_notificationTitle));
 
 			if (_showActionButtons)
 			{

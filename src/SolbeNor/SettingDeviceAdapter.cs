@@ -78,7 +78,7 @@ namespace SolbeNor
 					progress.Visibility = _progressBarVisibility;
 
 					t_v = ret_view.FindViewById<TextView>(Resource.Id.settingsHeaderTitle);
-					t_v.Text = (string)_values[position].Value as string;
+					t_v.Text = (string)_values[position].Value;
 
 					// Headers are not selectable as devices.
 					ret_view.SetOnClickListener(null);
@@ -89,7 +89,7 @@ namespace SolbeNor
 					ret_view = _activity.LayoutInflater.Inflate(Resource.Layout.HeaderListSetup, parent, false);
 
 					t_v = ret_view.FindViewById<TextView>(Resource.Id.settingsHeaderTitle);
-					t_v.Text = (string)_values[position].Value as string;
+					t_v.Text = (string)_values[position].Value;
 
 					ret_view.SetOnClickListener(null);
 					break;
