@@ -16,8 +16,8 @@ namespace SolbeNor {
             if (_numHandler != null) {
                 // The handler is called only for results tagged "slider"; other results go only to
                 // the base actions.
-                if (resultData.GetString ("action") == "slider") {
-                    _numHandler (resultData.GetInt ("num"));
+                if (resultData.GetString (BaseDialogFragment.Action) == SliderDialogFragment.ActionSlider) {
+                    _numHandler (resultData.GetInt (SliderDialogFragment.ParamNum));
                 }
             }
         }

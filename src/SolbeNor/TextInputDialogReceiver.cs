@@ -17,8 +17,8 @@ namespace SolbeNor {
             if (_textHandler != null) {
                 // Only results tagged "textinput" reach the handler, so plain button results never
                 // call it.
-                if (resultData.GetString ("action") == "textinput") {
-                    _textHandler (resultData.GetString ("text"));
+                if (resultData.GetString (BaseDialogFragment.Action) == TextInputDialogFragment.ActionTextInput) {
+                    _textHandler (resultData.GetString (TextInputDialogFragment.ParamText));
                 }
             }
         }

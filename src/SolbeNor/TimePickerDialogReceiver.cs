@@ -14,9 +14,9 @@ namespace SolbeNor {
         protected override void OnReceiveResult (int resultCode, Android.OS.Bundle resultData) {
             base.OnReceiveResult (resultCode, resultData);
             if (_timeHandler != null) {
-                if (resultData.GetString ("action") == "timepicker") {
+                if (resultData.GetString (BaseDialogFragment.Action) == TimePickerDialogFragment.ActionTimePicker) {
                     // The long is read as ticks (100 ns units), so 600000000 becomes one minute.
-                    _timeHandler (new System.TimeSpan (resultData.GetLong ("time")));
+                    _timeHandler (new System.TimeSpan (resultData.GetLong (TimePickerDialogFragment.ParamTime)));
                 }
             }
         }
