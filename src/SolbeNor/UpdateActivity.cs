@@ -140,10 +140,9 @@ namespace SolbeNor
 
 		void HandleAbortClick (object sender, EventArgs e)
 		{
-			var l = new Action (Abort);
 			var d = new TextDialogFragment (AlertKind.ADVICE, AlertButtonKind.NO_YES, 
 				htmlMsg: new I18nString(General.Messages.UpdateAbort, "Wollen Sie den Update-Vorgang wirklich abbrechen?"), 
-				posButton: l);
+				posButton: Abort);
 			d.Show (FragmentManager, "TAG");
 		}
 
