@@ -150,7 +150,6 @@ namespace SolbeNor
 		/// <summary>
 		/// CookActivity is visible or invisible, this affects the ForegroundNotification intent.
 		/// </summary>
-		/// <param name="v"></param>
 		public void CookProcessVisibility(bool v)
 		{
 			_processFragVisible = v;

@@ -129,7 +129,6 @@ namespace SolbeNor
 		/// Loads the portrait or landscape version of duroLib.BackgroundImage asynchronously.  Disposes of the other version of duroLib.BackgroundImage.
 		/// I made it async because the .Dispose() operation can aparently be blocking for massive bitmaps.
 		/// </summary>
-		/// <param name="img">Image.</param>
 		async void LoadBackground(ImageView img)
 		{
 			Bitmap bgBmp;

@@ -74,8 +74,6 @@ namespace SolbeNor
         /// <summary>
         /// Sets the coming cook item
         /// </summary>
-        /// <param name="kind">Kind.</param>
-        /// <param name="cookItem">Cook item.</param>
         public void SetUpComingCookItem(CookKind kind, DuroLibCookItem cookItem)
         {
             // This only stores the choice; it builds no pages and raises no event.
