@@ -13,16 +13,13 @@ using Telladex.Core;
 namespace SolbeNor
 {
 	/// <summary>
-	/// Abstract DuroSlider Fragment.
+	/// Base for the sliders. The tree position is held in CurrentNodeID, which lives on because
+	/// RetainInstance keeps this instance across configuration changes.
 	/// </summary>
 	public abstract class DuroSliderFragment : Android.App.Fragment
 	{
 		#region protected / public members
 
-		/// <summary>
-		/// Base for the sliders. The tree position is held in CurrentNodeID, which lives on because
-		/// RetainInstance keeps this instance across configuration changes.
-		/// </summary>
 		protected LinearLayoutManager LayoutManager;
 		protected DuroSliderAdapter DuroSliderAdapter;
 		protected RelativeLayout SliderButton;
