@@ -74,7 +74,7 @@ namespace SolbeNor
         /// <summary>
         /// Opens the expansion archive, asking for version 33 of both the main and the patch file.
         /// </summary>
-        public static ExpansionZipFile GetExpansionZip { get { return ApkExpansionSupport.GetApkExpansionZipFile(Application.Context, 33, 33); } }
+        public static ExpansionZipFile GetExpansionZip { get { return ApkExpansionSupport.GetApkExpansionZipFile(Application.Context, AndroidConsts.ExpansionVersion, AndroidConsts.ExpansionVersion); } }
 
         public static string LoadDuroJSONFile(string path)
         {
