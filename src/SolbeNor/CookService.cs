@@ -223,8 +223,8 @@ namespace SolbeNor
 				// SingleTop reuses an existing cooking screen instead of stacking a new one when
 				// the notification is tapped.
 				intent.SetFlags(ActivityFlags.SingleTop);
-				intent.PutExtra("SHOWPROCESS", true);
-				intent.PutExtra("LOADCURRENTCOOKEDITEM", true); // Can be necessary; if underlaying CookSetup vanished (Orientation, etc..)
+				intent.PutExtra(CookActivity.INTENT_SHOW_PROCESS, true);
+				intent.PutExtra(CookActivity.INTENT_LOAD_CURRENT_COOKED_ITEM, true); // Can be necessary; if underlaying CookSetup vanished (Orientation, etc..)
 				// UpdateCurrent with request code 0 overwrites the extras of the single shared
 				// pending intent.
 				var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.UpdateCurrent);

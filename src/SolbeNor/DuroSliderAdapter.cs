@@ -263,7 +263,7 @@ namespace SolbeNor
 						// SHOWPROCESS is set only when the tapped item is the one already cooking,
 						// so the cook screen can show the running process.
 						if (Telladex.Core.Cooking.Cook.Instance.CookProcessActive && cookItem == Telladex.Core.Cooking.Cook.Instance.CookSetup.CookItem)
-							intent.PutExtra ("SHOWPROCESS", true);
+							intent.PutExtra (CookActivity.INTENT_SHOW_PROCESS, true);
 
 						PresentedCookItem.Instance.SetUpComingCookItem (thisNode.Item.Kind, cookItem);
 

@@ -149,8 +149,8 @@ namespace SolbeNor
                     intent = new Intent(Activity, typeof(CookActivity));
                     // These extras tell CookActivity to load the item currently cooking and to
                     // show its progress view.
-                    intent.PutExtra("LOADCURRENTCOOKEDITEM", true);
-                    intent.PutExtra("SHOWPROCESS", true);
+                    intent.PutExtra(CookActivity.INTENT_LOAD_CURRENT_COOKED_ITEM, true);
+                    intent.PutExtra(CookActivity.INTENT_SHOW_PROCESS, true);
                     StartActivity(intent);
                     break;
             }

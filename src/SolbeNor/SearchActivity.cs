@@ -58,7 +58,7 @@ namespace SolbeNor
 
 			// As in the sliders, SHOWPROCESS is set only for the item that is cooking now.
 			if (Cook.Instance.CookProcessActive && item == Cook.Instance.CookSetup.CookItem)
-				intent.PutExtra("SHOWPROCESS", true);
+				intent.PutExtra(CookActivity.INTENT_SHOW_PROCESS, true);
 
 			PresentedCookItem.Instance.SetUpComingCookItem(item.Kind, item);
 			StartActivity(intent);
