@@ -129,7 +129,6 @@ namespace SolbeNor
 		/// Loads the portrait or landscape version of duroLib.BackgroundImage asynchronously.  Disposes of the other version of duroLib.BackgroundImage.
 		/// I made it async because the .Dispose() operation can aparently be blocking for massive bitmaps.
 		/// </summary>
-		/// <param name="img">Image.</param>
 		async void LoadBackground(ImageView img)
 		{
 			Bitmap bgBmp;
@@ -144,9 +143,9 @@ namespace SolbeNor
 					WRefLandBg = new WeakReference<Bitmap> (bgBmp);
 				}
 
-				Bitmap newchildbmp;
-				if (WRefPortBg != null && WRefPortBg.TryGetTarget (out newchildbmp)) { 
-					newchildbmp.Dispose ();
+				Bitmap otherBmp;
+				if (WRefPortBg != null && WRefPortBg.TryGetTarget (out otherBmp)) { 
+					otherBmp.Dispose ();
 					WRefPortBg = null;
 
 					System.GC.Collect ();
@@ -159,9 +158,9 @@ namespace SolbeNor
 				}
 
 
-				Bitmap newchildbmp;
-				if (WRefLandBg != null && WRefLandBg.TryGetTarget (out newchildbmp)) {
-					newchildbmp.Dispose ();
+				Bitmap otherBmp;
+				if (WRefLandBg != null && WRefLandBg.TryGetTarget (out otherBmp)) {
+					otherBmp.Dispose ();
 					WRefLandBg = null;
 
 					System.GC.Collect ();

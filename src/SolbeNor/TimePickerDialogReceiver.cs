@@ -7,16 +7,16 @@ namespace SolbeNor {
     public class TimePickerDialogReceiver : BaseDialogReceiver {
         private TimePickerDialogFragment.PickedTime _timeHandler;
 
-        public TimePickerDialogReceiver (Action pos, Action neg, Action cancel, TimePickerDialogFragment.PickedTime num) : base (pos, neg, cancel) {
-            _timeHandler = num;
+        public TimePickerDialogReceiver (Action pos, Action neg, Action cancel, TimePickerDialogFragment.PickedTime picked) : base (pos, neg, cancel) {
+            _timeHandler = picked;
         }
 
         protected override void OnReceiveResult (int resultCode, Android.OS.Bundle resultData) {
             base.OnReceiveResult (resultCode, resultData);
             if (_timeHandler != null) {
-                if (resultData.GetString ("action") == "timepicker") {
+                if (resultData.GetString (BaseDialogFragment.Action) == TimePickerDialogFragment.ActionTimePicker) {
                     // The long is read as ticks (100 ns units), so 600000000 becomes one minute.
-                    _timeHandler (new System.TimeSpan (resultData.GetLong ("time")));
+                    _timeHandler (new System.TimeSpan (resultData.GetLong (TimePickerDialogFragment.ParamTime)));
                 }
             }
         }

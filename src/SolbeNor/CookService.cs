@@ -150,7 +150,6 @@ namespace SolbeNor
 		/// <summary>
 		/// CookActivity is visible or invisible, this affects the ForegroundNotification intent.
 		/// </summary>
-		/// <param name="v"></param>
 		public void CookProcessVisibility(bool v)
 		{
 			_processFragVisible = v;
@@ -224,8 +223,8 @@ namespace SolbeNor
 				// SingleTop reuses an existing cooking screen instead of stacking a new one when
 				// the notification is tapped.
 				intent.SetFlags(ActivityFlags.SingleTop);
-				intent.PutExtra("SHOWPROCESS", true);
-				intent.PutExtra("LOADCURRENTCOOKEDITEM", true); // Can be necessary; if underlaying CookSetup vanished (Orientation, etc..)
+				intent.PutExtra(CookActivity.INTENT_SHOW_PROCESS, true);
+				intent.PutExtra(CookActivity.INTENT_LOAD_CURRENT_COOKED_ITEM, true); // Can be necessary; if underlaying CookSetup vanished (Orientation, etc..)
 				// UpdateCurrent with request code 0 overwrites the extras of the single shared
 				// pending intent.
 				var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.UpdateCurrent);
@@ -326,7 +325,7 @@ namespace SolbeNor
 			}
 
 			var cb = CookNotification.SetContentText(Html.FromHtml(text))
-				.SetStyle(new NotificationCompat.BigTextStyle().BigText((Java.Lang.ICharSequence)Html.FromHtml(text)).SetBigContentTitle(_notificationTitle));
+				.SetStyle(new NotificationCompat.BigTextStyle().BigText(Html.FromHtml(text)).SetBigContentTitle(_notificationTitle));
 
 			if (_showActionButtons)
 			{
