@@ -290,11 +290,11 @@ namespace DM_Control
       {
         newTargetT = (float)Math.Min(newTargetT, lockedTargetTemp + TEMP_TARGET_CHANGE_MAX);
         newTargetT = (float)Math.Max(newTargetT, lockedTargetTemp - TEMP_TARGET_CHANGE_MAX);
-        limitedTargetT = (float)Math.Max(newTargetT, TEMP_TARGET_MIN);
+        limitedTargetT = Math.Max(newTargetT, TEMP_TARGET_MIN);
       }
       else
       {
-        limitedTargetT = (float)Math.Max(newTargetT, TEMP_TARGET_MIN);
+        limitedTargetT = Math.Max(newTargetT, TEMP_TARGET_MIN);
         // limit target temperature inside threshold when cooking is in progress
         lockedTargetTemp = limitedTargetT;
       }
@@ -452,7 +452,7 @@ namespace DM_Control
     {
       stateBeforeOffline = state;
       timeBeforeOffline = (int)time;
-      tempBeforeOffline = (float)currentTemp;
+      tempBeforeOffline = currentTemp;
       // The pause temperature is set to the last reading, and the clock is advanced one sample so
       // that the offline span is counted from the next sample.
       T_pause = currentTemp;

@@ -12,7 +12,7 @@ namespace DM_Control
 		{
 			// Cooking time is credited by weight, not wall time. With sampleInterval 5 and a
 			// weight of 0.5, only 2.5 s are added to elapsedCookingTime.
-			double cookTime = sampleInterval * GetCookWeight((double)currentTemp);
+			double cookTime = sampleInterval * GetCookWeight(currentTemp);
 			elapsedCookingTime += cookTime;
 			if (state == DM_State.Pause)
 			{
@@ -250,11 +250,11 @@ namespace DM_Control
 							// This is the time to fall to the lower band edge at coolGrad, plus
 							// the time from there to TEMP_COOK_START at the off-stove gradient,
 							// weighted by COEFF_COOL_TIME_WHEIGHT_PASSIVE.
-							coolingTime = (double)(targetTemperature - TEMP_TARGET_TOLERANCE - currentTemp) / coolGrad + (TEMP_COOK_START - (targetTemperature - TEMP_TARGET_TOLERANCE)) / (coolGrad * RATIO_GRAD_COOL_ON_OFF_STOVE) * COEFF_COOL_TIME_WHEIGHT_PASSIVE;
+							coolingTime = (targetTemperature - TEMP_TARGET_TOLERANCE - currentTemp) / coolGrad + (TEMP_COOK_START - (targetTemperature - TEMP_TARGET_TOLERANCE)) / (coolGrad * RATIO_GRAD_COOL_ON_OFF_STOVE) * COEFF_COOL_TIME_WHEIGHT_PASSIVE;
 						}
 						else
 						{
-							coolingTime = (double)(TEMP_COOK_START - currentTemp) / (coolGrad * RATIO_GRAD_COOL_ON_OFF_STOVE) * COEFF_COOL_TIME_WHEIGHT_PASSIVE;
+							coolingTime = (TEMP_COOK_START - currentTemp) / (coolGrad * RATIO_GRAD_COOL_ON_OFF_STOVE) * COEFF_COOL_TIME_WHEIGHT_PASSIVE;
 						}
 					}
 					else
@@ -606,7 +606,7 @@ namespace DM_Control
 						}
 					}
 				}
-				weightedCookTime = (double)tim * coefficient; // coefficient is based on a linear aproximation.
+				weightedCookTime = tim * coefficient; // coefficient is based on a linear aproximation.
 			}
 			// The result is truncated toward zero to whole seconds.
 			return (int)weightedCookTime;
