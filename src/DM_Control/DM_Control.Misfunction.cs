@@ -675,7 +675,7 @@ namespace DM_Control
                         {
                             // ORed so that bits from other detectors are kept. The value includes
                             // bit 0x4, which the clearance at 1021 tests.
-                            detectedErrors |= 0x0D; // set misfunction-bit and save it until error displayed on the screen
+                            detectedErrors |= (int)Errorcodes.HEATING_NOT_ON; // set misfunction-bit and save it until error displayed on the screen
                             misfHeatCount = 0f;
                         }
                     }
@@ -733,7 +733,7 @@ namespace DM_Control
                             if (misfDryStartCount > MISF_DRY_START_ACCEPTANCE)
                             {
                                 misfDryStartCount = 0f;
-                                detectedErrors |= 0x12; // set misfunction-bit and save it until error displayed on the screen
+                                detectedErrors |= (int)Errorcodes.DRY_START; // set misfunction-bit and save it until error displayed on the screen
                                 dryDetectionTime = (int)time;
                             }
                             else
@@ -794,11 +794,11 @@ namespace DM_Control
                                 dryDetectionTime = (int)time;
                                 if (cookProcessData.UseSieve)
                                 {
-                                    detectedErrors |= 0x27; // set misfunction-bit and save it until error displayed on the screen
+                                    detectedErrors |= (int)Errorcodes.TEMP_STAGN_BELOW_DRY; // set misfunction-bit and save it until error displayed on the screen
                                 }
                                 else
                                 {
-                                    detectedErrors |= 0x47;
+                                    detectedErrors |= (int)Errorcodes.TEMP_STAGN_BELOW_BURN;
                                 }
                             }
                             else
@@ -821,11 +821,11 @@ namespace DM_Control
                                 dryDetectionTime = (int)time;
                                 if (cookProcessData.UseSieve)
                                 {
-                                    detectedErrors |= 0x87;
+                                    detectedErrors |= (int)Errorcodes.TEMP_STAGN_VALVE_DRY;
                                 }
                                 else
                                 {
-                                    detectedErrors |= 0x107;
+                                    detectedErrors |= (int)Errorcodes.TEMP_STAGN_VALVE_BURN;
                                 }
                             }
                             else
@@ -841,11 +841,11 @@ namespace DM_Control
                                 dryDetectionTime = (int)time;
                                 if (cookProcessData.UseSieve)
                                 {
-                                    detectedErrors |= 0x207;
+                                    detectedErrors |= (int)Errorcodes.TEMP_STAGN_ABOVE_DRY;
                                 }
                                 else
                                 {
-                                    detectedErrors |= 0x407;
+                                    detectedErrors |= (int)Errorcodes.TEMP_STAGN_ABOVE_BURN;
                                 }
                             }
                             else
@@ -907,33 +907,33 @@ namespace DM_Control
                                 {
                                     if (cookProcessData.UseSieve)
                                     {
-                                        detectedErrors |= 0x27; // set misfunction-bit and save it until error displayed on the screen
+                                        detectedErrors |= (int)Errorcodes.TEMP_STAGN_BELOW_DRY; // set misfunction-bit and save it until error displayed on the screen
                                     }
                                     else
                                     {
-                                        detectedErrors |= 0x47;
+                                        detectedErrors |= (int)Errorcodes.TEMP_STAGN_BELOW_BURN;
                                     }
                                 }
                                 else if (currentTemp < boilLimitHigh) // closed pot with pressure valve
                                 {
                                     if (cookProcessData.UseSieve)
                                     {
-                                        detectedErrors |= 0x87;
+                                        detectedErrors |= (int)Errorcodes.TEMP_STAGN_VALVE_DRY;
                                     }
                                     else
                                     {
-                                        detectedErrors |= 0x107;
+                                        detectedErrors |= (int)Errorcodes.TEMP_STAGN_VALVE_BURN;
                                     }
                                 }
                                 else // first open pressure valve
                                 {
                                     if (cookProcessData.UseSieve)
                                     {
-                                        detectedErrors |= 0x207;
+                                        detectedErrors |= (int)Errorcodes.TEMP_STAGN_ABOVE_DRY;
                                     }
                                     else
                                     {
-                                        detectedErrors |= 0x407;
+                                        detectedErrors |= (int)Errorcodes.TEMP_STAGN_ABOVE_BURN;
                                     }
                                 }
                             }
@@ -964,11 +964,11 @@ namespace DM_Control
                                     dryDetectionTime = (int)time;
                                     if (cookProcessData.UseSieve)
                                     {
-                                        detectedErrors |= 0x87; // set misfunction-bit and save it until error displayed on the screen
+                                        detectedErrors |= (int)Errorcodes.TEMP_STAGN_VALVE_DRY; // set misfunction-bit and save it until error displayed on the screen
                                     }
                                     else
                                     {
-                                        detectedErrors |= 0x107;
+                                        detectedErrors |= (int)Errorcodes.TEMP_STAGN_VALVE_BURN;
                                     }
                                 }
                                 else
@@ -1037,7 +1037,7 @@ namespace DM_Control
                                 misfLidOpenCount = 0;
                                 // This is a plain assignment rather than an OR, so any other
                                 // pending bits are replaced by the lid-opening value alone.
-                                detectedErrors = 0x1000;
+                                detectedErrors = (int)Errorcodes.LID_OPEN;
 
                                 tempBeforeOpening = currentTemp; // save the current temperature to perform reaction when lid is finally closed !! remind it due to display
                                 gradientBeforeOpening = currentGrad; // save the current gradient value for faster reaction after lid closing
@@ -1108,13 +1108,13 @@ namespace DM_Control
             }
 
             // valve close early (warning)
-            if ((processedErrors & 0x800) == 0)         // an alert for corresponding blocked situation was already given
+            if ((processedErrors & (int)Errorcodes.VALVE_EARLY) == 0)         // an alert for corresponding blocked situation was already given
             {
                 // additional conditions
                 if (currentTemp > boilLimitHigh && T_valveClose < boilLimitLow && upperTempLimit >= boilTemp + TEMP_OFFSET_VALVE_CLOSE_WARN && state != DM_State.Pause)
                 {
                     // hint the user to open valve for quick release
-                    detectedErrors |= 0x800; // val 2048 leads to misconception with SAW cooling error
+                    detectedErrors |= (int)Errorcodes.VALVE_EARLY; // val 2048 leads to misconception with SAW cooling error
                     // due to pause states some last illegal situations are possible if we have paused / restarted errorneous open/close processes
                 }
             }
@@ -1125,11 +1125,11 @@ namespace DM_Control
                 if (errorProcessingFlag)
                 {
                     // clear the detected errors if normal power behavior is given and heating screen still displayed
-                    int faults = detectedErrors & 0xfffc;
+                    int faults = detectedErrors & (int)Errorcodes.MASK_ERRORKIND;
                     // faults has the two lowest bits masked off by 0xfffc. Bit 0x4 therefore
                     // stands for the value set at 608, and 0x12 reduces to 0x10 for the dry-start
                     // value set at 659.
-                    if ((faults & 0x4L) != 0) // no temperature increase after intent to heat-up
+                    if ((faults & (int)Errorcodes.GENERIC_STAGNATION) != 0) // no temperature increase after intent to heat-up
                     {
                         // The gradient must exceed twice GRAD_MISF_NO_GROWTH before the no-growth
                         // error is withdrawn.
@@ -1143,7 +1143,7 @@ namespace DM_Control
                             NotifyErrorMessage(detectedErrors);
                         }
                     }
-                    else if ((faults & 0x12L) != 0) // dry missing water or starting heat-up
+                    else if ((faults & (int)Errorcodes.DRY_START) != 0) // dry missing water or starting heat-up
                     {
                         // A negative count is the sentinel written at 652. It means the dry-start
                         // search has ended, so the error is dropped.
@@ -1177,7 +1177,7 @@ namespace DM_Control
                 switch (errToHandle)
                 {
                     // special error that can be completely handled here (immediate action, no prevention)
-                    case 0x1000: // lid opening
+                    case (int)Errorcodes.LID_OPEN: // lid opening
                         // ORing with zero leaves processedErrors unchanged, so lid opening is
                         // never marked as processed and can be raised again on the next opening.
                         processedErrors |= 0;
@@ -1192,7 +1192,7 @@ namespace DM_Control
                         break;
 
                     // special cases with no acknowledge request, error eliminates itself
-                    case 0x800: // valve close early }-special misfunction behaviour default 
+                    case (int)Errorcodes.VALVE_EARLY: // valve close early }-special misfunction behaviour default 
                         errorProcessingFlag = false;
                         detectedErrors = 0; // clear error event to prevent repeating
                         // The flag keeps the warning alive after detectedErrors is cleared, until
@@ -1247,7 +1247,7 @@ namespace DM_Control
                 valveEarlyFlag = false;
                 // Marking 0x800 as processed blocks the mask at 1003, so the valve-early warning
                 // is given only once per process.
-                processedErrors |= 0x800; // do not repeat anymore
+                processedErrors |= (int)Errorcodes.VALVE_EARLY; // do not repeat anymore
 
                 // reset display informations within state
                 infoMessage = CreateOrdinaryMessageEventArgs(UserMessages.NoMessage); // important display informations have been in the meanwhile cleared

@@ -146,7 +146,7 @@ namespace DM_Control {
           // The tolerance is scaled per food. Readings at or below TEMP_RANGE_MIN count half, so a
           // cold start takes twice as long to flag no heat-up.
           if (misfHeatCount >= MISF_HEAT_ACCEPTANCE * misfToleranceFood) {
-            detectedErrors |= 13;
+            detectedErrors |= (int)Errorcodes.HEATING_NOT_ON;
             misfHeatCount = 0.0f;
           } else {
             if (currentTemp <= TEMP_RANGE_MIN) {
@@ -183,8 +183,8 @@ namespace DM_Control {
 
               // The error code depends on the region and on whether a sieve is used; each pair
               // sets the same low bits.
-              if (cookProcessData.UseSieve) detectedErrors |= 39;
-              else detectedErrors |= 71;
+              if (cookProcessData.UseSieve) detectedErrors |= (int)Errorcodes.TEMP_STAGN_BELOW_DRY;
+              else detectedErrors |= (int)Errorcodes.TEMP_STAGN_BELOW_BURN;
             } else {
               if (time > dryDetectionTime + TIME_RECOVER_AFTER_DRY) misfStagnationCount += 1.0f;
             }
@@ -194,8 +194,8 @@ namespace DM_Control {
               misfStagnationCount = 0f;
               dryDetectionTime = (int) time;
 
-              if (cookProcessData.UseSieve) detectedErrors |= 135;
-              else detectedErrors |= 263;
+              if (cookProcessData.UseSieve) detectedErrors |= (int)Errorcodes.TEMP_STAGN_VALVE_DRY;
+              else detectedErrors |= (int)Errorcodes.TEMP_STAGN_VALVE_BURN;
             } else {
               misfStagnationCount += 1.0f;
             }
@@ -205,8 +205,8 @@ namespace DM_Control {
               misfStagnationCount = 0f;
               dryDetectionTime = (int) time;
 
-              if (cookProcessData.UseSieve) detectedErrors |= 519;
-              else detectedErrors |= 1031;
+              if (cookProcessData.UseSieve) detectedErrors |= (int)Errorcodes.TEMP_STAGN_ABOVE_DRY;
+              else detectedErrors |= (int)Errorcodes.TEMP_STAGN_ABOVE_BURN;
             } else {
               misfStagnationCount += 1.0f; /* wait until a defined stagnation time limit has been exceeded */
             }
@@ -240,8 +240,8 @@ namespace DM_Control {
             if (misfStagnationCount >= MISF_STAGNATION_ACCEPTANCE_SIMMER) {
               misfStagnationCount = 0.0f;
               dryDetectionTime = (int) time;
-              if (cookProcessData.UseSieve) detectedErrors |= 519;
-              else detectedErrors |= 1031;
+              if (cookProcessData.UseSieve) detectedErrors |= (int)Errorcodes.TEMP_STAGN_ABOVE_DRY;
+              else detectedErrors |= (int)Errorcodes.TEMP_STAGN_ABOVE_BURN;
             } else {
               misfStagnationCount += 1.0f;
             }
@@ -261,8 +261,8 @@ namespace DM_Control {
               //do not wait too long if we are close the valve and adaptation is strongly wrong
               misfStagnationCount = 0.0f;
               dryDetectionTime = (int) time;
-              if (cookProcessData.UseSieve) detectedErrors |= 135;
-              else detectedErrors |= 263;
+              if (cookProcessData.UseSieve) detectedErrors |= (int)Errorcodes.TEMP_STAGN_VALVE_DRY;
+              else detectedErrors |= (int)Errorcodes.TEMP_STAGN_VALVE_BURN;
             } else {
               // Away from the target, stagnation counts ten times faster than near it, where a
               // flat gradient is expected.
@@ -308,7 +308,7 @@ namespace DM_Control {
               misfLidOpenCount = 0;
               // This assigns instead of ORing, so the lid-open code replaces any other pending
               // error bits.
-              detectedErrors = 4096;
+              detectedErrors = (int)Errorcodes.LID_OPEN;
               tempBeforeOpening = currentTemp;
               gradientBeforeOpening = currentGrad;
             }
@@ -353,7 +353,7 @@ namespace DM_Control {
                 misfLidOpenCount = 0;
                 tempBeforeOpening = currentTemp;
                 gradientBeforeOpening = currentGrad;
-                detectedErrors = 4096;
+                detectedErrors = (int)Errorcodes.LID_OPEN;
               } else misfLidOpenCount++;
           }
           else {
@@ -365,12 +365,12 @@ namespace DM_Control {
       //Misfunction evaluation in Pause Mode
       //------------------------------------
       //check valve opening in pause mode (3720)
-      if ((processedErrors & 2048) == 0) {
+      if ((processedErrors & (int)Errorcodes.VALVE_EARLY) == 0) {
         // Reported only once: the 2048 check is skipped after processedErrors holds that bit.
         if (currentTemp > boilLimitHigh && T_valveClose < boilLimitLow &&
             /* too close for opening -> error */
             upperTempLimit >= boilTemp + TEMP_OFFSET_VALVE_CLOSE_WARN && state != DM_State.Pause) {
-          detectedErrors |= 2048; /* if valve close temperature is too low, you have to expect, that an error appears because of
+          detectedErrors |= (int)Errorcodes.VALVE_EARLY; /* if valve close temperature is too low, you have to expect, that an error appears because of
                                    * hot steam with a temperature of more than 130°C
                                    */
         }
@@ -381,8 +381,8 @@ namespace DM_Control {
       if ((state == DM_State.Heating) || (state == DM_State.LowPowerControl)) {
         if (errorProcessingFlag) {
           // The mask drops bits 0 and 1 before the buffered error is tested.
-          var bufferedError = detectedErrors & 65532;
-          if ((bufferedError & 4) != 0) {
+          var bufferedError = detectedErrors & (int)Errorcodes.MASK_ERRORKIND;
+          if ((bufferedError & (int)Errorcodes.GENERIC_STAGNATION) != 0) {
             // A clear rise, twice the no-growth gradient, clears the no-heat-up error and notifies
             // code 0.
             if (currentGrad > GRAD_MISF_NO_GROWTH * 2) {
@@ -390,7 +390,7 @@ namespace DM_Control {
               errorProcessingFlag = false;
               NotifyErrorMessage(detectedErrors);
             }
-          } else if ((bufferedError & 18) != 0) {
+          } else if ((bufferedError & (int)Errorcodes.DRY_START) != 0) {
             if (misfDryStartCount < 0.0f) {
               detectedErrors = 0;
               errorProcessingFlag = false;
