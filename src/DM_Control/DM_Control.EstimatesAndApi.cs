@@ -304,7 +304,7 @@ namespace DM_Control
       {
         // The fixed cook weight doubles for every 10 degrees the tolerance-reduced target lies
         // below TEMP_COOK_WEIGHT_FIXED.
-        cookWeightFixed = Math.Pow(2, (TEMP_COOK_WEIGHT_FIXED - (targetTemperature - TEMP_TARGET_TOLERANCE)) / 10);
+        cookWeightFixed = Math.Pow(2, (TEMP_COOK_WEIGHT_FIXED - (targetTemperature - TEMP_TARGET_TOLERANCE)) / TEMP_STEP_COOK_WEIGHT_DOUBLE);
       }
       else
       {
@@ -534,10 +534,10 @@ namespace DM_Control
       // Message IDs up to 999 are status, up to 9999 alerts, up to 99999 commands and up to 100999
       // connection messages. Higher IDs and negative-cast values stay Undefined only when they are
       // above 100999.
-      if ((int)messageID <= 999) messageKind = UserMessageKind.Status;
-      else if ((int)messageID <= 9999) messageKind = UserMessageKind.Alert;
-      else if ((int)messageID <= 99999) messageKind = UserMessageKind.Command;
-      else if ((int)messageID <= 100999) messageKind = UserMessageKind.Connection;
+      if ((int)messageID <= (int)UserMessageKind.Status) messageKind = UserMessageKind.Status;
+      else if ((int)messageID <= (int)UserMessageKind.Alert) messageKind = UserMessageKind.Alert;
+      else if ((int)messageID <= (int)UserMessageKind.Command) messageKind = UserMessageKind.Command;
+      else if ((int)messageID <= (int)UserMessageKind.Connection) messageKind = UserMessageKind.Connection;
       return (messageKind);
     }
     /// <summary>
@@ -853,7 +853,7 @@ namespace DM_Control
       {
         // The message ID 120 is the displayed valve-closed message. Pressing the button then
         // acknowledges the error; otherwise it marks the error for detection.
-        if (messageToDisplay.MessageID == 120)     // valve closed message displayed
+        if (messageToDisplay.MessageID == (int)UserMessages.ValveEarly)     // valve closed message displayed
         {
           processedErrors |= (int)MisfuncCodes.BitVentEarlyClosed;
           valveEarlyFlag = false;

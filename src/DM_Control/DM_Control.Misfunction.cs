@@ -998,7 +998,7 @@ namespace DM_Control
 
             // lid opening detection (only in valid heating phases, cooking end, pause) - only available before error channel is set
             // due to simplicity lid opening before the very first heating start is detected (thanks to dish effects this should be Ok. Otherwise, mask the area with state max-heating power)
-            if (time >= (errorProcessingTimeout + ERROR_PROCESSING_TIMEOUT_THRESHOLD) && (int)state < 71 && !errorProcessingFlag)
+            if (time >= (errorProcessingTimeout + ERROR_PROCESSING_TIMEOUT_THRESHOLD) && state < DM_State.SteamingEnter && !errorProcessingFlag)
             {
                 // lid opening at lower temperatures - falling temperature as misfunction trigger
                 if (currentTemp < boilLimitHigh) // open pressure valve (tolerance +-1°C)
@@ -1241,7 +1241,7 @@ namespace DM_Control
             }
 
             // error clearance handling (repending error)----------------------------------
-            if (valveEarlyFlag && (short)state >= 55 && currentGrad < 0)
+            if (valveEarlyFlag && state >= DM_State.PowerOffControl && currentGrad < 0)
             {
                 // finally reset alert
                 valveEarlyFlag = false;
