@@ -5,7 +5,7 @@ namespace DM_Control
   public partial class DM_Control
   {
     /// <summary>Estimates the cooling time from current temperature, consedering steam behaviour.</summary>
-    /// <param name="steamStartT">Arg comment.</param>
+    /// <param name="steamStartT">Temperature the cooling starts from.</param>
     protected int TotCookTime_estimateCooling(double steamStartT, double calcCoolGrad, double remCookTime)
     {
       int coolTime;
@@ -220,9 +220,9 @@ namespace DM_Control
       }
     }
     /// <summary>
-    /// ManageCookRatio.
+    /// Manages the progress indication of cooking.
     /// </summary>
-    /// <param name="remTime">Time.</param>
+    /// <param name="remTime">Remaining cook time in seconds.</param>
     protected void ManageCookRatio(double remTime)
     {
       // ManageCookRatio manages the progress indication of cooking.
@@ -277,8 +277,8 @@ namespace DM_Control
           break;
       }
     }
-    /// <summary>SetTargetTemperature.</summary>
-    /// <param name="newTargetT">Arg comment.</param>
+    /// <summary>Sets the target temperature within its limits and derives the temperature band, cook weight and cooling from it.</summary>
+    /// <param name="newTargetT">Requested target temperature in °C.</param>
     protected float SetTargetTemperature(float newTargetT)
     {
       float prevTargetT = targetTemperature;
@@ -432,7 +432,7 @@ namespace DM_Control
       misfDryStartCount = 0;
     }
     /// <summary>Stretch temperature range for temperatures > 100C, in order to display precise time estimation for target temperatures above 100C.Target temp values will appear close to 100% ,for example 130C appears as about 90%. This is done by _display_ of target temperatures only- values used for control remain the belongig temperatures..</summary>
-    /// <param name="tempIn">Arg comment.</param>
+    /// <param name="tempIn">Measured temperature in °C.</param>
     protected float ExtrapolateTemperature(float tempIn)
     {
       const float TEMP_00 = 100;
@@ -541,7 +541,7 @@ namespace DM_Control
       return (messageKind);
     }
     /// <summary>
-    /// Version.
+    /// Controller version text, with the app version once that is set.
     /// </summary>
     public string Version
     {
@@ -559,7 +559,7 @@ namespace DM_Control
       set { appVersion = value; }
     }
     /// <summary>
-    /// PowerLevels.
+    /// Number of power levels of the stove; setting it recalculates the derived levels.
     /// </summary>
     public int PowerLevels
     {
@@ -571,7 +571,7 @@ namespace DM_Control
       }
     }
     /// <summary>
-    /// IsRunning.
+    /// Whether control has been started and not ended.
     /// </summary>
     public bool IsRunning
     {
@@ -652,7 +652,7 @@ namespace DM_Control
       ProcessData = cpd;
       return EstimateTotalCookTime_min();
     }
-    /// <summary>MyStoveSettings.</summary>
+    /// <summary>Settings of the stove; only those of this controller's stove kind are accepted.</summary>
     public virtual StoveSettings MyStoveSettings
     {
       get { return myStoveSettings; }
@@ -672,7 +672,7 @@ namespace DM_Control
         }
       }
     }
-    /// <summary>HeightAboveSeaLevel_m.</summary>
+    /// <summary>Height above sea level in metres; setting it also sets the air pressure.</summary>
     public int HeightAboveSeaLevel_m
     {
       get { return heightAboveSeaLevel_m; }
@@ -683,7 +683,7 @@ namespace DM_Control
         airPressure_mbar = (int)(1013.25 * Math.Exp(-heightAboveSeaLevel_m / 7990d));
       }
     }
-    /// <summary>AirPressure_mbar.</summary>
+    /// <summary>Air pressure in mbar; setting it also sets the height above sea level.</summary>
     public int AirPressure_mbar
     {
       get { return airPressure_mbar; }
@@ -716,7 +716,7 @@ namespace DM_Control
         food_mass = GetPotVolume_l() * (int)cookProcessData.FoodAmount / 100 * cookProcessData.VolumeFactor;
       }
     }
-    /// <summary>TemperatureSettingMax.</summary>
+    /// <summary>Highest target temperature that can be set now.</summary>
     public int TemperatureSettingMax
     {
       get
@@ -732,7 +732,7 @@ namespace DM_Control
       }
       set { }
     }
-    /// <summary>TemperatureSettingMin.</summary>
+    /// <summary>Lowest target temperature that can be set now.</summary>
     public int TemperatureSettingMin
     {
       get
@@ -748,7 +748,7 @@ namespace DM_Control
       }
     }
     /// <summary>
-    /// CurrentGradient.
+    /// Temperature gradient of the last sample in °C/s.
     /// </summary>
     public double CurrentGradient
     {
@@ -756,15 +756,15 @@ namespace DM_Control
       set { }
     }
     /// <summary>
-    /// RSSI_Value.
+    /// Signal strength of the last reading in dBm.
     /// </summary>
     public int RSSI_Value
     {
       get { return rssi_value; }
     }
     /// <summary>Change of cooking behaviour.</summary>
-    /// <param name="coolingBehaviour">Arg comment.</param>
-    /// <param name="setSelection">Arg comment.</param>
+    /// <param name="coolingBehaviour">Cooling to apply.</param>
+    /// <param name="setSelection">True to keep it as the user's choice.</param>
     public void SetCoolingBehaviour(Cooling coolingBehaviour, bool setSelection)
     {
       if (setSelection)
@@ -798,8 +798,8 @@ namespace DM_Control
       // way.
       if (state > DM_State.Ready) ResetCookRatio();
     }
-    /// <summary>SetCookingTime.</summary>
-    /// <param name="cookTime_min">Arg comment.</param>
+    /// <summary>Sets the cook time; while steaming, enough time left restarts control from Init.</summary>
+    /// <param name="cookTime_min">Cook time in minutes.</param>
     public void SetCookingTime(float cookTime_min)
     {
       cookProcessData.CookTime_min = cookTime_min;
@@ -818,28 +818,28 @@ namespace DM_Control
         }
       }
     }
-    /// <summary>SetCookingTemperature.</summary>
-    /// <param name="cookTemp_C">Arg comment.</param>
+    /// <summary>Sets the target temperature.</summary>
+    /// <param name="cookTemp_C">Target temperature in °C.</param>
     public void SetCookingTemperature(int cookTemp_C)
     {
       SetTargetTemperature(cookTemp_C);
     }
-    /// <summary>SetFoodkind.</summary>
+    /// <summary>Sets the food kind.</summary>
     /// <returns>Usesieve field of processdata was cleared..</returns>
-    /// <param name="foodKind">Arg comment.</param>
+    /// <param name="foodKind">Kind of food.</param>
     public bool SetFoodkind(FoodKind foodKind)
     {
       return cookProcessData.SetFoodkind(foodKind);
     }
-    /// <summary>SetUseSieve.</summary>
+    /// <summary>Sets whether a sieve is used.</summary>
     /// <returns>Foodkind field of processdata was cleared..</returns>
-    /// <param name="useSieve">Arg comment.</param>
+    /// <param name="useSieve">True when a sieve is used.</param>
     public FoodKind? SetUseSieve(bool useSieve)
     {
       return cookProcessData.SetUseSieve(useSieve);
     }
     /// <summary>Changes total cooking time if amount of food is changed in procession mode.</summary>
-    /// <param name="fillGrade">Arg comment.</param>
+    /// <param name="fillGrade">Filling of the pot.</param>
     public void SetFoodAmount(PotFilling fillGrade)
     {
       cookProcessData.FoodAmount = fillGrade;
@@ -891,8 +891,8 @@ namespace DM_Control
       }
     }
     /// <summary>ErrorFeedback from UI.</summary>
-    /// <param name="errorID">Arg comment.</param>
-    /// <param name="userChoice">Arg comment.</param>
+    /// <param name="errorID">Error code the user answered.</param>
+    /// <param name="userChoice">Whether the error was solved or the cook pauses.</param>
     public void ErrorFeedback(int errorID, ErrorHandling userChoice)
     {
       if (userChoice == ErrorHandling.SOLVED)
@@ -972,8 +972,8 @@ namespace DM_Control
       ErrorHandler();
     }
     /// <summary>Main control loop for BLE version of the controller.Call every defined control period cycle to receive control commands.</summary>
-    /// <param name="tempIn">Arg comment.</param>
-    /// <param name="timestamp">Arg comment.</param>
+    /// <param name="tempIn">Temperature reading in °C.</param>
+    /// <param name="timestamp">Time of the reading in seconds.</param>
     public void ControlLoopSupervision(float tempIn, double timestamp, bool isConnected)
     {
       double lostTime;
@@ -1147,7 +1147,7 @@ namespace DM_Control
       }
     }
     /// <summary>Set signal strength (RSSI value from BLE).Range: Max -41dBm, Min -105dBm.</summary>
-    /// <param name="signalStrength">Arg comment.</param>
+    /// <param name="signalStrength">RSSI in dBm.</param>
     public void SignalStrength(float signalStrength)
     {
       if (signalStrength > RSSI_GOOD)
@@ -1173,7 +1173,7 @@ namespace DM_Control
       steamTimer.ChangeDefaultPrediction(alertTime);
       rssi_value = (int)signalStrength;
     }
-    /// <summary>ConnectionLost.</summary>
+    /// <summary>Sets the signal strength to that of a lost connection.</summary>
     public void ConnectionLost()
     {
       SignalStrength(RSSI_DISCONNECTED);

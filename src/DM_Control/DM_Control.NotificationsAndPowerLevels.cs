@@ -593,9 +593,9 @@ namespace DM_Control
         /// <summary>
         /// Gets power level step for a user action
         /// </summary>
-        /// <param name="action"></param>
-        /// <param name="execute"></param>
-        /// <returns></returns>
+        /// <param name="action">One of the ACTION_USER_* codes.</param>
+        /// <param name="execute">True to record the action as taken.</param>
+        /// <returns>Size of the step, without its sign.</returns>
         protected int GetPowerLevelStep(sbyte action, bool execute)
         {
             // Returns the step size without its sign, so the caller has to know the direction from
@@ -717,7 +717,7 @@ namespace DM_Control
         /// <summary>
         /// Gets heat up after overshoot. Uses parameters of food kind default settings
         /// </summary>
-        /// <returns></returns>
+        /// <returns>Power level to reduce to.</returns>
         protected virtual int GetReduceLevel()
         {
             int reduceLevel = 0;
@@ -776,7 +776,7 @@ namespace DM_Control
         /// <summary>
         /// Checks if boost should be used
         /// </summary>
-        /// <returns></returns>
+        /// <returns>True when boost is to be used.</returns>
         protected bool UseBoost()
         {
             if (myStoveSettings != null && cookProcessData != null)
@@ -799,8 +799,8 @@ namespace DM_Control
         /// <summary>
         /// Decides if turn off temperature is reached.
         /// </summary>
-        /// <param name="remTime"></param>
-        /// <returns></returns>
+        /// <param name="remTime">Remaining cook time in seconds.</param>
+        /// <returns>True to turn off directly.</returns>
         protected virtual bool GetTurnOffDirectly(double remTime)
         {
             bool DOTURN_OFF_DIRECTLY = false;

@@ -249,7 +249,6 @@ namespace DM_Control
 		/// Returns the number of actual available points for 
 		/// regression computation.
 		/// </summary>
-		/// <returns></returns>
 		public int GetNumOfRegressionPoints()
 		{
 			// Equal front and end are taken as a full buffer, returning MAX_N_POINTS, once a
@@ -263,7 +262,6 @@ namespace DM_Control
 		/// <summary>
 		/// Gets the last estimated gradient.
 		/// </summary>
-		/// <returns></returns>
 		public double GetLastEstimation()
 		{
 			return b[1];
@@ -272,7 +270,6 @@ namespace DM_Control
 		/// <summary>
 		/// Gets the variance of the last estimation.
 		/// </summary>
-		/// <returns></returns>
 		public double GetVariance()
 		{
 			return oldVar;
@@ -327,7 +324,7 @@ namespace DM_Control
 		/// This function calculates the variance of the values given in the
 		/// array.
 		/// </summary>
-		/// <param name="values"></param>
+		/// <param name="values">Values to take the variance of.</param>
 		/// <returns>the variance</returns>
 		private double CalculateVariance(double[] values)
 		{

@@ -224,7 +224,6 @@ namespace DM_Control
 		/// <summary>
 		/// Gets whether the cooling has been started every.
 		/// </summary>
-		/// <returns></returns>
 		public bool IsStarted()
 		{
 			return !firstExecution;

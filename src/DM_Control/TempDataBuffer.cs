@@ -241,7 +241,6 @@ namespace DM_Control
 		/// This function extrapolates by using Least square estimators for current temperature value
 		/// and temperature gradient.
 		/// </summary>
-		/// <returns></returns>
 		private double EstimateNewTemperature(DateTime currentTime)
 		{
 			// ::aktuelle temperatur abschätzen
@@ -280,7 +279,7 @@ namespace DM_Control
 		/// <summary>
 		/// Callback function for the connection lost alarm.
 		/// </summary>
-		/// <param name="sender"></param>
+		/// <param name="sender">Timer state, not used.</param>
         private void ConnectionLost(Object sender)
         {
             // Only cleared by the next real reading.

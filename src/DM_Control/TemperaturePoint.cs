@@ -27,7 +27,6 @@ namespace DM_Control
 		/// <summary>
 		/// property for the temperature in degrees Celsius.
 		/// </summary>
-		/// <value>The temp.</value>
 		public double Temp
 		{
 			// Plain field access; the value is neither clamped nor unit-converted.
@@ -38,7 +37,6 @@ namespace DM_Control
 		/// <summary>
 		/// Property for the Time of thig temperature point.
 		/// </summary>
-		/// <value>The time.</value>
 		public double Time
 		{
 			get { return time; }
