@@ -674,7 +674,7 @@ namespace DM_Control
                         else
                         {
                             // ORed so that bits from other detectors are kept. The value includes
-                            // bit 0x4, which the clearance at 1021 tests.
+                            // bit 0x4, which the clearance at the end of this method tests.
                             detectedErrors |= (int)Errorcodes.HEATING_NOT_ON; // set misfunction-bit and save it until error displayed on the screen
                             misfHeatCount = 0f;
                         }
@@ -724,8 +724,8 @@ namespace DM_Control
                         {
                             // The large negative value stops further dry-start detection. The
                             // count cannot climb back above MISF_DRY_START_ACCEPTANCE unless it is
-                            // reset at 682 after a cooling gradient. The check at 1035 also reads
-                            // it as "search completed".
+                            // reset below after a cooling gradient. The clearance at the end of this
+                            // method also reads it as "search completed".
                             misfDryStartCount = -1000000; // just search once
                         }
                         else
@@ -1126,9 +1126,9 @@ namespace DM_Control
                 {
                     // clear the detected errors if normal power behavior is given and heating screen still displayed
                     int faults = detectedErrors & (int)Errorcodes.MASK_ERRORKIND;
-                    // faults has the two lowest bits masked off by 0xfffc. Bit 0x4 therefore
-                    // stands for the value set at 608, and 0x12 reduces to 0x10 for the dry-start
-                    // value set at 659.
+                    // faults has the two lowest bits masked off by 0xfffc. Bit 0x4 is set by the
+                    // no-heat-up code and by every stagnation code, and 0x12 reduces to 0x10 for
+                    // the dry-start code.
                     if ((faults & (int)Errorcodes.GENERIC_STAGNATION) != 0) // no temperature increase after intent to heat-up
                     {
                         // The gradient must exceed twice GRAD_MISF_NO_GROWTH before the no-growth
@@ -1145,7 +1145,7 @@ namespace DM_Control
                     }
                     else if ((faults & (int)Errorcodes.DRY_START) != 0) // dry missing water or starting heat-up
                     {
-                        // A negative count is the sentinel written at 652. It means the dry-start
+                        // A negative count is the sentinel written by the dry-start check. It means the dry-start
                         // search has ended, so the error is dropped.
                         if (misfDryStartCount < 0) // search for a short temperature peak is completed
                         {
@@ -1245,7 +1245,7 @@ namespace DM_Control
             {
                 // finally reset alert
                 valveEarlyFlag = false;
-                // Marking 0x800 as processed blocks the mask at 1003, so the valve-early warning
+                // Marking 0x800 as processed blocks the valve-early check above, so the warning
                 // is given only once per process.
                 processedErrors |= (int)Errorcodes.VALVE_EARLY; // do not repeat anymore
 

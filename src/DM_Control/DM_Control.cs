@@ -604,9 +604,9 @@ namespace DM_Control
             // high level at T_boil - 3, so LOW must stay larger than HIGH.
             TEMP_OFFSET_VALVE_CL_LOW = 6;
             TEMP_OFFSET_VALVE_CL_HIGH = 3;
-            // Linear regression of boiling temperature over pressure, y = 62.195·x - 86.347; at x
-            // = 1.0 this gives 62.195 - 86.347 + ... only the pair together is meaningful, so
-            // change both or neither.
+            // Linear regression of boiling temperature over log10 of the pressure in mbar, y =
+            // 62.195·x - 86.347; at 1013.25 mbar this gives about 100.6. Only the pair together
+            // is meaningful, so change both or neither.
             COEFF_PRESSURE_BOIL_TEMP = 62.195;
             OFFSET_PRESSURE_BOIL_TEMP = -86.347;
             // Deliberately large initial minimum gradient so the first heating prediction is
