@@ -1034,7 +1034,7 @@ namespace DM_Control
           // if offline too long assume unrecoverable error
           // make prediction when max. offline time length would be exceeded be examination of temperature data during online time
           // amount of higher-indication later is limited to the above calculated time
-          double pt = tempIn;     // predictedTemperature
+          double predictedTemp = tempIn;
           // Clamped at zero so that an overrun cook time cannot produce a negative offline
           // allowance.
           double elapsedRemaining = Math.Max((cookProcessData.CookTime_min * 60f) - elapsedCookingTime, 0);
@@ -1045,31 +1045,31 @@ namespace DM_Control
               {
                 if (tempIn < boilLimitLow)
                 {
-                  pt = boilLimitLow;
+                  predictedTemp = boilLimitLow;
                 }
                 else
                 {
                   if (tempIn > boilLimitHigh && tempIn < (targetTemperature - TEMP_TARGET_TOLERANCE))
                   {
-                    pt = targetTemperature - TEMP_TARGET_TOLERANCE;
+                    predictedTemp = targetTemperature - TEMP_TARGET_TOLERANCE;
                   }
                 }
               }
               else
               {
-                pt = targetTemperature - 2 * TEMP_TARGET_TOLERANCE;
+                predictedTemp = targetTemperature - 2 * TEMP_TARGET_TOLERANCE;
               }
               break;
             case DM_State.LowPowerControl:
               if ((currentGrad > 0) && (tempIn < targetTemperature))
               {
-                pt = targetTemperature + TEMP_TARGET_TOLERANCE;
+                predictedTemp = targetTemperature + TEMP_TARGET_TOLERANCE;
               }
               else
               {
                 if (currentGrad < 0)
                 {
-                  pt = targetTemperature - 2 * TEMP_TARGET_TOLERANCE + TEMP_TOO_LOW_OFFSET;
+                  predictedTemp = targetTemperature - 2 * TEMP_TARGET_TOLERANCE + TEMP_TOO_LOW_OFFSET;
                 }
               }
               break;
@@ -1082,20 +1082,20 @@ namespace DM_Control
                   switch (cookProcessData.CoolingBehaviour)
                   {
                     case Cooling.passive:
-                      pt = targetTemperature - (2 * TEMP_TARGET_TOLERANCE);
+                      predictedTemp = targetTemperature - (2 * TEMP_TARGET_TOLERANCE);
                       break;
                     case Cooling.slow:
-                      pt = CalcSteamTemp(elapsedRemaining, tempIn, currentGrad);
+                      predictedTemp = CalcSteamTemp(elapsedRemaining, tempIn, currentGrad);
                       break;
                     default:
-                      pt = 0;
+                      predictedTemp = 0;
                       break;
                   }
                 }
                 else
                 {
                   // cooking can fit into remaining time, hence high cooling rate is not needed, OK
-                  pt = targetTemperature - (2 * TEMP_TARGET_TOLERANCE) + TEMP_TOO_LOW_OFFSET;
+                  predictedTemp = targetTemperature - (2 * TEMP_TARGET_TOLERANCE) + TEMP_TOO_LOW_OFFSET;
                 }
               }
               break;
@@ -1103,13 +1103,13 @@ namespace DM_Control
               if (cookProcessData.CoolingBehaviour == Cooling.passive)
               {
                 //predicted temperaute loop entering boilLimitHigh happens quite fast
-                pt = boilLimitHigh;
+                predictedTemp = boilLimitHigh;
               }
               break;
           }
           // time to target temperature regarding cooling speed; none when it is reached already,
           // whatever the gradient (a zero one right after reconnecting would give 0 / 0)
-          double timeDiff = pt == tempIn ? 0 : (pt - tempIn) / currentGrad / FACTOR_OFFLINE_SAFETY;
+          double timeDiff = predictedTemp == tempIn ? 0 : (predictedTemp - tempIn) / currentGrad / FACTOR_OFFLINE_SAFETY;
           // and regarding remaining time of cooking process
           timeDiff = Math.Min(timeDiff, elapsedRemaining / FACTOR_OFFLINE_SAFETY);
           // The tolerated offline time is clamped after the safety division. A zero gradient gives

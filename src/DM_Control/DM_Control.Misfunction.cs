@@ -51,13 +51,13 @@ namespace DM_Control
         {
             // Temperatures are converted to kelvin with +273 for the fourth-power law. Only the
             // side and top area count, and the bottom is left out.
-            float powerWithhole = (float)((GetPotSideArea_m2() + GetPotTopArea_m2()) * STEFAN_BOLTZMANN_CONST * EPSILON_RADIATION
+            float radiationLoss_W = (float)((GetPotSideArea_m2() + GetPotTopArea_m2()) * STEFAN_BOLTZMANN_CONST * EPSILON_RADIATION
             * (Math.Pow(temp + 273f, 4) - Math.Pow(TEMP_AMBIENT + 273f, 4)));
 
             // Convection is linear in the temperature difference. Below ambient, both terms turn
             // negative and mean heat gain.
-            float powerLossWithhole = (float)((GetPotSideArea_m2() + GetPotTopArea_m2()) * ALPHA_CONVECTION * (temp - TEMP_AMBIENT));
-            return powerWithhole + powerLossWithhole;
+            float convectionLoss_W = (float)((GetPotSideArea_m2() + GetPotTopArea_m2()) * ALPHA_CONVECTION * (temp - TEMP_AMBIENT));
+            return radiationLoss_W + convectionLoss_W;
         }
         /// <summary>
         /// Calculates the approximate food heat capacity.

@@ -803,7 +803,7 @@ namespace DM_Control
         /// <returns>True to turn off directly.</returns>
         protected virtual bool GetTurnOffDirectly(double remTime)
         {
-            bool DOTURN_OFF_DIRECTLY = false;
+            bool turnOffDirectly = false;
 
             // Turns off directly only while the temperature is still rising and RATIO_MASS_GRAD /
             // meanHeatingGradient * powerFactor is longer than the remaining time plus
@@ -812,10 +812,10 @@ namespace DM_Control
             if (currentGrad > 0 // is temperature still rising
                 && RATIO_MASS_GRAD / meanHeatingGradient * powerFactor > remTime + TIME_COOLING_BIG_MARGIN)// will cooking restart again if set off a little earlier
             {
-                DOTURN_OFF_DIRECTLY = true;
+                turnOffDirectly = true;
             }
 
-            return DOTURN_OFF_DIRECTLY;
+            return turnOffDirectly;
         }
     }
 }

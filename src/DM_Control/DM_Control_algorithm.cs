@@ -486,18 +486,18 @@ namespace DM_Control
 			// inside the band, coefficient is 1 and the result equals tim.
 			if (weightedCookTime == 0.0)
 			{
-				double maximum;
-				double fixedWeight;
+				double fixedWeightTemp;
+				double zeroWeightTemp;
 				// These are the curve breakpoints that match the curve chosen by GetCookWeight.
 				if (this.targetTemperature - 2.0f * TEMP_TARGET_TOLERANCE < TEMP_THRESHOLD_LOW_COOK)
 				{
-					maximum = this.targetTemperature - 2.0f * TEMP_TARGET_TOLERANCE;
-					fixedWeight = TEMP_LOW_COOK_WEIGHT_ZERO;
+					fixedWeightTemp = this.targetTemperature - 2.0f * TEMP_TARGET_TOLERANCE;
+					zeroWeightTemp = TEMP_LOW_COOK_WEIGHT_ZERO;
 				}
 				else
 				{
-					maximum = TEMP_COOK_WEIGHT_FIXED;
-					fixedWeight = TEMP_COOK_WEIGHT_ZERO;
+					fixedWeightTemp = TEMP_COOK_WEIGHT_FIXED;
+					zeroWeightTemp = TEMP_COOK_WEIGHT_ZERO;
 				}
 
 				double coefficient = 0; //It is avpproach "time at nominal temperature".
@@ -509,16 +509,16 @@ namespace DM_Control
 						if (endT < this.targetTemperature - TEMP_TARGET_TOLERANCE)
 						{
 							coefficient += (2.0 * TEMP_TARGET_TOLERANCE) / (startT - endT);
-							if (endT < maximum)
+							if (endT < fixedWeightTemp)
 							{
-								coefficient += ((this.targetTemperature - TEMP_TARGET_TOLERANCE - maximum) / (startT - endT)) * ((1.0 + cookWeightFixed) / 2.0);
-								if (endT < fixedWeight)
+								coefficient += ((this.targetTemperature - TEMP_TARGET_TOLERANCE - fixedWeightTemp) / (startT - endT)) * ((1.0 + cookWeightFixed) / 2.0);
+								if (endT < zeroWeightTemp)
 								{
-									coefficient += ((maximum - fixedWeight) / (startT - endT)) * (cookWeightFixed / 2.0);
+									coefficient += ((fixedWeightTemp - zeroWeightTemp) / (startT - endT)) * (cookWeightFixed / 2.0);
 								}
 								else
 								{
-									coefficient += ((maximum - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
+									coefficient += ((fixedWeightTemp - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
 								}
 							}
 							else
@@ -543,16 +543,16 @@ namespace DM_Control
 						if (endT < this.targetTemperature - TEMP_TARGET_TOLERANCE)
 						{
 							coefficient = (startT - (this.targetTemperature - TEMP_TARGET_TOLERANCE)) / (startT - endT);
-							if (endT < maximum)
+							if (endT < fixedWeightTemp)
 							{
-								coefficient += ((this.targetTemperature - TEMP_TARGET_TOLERANCE - maximum) / (startT - endT)) * ((1.0 + cookWeightFixed) / 2.0);
-								if (endT < fixedWeight)
+								coefficient += ((this.targetTemperature - TEMP_TARGET_TOLERANCE - fixedWeightTemp) / (startT - endT)) * ((1.0 + cookWeightFixed) / 2.0);
+								if (endT < zeroWeightTemp)
 								{
-									coefficient += ((maximum - fixedWeight) / (startT - endT)) * (cookWeightFixed / 2.0);
+									coefficient += ((fixedWeightTemp - zeroWeightTemp) / (startT - endT)) * (cookWeightFixed / 2.0);
 								}
 								else
 								{
-									coefficient += ((maximum - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
+									coefficient += ((fixedWeightTemp - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
 								}
 							}
 							else
@@ -567,18 +567,18 @@ namespace DM_Control
 					}
 					else
 					{
-						if (startT > maximum)
+						if (startT > fixedWeightTemp)
 						{
-							if (endT < maximum)
+							if (endT < fixedWeightTemp)
 							{
-								coefficient = ((startT - maximum) / (startT - endT)) * ((GetCookWeight(startT) + cookWeightFixed) / 2.0);
-								if (endT < fixedWeight)
+								coefficient = ((startT - fixedWeightTemp) / (startT - endT)) * ((GetCookWeight(startT) + cookWeightFixed) / 2.0);
+								if (endT < zeroWeightTemp)
 								{
-									coefficient += ((maximum - fixedWeight) / (startT - endT)) * (cookWeightFixed / 2.0);
+									coefficient += ((fixedWeightTemp - zeroWeightTemp) / (startT - endT)) * (cookWeightFixed / 2.0);
 								}
 								else
 								{
-									coefficient += ((maximum - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
+									coefficient += ((fixedWeightTemp - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
 								}
 							}
 							else
@@ -588,11 +588,11 @@ namespace DM_Control
 						}
 						else
 						{
-							if (startT > fixedWeight)
+							if (startT > zeroWeightTemp)
 							{
-								if (endT < fixedWeight)
+								if (endT < zeroWeightTemp)
 								{
-									coefficient = ((startT - fixedWeight) / (startT - endT)) * (GetCookWeight(startT) / 2.0);
+									coefficient = ((startT - zeroWeightTemp) / (startT - endT)) * (GetCookWeight(startT) / 2.0);
 								}
 								else
 								{
