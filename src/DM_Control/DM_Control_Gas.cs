@@ -321,16 +321,16 @@ namespace DM_Control {
         } else {
           /* (upperTempLimit) critical area */
           /* control if we have fallen and steaming has started - rule 6/7 */
-          var phase1 = false;
+          var powerOffCase = false;
           // In power-off states the temperature is falling anyway, so steaming is judged from the
           // gradient against the mean cooling gradient, not from a single-step fall.
           if (state == DM_State.PowerOffEnter || state == DM_State.PowerOffTransient ||
               state == DM_State.PowerOffControl || state == DM_State.OffTheStove) {
-            phase1 = true;
+            powerOffCase = true;
           }
 
-          if ((!phase1 && currentTemp < prevTemp - TEMP_FALL_STEAMING) ||
-              (phase1 && currentGrad < RATIO_GRAD_COOL_STEAM * meanCoolingGradient) ||
+          if ((!powerOffCase && currentTemp < prevTemp - TEMP_FALL_STEAMING) ||
+              (powerOffCase && currentGrad < RATIO_GRAD_COOL_STEAM * meanCoolingGradient) ||
               currentTemp < prevTemp - TEMP_FALL_SURE_STEAMING) {
             /* possible opening/closing - do the final steaming test */
             if (misfLidOpenCount >= MISF_LID_OPEN_ACCEPTANCE || currentTemp < prevTemp - TEMP_FALL_SURE_STEAMING)
