@@ -20,7 +20,7 @@ namespace DM_Control
         public DM_State State = DM_State.Undefined;
         public int TotTime = 0;
         public int HeatTime = 0;
-        public int CookingT = 0;
+        public int CookTime = 0;
         public int SteamTime = 0;
         public int InteractionTime = 0;
         public int Percent = 0;
@@ -36,7 +36,7 @@ namespace DM_Control
             // Commas are replaced by dots so decimal values written under a comma-decimal culture
             // stay readable; this also turns any comma inside the message texts into a dot.
             return ("" + Time + ";" + Temp + ";" + TempController + ";" + Gradient + ";" + State + ";" + TotTime + ";" + HeatTime + ";"
-                        + CookingT + ";" + SteamTime + ";" + InteractionTime + ";" + Percent + ";" + Rssi + ";" + Message + ";" + Error
+                        + CookTime + ";" + SteamTime + ";" + InteractionTime + ";" + Percent + ";" + Rssi + ";" + Message + ";" + Error
                         + ";" + Connection).Replace(',', '.');
         }
     }
@@ -55,7 +55,7 @@ namespace DM_Control
 
         private static CookLogger _instance = new CookLogger();
 
-        private string _current = null;
+        private string _cookLog = null;
         private string _tempLog = null;
         StreamWriter cookStream;
         StreamWriter tempStream;
@@ -71,8 +71,8 @@ namespace DM_Control
         private object lockTemp = new object();
 
         /// <summary>
-        /// Passed as the row flag of WriteLine2TempLog: false puts a BLE reading in the third
-        /// column, true puts a trigger reading in the second.
+        /// Passed as the isTriggerValue flag of WriteLine2TempLog: false puts a BLE reading in
+        /// the third column, true puts a trigger reading in the second.
         /// </summary>
         private readonly bool IS_BLE_VALUE = false;
         private readonly bool IS_TRIGGER_VALUE = true;
@@ -120,7 +120,7 @@ namespace DM_Control
                 // DateTime "s" format contains ':', which is replaced because it is not allowed in
                 // Android file names; both files get the same stamp only if the clock does not
                 // tick between the two calls.
-                _current = nameWithoutExtension + "_" + DateTime.Now.ToString("s").Replace(":", "_") + "_cooklog.csv";
+                _cookLog = nameWithoutExtension + "_" + DateTime.Now.ToString("s").Replace(":", "_") + "_cooklog.csv";
                 _tempLog = nameWithoutExtension + "_" + DateTime.Now.ToString("s").Replace(":", "_") + "_tempLog.csv";
             } else
             {
@@ -136,7 +136,7 @@ namespace DM_Control
 
         public void StartNew(string basePath)
         {
-            _current = basePath + Path.DirectorySeparatorChar + DateTime.Now.ToString("s").Replace(":", "_") + "_cooklog.csv";
+            _cookLog = basePath + Path.DirectorySeparatorChar + DateTime.Now.ToString("s").Replace(":", "_") + "_cooklog.csv";
             _tempLog = basePath + Path.DirectorySeparatorChar + DateTime.Now.ToString("s").Replace(":", "_") + "_tempLog.csv";
 
             _logStarted = false;
@@ -197,7 +197,7 @@ namespace DM_Control
         private void WriteCookLog(string s)
         {
             lock (lockCook)
-                using (StreamWriter sr = new StreamWriter(_current, true)) sr.WriteLine(s);
+                using (StreamWriter sr = new StreamWriter(_cookLog, true)) sr.WriteLine(s);
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace DM_Control
         /// A seconds value of -1 marks readings taken before the first cook-log row, when no start
         /// time exists yet.
         /// </summary>
-        private void WriteLine2TempLog(float temp, bool row)
+        private void WriteLine2TempLog(float temp, bool isTriggerValue)
         {
             float seconds = _logStarted ? (float)(DateTime.Now.Subtract(_startTime).TotalSeconds) : -1f;
 
@@ -250,7 +250,7 @@ namespace DM_Control
 
             // The empty field keeps trigger and BLE temperatures in separate columns:
             // time;trigger;BLE;foreground.
-            if (row) s += ";" + temp + ";;" + _appIsForeground;
+            if (isTriggerValue) s += ";" + temp + ";;" + _appIsForeground;
             else s += ";;" + temp + ";" + _appIsForeground;
 
             lock (lockTemp)
@@ -296,7 +296,7 @@ namespace DM_Control
 
         private void _controller_CookTimeNotification(object sender, TimeNotificationEventArgs e)
         {
-            _logData.CookingT = e.Time_sec;
+            _logData.CookTime = e.Time_sec;
         }
 
         private void _controller_TotalTimeNotification(object sender, TimeNotificationEventArgs e)
