@@ -38,7 +38,7 @@ namespace DM_Control
         private int countOfflineValues;
         private bool isConnected;
 
-        private double t1;
+        private double estimatorTemp;
 		private double timestamp;
 
 		// least square estimators for gradient and value estimation
@@ -164,13 +164,13 @@ namespace DM_Control
 
         private void StoreBufferedTemperature(Object caller)
         {
-            t1 = inBufferTemp;
+            estimatorTemp = inBufferTemp;
             timestamp = this.inBufferTimestamp;
             lock (lockLSEAccess)
             {
                 // Temperature gradient is fed into the second estimator to track how the gradient
                 // changes.
-                gradEstimator.GetGrad(tempEstimator.GetGrad(t1, timestamp, false), timestamp, false);
+                gradEstimator.GetGrad(tempEstimator.GetGrad(estimatorTemp, timestamp, false), timestamp, false);
             }
         }
 
@@ -254,7 +254,7 @@ namespace DM_Control
 			// Gradient change enters at half weight to limit runaway extrapolation. Example:
 			// gradient 0.1, change 0.02, 2 s gives 0.1+0.02*2*0.5 = 0.12 °C/s.
 			double estimatedGradient = lastGradient + lastGradientChange * deltaTime * GRADIENT_GROWTH_LIMITATION;
-			double estimatedTemp = t1 + estimatedGradient * deltaTime;
+			double estimatedTemp = estimatorTemp + estimatedGradient * deltaTime;
 
 			// the evaluation interval is directly correlated to the sample time
 			// and by so is the estimation loop counter
@@ -266,7 +266,7 @@ namespace DM_Control
                 gradEstimator.GetGrad(estimatedGradient, timestamp, false);
             }
 
-            t1 = estimatedTemp;
+            estimatorTemp = estimatedTemp;
 
 			countOfflineValues++;
 			if (countOfflineValues > MAX_TOLERANCE_OFFLINE_VALUES)
