@@ -527,7 +527,7 @@ namespace DM_Control
       NotifyOrdinaryMessage(messageToDisplay);
     }
     /// <summary>returns the message kind derived from messageID.</summary>
-    /// <param name="messageID">an unsigned integer.</param>
+    /// <param name="messageID">Message to classify.</param>
     protected UserMessageKind GetMessageKind(UserMessages messageID)
     {
       UserMessageKind messageKind = UserMessageKind.Undefined;
@@ -824,14 +824,14 @@ namespace DM_Control
       SetTargetTemperature(cookTemp_C);
     }
     /// <summary>Sets the food kind.</summary>
-    /// <returns>Usesieve field of processdata was cleared..</returns>
+    /// <returns>The sieve setting of the process data after the change.</returns>
     /// <param name="foodKind">Kind of food.</param>
     public bool SetFoodkind(FoodKind foodKind)
     {
       return cookProcessData.SetFoodkind(foodKind);
     }
     /// <summary>Sets whether a sieve is used.</summary>
-    /// <returns>Foodkind field of processdata was cleared..</returns>
+    /// <returns>The food kind of the process data after the change.</returns>
     /// <param name="useSieve">True when a sieve is used.</param>
     public FoodKind? SetUseSieve(bool useSieve)
     {
