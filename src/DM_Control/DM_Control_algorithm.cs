@@ -12,7 +12,7 @@ namespace DM_Control
 		{
 			// Cooking time is credited by weight, not wall time. With sampleInterval 5 and a
 			// weight of 0.5, only 2.5 s are added to elapsedCookingTime.
-			double cookTime = sampleInterval * GetCookWeight((double)currentTemp);
+			double cookTime = sampleInterval * GetCookWeight(currentTemp);
 			elapsedCookingTime += cookTime;
 			if (state == DM_State.Pause)
 			{
@@ -250,11 +250,11 @@ namespace DM_Control
 							// This is the time to fall to the lower band edge at coolGrad, plus
 							// the time from there to TEMP_COOK_START at the off-stove gradient,
 							// weighted by COEFF_COOL_TIME_WHEIGHT_PASSIVE.
-							coolingTime = (double)(targetTemperature - TEMP_TARGET_TOLERANCE - currentTemp) / coolGrad + (TEMP_COOK_START - (targetTemperature - TEMP_TARGET_TOLERANCE)) / (coolGrad * RATIO_GRAD_COOL_ON_OFF_STOVE) * COEFF_COOL_TIME_WHEIGHT_PASSIVE;
+							coolingTime = (targetTemperature - TEMP_TARGET_TOLERANCE - currentTemp) / coolGrad + (TEMP_COOK_START - (targetTemperature - TEMP_TARGET_TOLERANCE)) / (coolGrad * RATIO_GRAD_COOL_ON_OFF_STOVE) * COEFF_COOL_TIME_WHEIGHT_PASSIVE;
 						}
 						else
 						{
-							coolingTime = (double)(TEMP_COOK_START - currentTemp) / (coolGrad * RATIO_GRAD_COOL_ON_OFF_STOVE) * COEFF_COOL_TIME_WHEIGHT_PASSIVE;
+							coolingTime = (TEMP_COOK_START - currentTemp) / (coolGrad * RATIO_GRAD_COOL_ON_OFF_STOVE) * COEFF_COOL_TIME_WHEIGHT_PASSIVE;
 						}
 					}
 					else
@@ -486,18 +486,18 @@ namespace DM_Control
 			// inside the band, coefficient is 1 and the result equals tim.
 			if (weightedCookTime == 0.0)
 			{
-				double maximum;
-				double fixedWeight;
+				double fixedWeightTemp;
+				double zeroWeightTemp;
 				// These are the curve breakpoints that match the curve chosen by GetCookWeight.
 				if (this.targetTemperature - 2.0f * TEMP_TARGET_TOLERANCE < TEMP_THRESHOLD_LOW_COOK)
 				{
-					maximum = this.targetTemperature - 2.0f * TEMP_TARGET_TOLERANCE;
-					fixedWeight = TEMP_LOW_COOK_WEIGHT_ZERO;
+					fixedWeightTemp = this.targetTemperature - 2.0f * TEMP_TARGET_TOLERANCE;
+					zeroWeightTemp = TEMP_LOW_COOK_WEIGHT_ZERO;
 				}
 				else
 				{
-					maximum = TEMP_COOK_WEIGHT_FIXED;
-					fixedWeight = TEMP_COOK_WEIGHT_ZERO;
+					fixedWeightTemp = TEMP_COOK_WEIGHT_FIXED;
+					zeroWeightTemp = TEMP_COOK_WEIGHT_ZERO;
 				}
 
 				double coefficient = 0; //It is avpproach "time at nominal temperature".
@@ -509,16 +509,16 @@ namespace DM_Control
 						if (endT < this.targetTemperature - TEMP_TARGET_TOLERANCE)
 						{
 							coefficient += (2.0 * TEMP_TARGET_TOLERANCE) / (startT - endT);
-							if (endT < maximum)
+							if (endT < fixedWeightTemp)
 							{
-								coefficient += ((this.targetTemperature - TEMP_TARGET_TOLERANCE - maximum) / (startT - endT)) * ((1.0 + cookWeightFixed) / 2.0);
-								if (endT < fixedWeight)
+								coefficient += ((this.targetTemperature - TEMP_TARGET_TOLERANCE - fixedWeightTemp) / (startT - endT)) * ((1.0 + cookWeightFixed) / 2.0);
+								if (endT < zeroWeightTemp)
 								{
-									coefficient += ((maximum - fixedWeight) / (startT - endT)) * (cookWeightFixed / 2.0);
+									coefficient += ((fixedWeightTemp - zeroWeightTemp) / (startT - endT)) * (cookWeightFixed / 2.0);
 								}
 								else
 								{
-									coefficient += ((maximum - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
+									coefficient += ((fixedWeightTemp - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
 								}
 							}
 							else
@@ -543,16 +543,16 @@ namespace DM_Control
 						if (endT < this.targetTemperature - TEMP_TARGET_TOLERANCE)
 						{
 							coefficient = (startT - (this.targetTemperature - TEMP_TARGET_TOLERANCE)) / (startT - endT);
-							if (endT < maximum)
+							if (endT < fixedWeightTemp)
 							{
-								coefficient += ((this.targetTemperature - TEMP_TARGET_TOLERANCE - maximum) / (startT - endT)) * ((1.0 + cookWeightFixed) / 2.0);
-								if (endT < fixedWeight)
+								coefficient += ((this.targetTemperature - TEMP_TARGET_TOLERANCE - fixedWeightTemp) / (startT - endT)) * ((1.0 + cookWeightFixed) / 2.0);
+								if (endT < zeroWeightTemp)
 								{
-									coefficient += ((maximum - fixedWeight) / (startT - endT)) * (cookWeightFixed / 2.0);
+									coefficient += ((fixedWeightTemp - zeroWeightTemp) / (startT - endT)) * (cookWeightFixed / 2.0);
 								}
 								else
 								{
-									coefficient += ((maximum - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
+									coefficient += ((fixedWeightTemp - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
 								}
 							}
 							else
@@ -567,18 +567,18 @@ namespace DM_Control
 					}
 					else
 					{
-						if (startT > maximum)
+						if (startT > fixedWeightTemp)
 						{
-							if (endT < maximum)
+							if (endT < fixedWeightTemp)
 							{
-								coefficient = ((startT - maximum) / (startT - endT)) * ((GetCookWeight(startT) + cookWeightFixed) / 2.0);
-								if (endT < fixedWeight)
+								coefficient = ((startT - fixedWeightTemp) / (startT - endT)) * ((GetCookWeight(startT) + cookWeightFixed) / 2.0);
+								if (endT < zeroWeightTemp)
 								{
-									coefficient += ((maximum - fixedWeight) / (startT - endT)) * (cookWeightFixed / 2.0);
+									coefficient += ((fixedWeightTemp - zeroWeightTemp) / (startT - endT)) * (cookWeightFixed / 2.0);
 								}
 								else
 								{
-									coefficient += ((maximum - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
+									coefficient += ((fixedWeightTemp - endT) / (startT - endT)) * ((cookWeightFixed + GetCookWeight(endT)) / 2.0);
 								}
 							}
 							else
@@ -588,11 +588,11 @@ namespace DM_Control
 						}
 						else
 						{
-							if (startT > fixedWeight)
+							if (startT > zeroWeightTemp)
 							{
-								if (endT < fixedWeight)
+								if (endT < zeroWeightTemp)
 								{
-									coefficient = ((startT - fixedWeight) / (startT - endT)) * (GetCookWeight(startT) / 2.0);
+									coefficient = ((startT - zeroWeightTemp) / (startT - endT)) * (GetCookWeight(startT) / 2.0);
 								}
 								else
 								{
@@ -606,7 +606,7 @@ namespace DM_Control
 						}
 					}
 				}
-				weightedCookTime = (double)tim * coefficient; // coefficient is based on a linear aproximation.
+				weightedCookTime = tim * coefficient; // coefficient is based on a linear aproximation.
 			}
 			// The result is truncated toward zero to whole seconds.
 			return (int)weightedCookTime;

@@ -5,7 +5,7 @@ namespace DM_Control
   public partial class DM_Control
   {
     /// <summary>Estimates the cooling time from current temperature, consedering steam behaviour.</summary>
-    /// <param name="steamStartT">Arg comment.</param>
+    /// <param name="steamStartT">Temperature the cooling starts from.</param>
     protected int TotCookTime_estimateCooling(double steamStartT, double calcCoolGrad, double remCookTime)
     {
       int coolTime;
@@ -220,9 +220,9 @@ namespace DM_Control
       }
     }
     /// <summary>
-    /// ManageCookRatio.
+    /// Manages the progress indication of cooking.
     /// </summary>
-    /// <param name="remTime">Time.</param>
+    /// <param name="remTime">Remaining cook time in seconds.</param>
     protected void ManageCookRatio(double remTime)
     {
       // ManageCookRatio manages the progress indication of cooking.
@@ -277,8 +277,8 @@ namespace DM_Control
           break;
       }
     }
-    /// <summary>SetTargetTemperature.</summary>
-    /// <param name="newTargetT">Arg comment.</param>
+    /// <summary>Sets the target temperature within its limits and derives the temperature band, cook weight and cooling from it.</summary>
+    /// <param name="newTargetT">Requested target temperature in °C.</param>
     protected float SetTargetTemperature(float newTargetT)
     {
       float prevTargetT = targetTemperature;
@@ -290,11 +290,11 @@ namespace DM_Control
       {
         newTargetT = (float)Math.Min(newTargetT, lockedTargetTemp + TEMP_TARGET_CHANGE_MAX);
         newTargetT = (float)Math.Max(newTargetT, lockedTargetTemp - TEMP_TARGET_CHANGE_MAX);
-        limitedTargetT = (float)Math.Max(newTargetT, TEMP_TARGET_MIN);
+        limitedTargetT = Math.Max(newTargetT, TEMP_TARGET_MIN);
       }
       else
       {
-        limitedTargetT = (float)Math.Max(newTargetT, TEMP_TARGET_MIN);
+        limitedTargetT = Math.Max(newTargetT, TEMP_TARGET_MIN);
         // limit target temperature inside threshold when cooking is in progress
         lockedTargetTemp = limitedTargetT;
       }
@@ -304,7 +304,7 @@ namespace DM_Control
       {
         // The fixed cook weight doubles for every 10 degrees the tolerance-reduced target lies
         // below TEMP_COOK_WEIGHT_FIXED.
-        cookWeightFixed = Math.Pow(2, (TEMP_COOK_WEIGHT_FIXED - (targetTemperature - TEMP_TARGET_TOLERANCE)) / 10);
+        cookWeightFixed = Math.Pow(2, (TEMP_COOK_WEIGHT_FIXED - (targetTemperature - TEMP_TARGET_TOLERANCE)) / TEMP_STEP_COOK_WEIGHT_DOUBLE);
       }
       else
       {
@@ -432,7 +432,7 @@ namespace DM_Control
       misfDryStartCount = 0;
     }
     /// <summary>Stretch temperature range for temperatures > 100C, in order to display precise time estimation for target temperatures above 100C.Target temp values will appear close to 100% ,for example 130C appears as about 90%. This is done by _display_ of target temperatures only- values used for control remain the belongig temperatures..</summary>
-    /// <param name="tempIn">Arg comment.</param>
+    /// <param name="tempIn">Measured temperature in °C.</param>
     protected float ExtrapolateTemperature(float tempIn)
     {
       const float TEMP_00 = 100;
@@ -452,7 +452,7 @@ namespace DM_Control
     {
       stateBeforeOffline = state;
       timeBeforeOffline = (int)time;
-      tempBeforeOffline = (float)currentTemp;
+      tempBeforeOffline = currentTemp;
       // The pause temperature is set to the last reading, and the clock is advanced one sample so
       // that the offline span is counted from the next sample.
       T_pause = currentTemp;
@@ -527,21 +527,21 @@ namespace DM_Control
       NotifyOrdinaryMessage(messageToDisplay);
     }
     /// <summary>returns the message kind derived from messageID.</summary>
-    /// <param name="messageID">an unsigned integer.</param>
+    /// <param name="messageID">Message to classify.</param>
     protected UserMessageKind GetMessageKind(UserMessages messageID)
     {
       UserMessageKind messageKind = UserMessageKind.Undefined;
       // Message IDs up to 999 are status, up to 9999 alerts, up to 99999 commands and up to 100999
       // connection messages. Higher IDs and negative-cast values stay Undefined only when they are
       // above 100999.
-      if ((int)messageID <= 999) messageKind = UserMessageKind.Status;
-      else if ((int)messageID <= 9999) messageKind = UserMessageKind.Alert;
-      else if ((int)messageID <= 99999) messageKind = UserMessageKind.Command;
-      else if ((int)messageID <= 100999) messageKind = UserMessageKind.Connection;
+      if ((int)messageID <= (int)UserMessageKind.Status) messageKind = UserMessageKind.Status;
+      else if ((int)messageID <= (int)UserMessageKind.Alert) messageKind = UserMessageKind.Alert;
+      else if ((int)messageID <= (int)UserMessageKind.Command) messageKind = UserMessageKind.Command;
+      else if ((int)messageID <= (int)UserMessageKind.Connection) messageKind = UserMessageKind.Connection;
       return (messageKind);
     }
     /// <summary>
-    /// Version.
+    /// Controller version text, with the app version once that is set.
     /// </summary>
     public string Version
     {
@@ -559,7 +559,7 @@ namespace DM_Control
       set { appVersion = value; }
     }
     /// <summary>
-    /// PowerLevels.
+    /// Number of power levels of the stove; setting it recalculates the derived levels.
     /// </summary>
     public int PowerLevels
     {
@@ -571,7 +571,7 @@ namespace DM_Control
       }
     }
     /// <summary>
-    /// IsRunning.
+    /// Whether control has been started and not ended.
     /// </summary>
     public bool IsRunning
     {
@@ -619,8 +619,7 @@ namespace DM_Control
       // This estimate runs from an assumed ambient temperature, not from the measured one, up to
       // the target minus tolerance. It is meant for planning before cooking starts.
       heatTime = (targetTemperature - TEMP_TARGET_TOLERANCE - TEMP_AMBIENT) / (forecastGradient * powerFactor);
-      TimeSpan est = new TimeSpan(0, 0, (int)heatTime);
-      return (est);
+      return (new TimeSpan(0, 0, (int)heatTime));
     }
     /// <returns>The estimated cook time in seconds.</returns>
     public TimeSpan EstimateCookTime()
@@ -652,7 +651,7 @@ namespace DM_Control
       ProcessData = cpd;
       return EstimateTotalCookTime_min();
     }
-    /// <summary>MyStoveSettings.</summary>
+    /// <summary>Settings of the stove; only those of this controller's stove kind are accepted.</summary>
     public virtual StoveSettings MyStoveSettings
     {
       get { return myStoveSettings; }
@@ -672,7 +671,7 @@ namespace DM_Control
         }
       }
     }
-    /// <summary>HeightAboveSeaLevel_m.</summary>
+    /// <summary>Height above sea level in metres; setting it also sets the air pressure.</summary>
     public int HeightAboveSeaLevel_m
     {
       get { return heightAboveSeaLevel_m; }
@@ -683,7 +682,7 @@ namespace DM_Control
         airPressure_mbar = (int)(1013.25 * Math.Exp(-heightAboveSeaLevel_m / 7990d));
       }
     }
-    /// <summary>AirPressure_mbar.</summary>
+    /// <summary>Air pressure in mbar; setting it also sets the height above sea level.</summary>
     public int AirPressure_mbar
     {
       get { return airPressure_mbar; }
@@ -716,7 +715,7 @@ namespace DM_Control
         food_mass = GetPotVolume_l() * (int)cookProcessData.FoodAmount / 100 * cookProcessData.VolumeFactor;
       }
     }
-    /// <summary>TemperatureSettingMax.</summary>
+    /// <summary>Highest target temperature that can be set now.</summary>
     public int TemperatureSettingMax
     {
       get
@@ -732,7 +731,7 @@ namespace DM_Control
       }
       set { }
     }
-    /// <summary>TemperatureSettingMin.</summary>
+    /// <summary>Lowest target temperature that can be set now.</summary>
     public int TemperatureSettingMin
     {
       get
@@ -748,7 +747,7 @@ namespace DM_Control
       }
     }
     /// <summary>
-    /// CurrentGradient.
+    /// Temperature gradient of the last sample in °C/s.
     /// </summary>
     public double CurrentGradient
     {
@@ -756,15 +755,15 @@ namespace DM_Control
       set { }
     }
     /// <summary>
-    /// RSSI_Value.
+    /// Signal strength of the last reading in dBm.
     /// </summary>
     public int RSSI_Value
     {
       get { return rssi_value; }
     }
     /// <summary>Change of cooking behaviour.</summary>
-    /// <param name="coolingBehaviour">Arg comment.</param>
-    /// <param name="setSelection">Arg comment.</param>
+    /// <param name="coolingBehaviour">Cooling to apply.</param>
+    /// <param name="setSelection">True to keep it as the user's choice.</param>
     public void SetCoolingBehaviour(Cooling coolingBehaviour, bool setSelection)
     {
       if (setSelection)
@@ -798,8 +797,8 @@ namespace DM_Control
       // way.
       if (state > DM_State.Ready) ResetCookRatio();
     }
-    /// <summary>SetCookingTime.</summary>
-    /// <param name="cookTime_min">Arg comment.</param>
+    /// <summary>Sets the cook time; while steaming, enough time left restarts control from Init.</summary>
+    /// <param name="cookTime_min">Cook time in minutes.</param>
     public void SetCookingTime(float cookTime_min)
     {
       cookProcessData.CookTime_min = cookTime_min;
@@ -818,28 +817,28 @@ namespace DM_Control
         }
       }
     }
-    /// <summary>SetCookingTemperature.</summary>
-    /// <param name="cookTemp_C">Arg comment.</param>
+    /// <summary>Sets the target temperature.</summary>
+    /// <param name="cookTemp_C">Target temperature in °C.</param>
     public void SetCookingTemperature(int cookTemp_C)
     {
       SetTargetTemperature(cookTemp_C);
     }
-    /// <summary>SetFoodkind.</summary>
-    /// <returns>Usesieve field of processdata was cleared..</returns>
-    /// <param name="foodKind">Arg comment.</param>
+    /// <summary>Sets the food kind.</summary>
+    /// <returns>The sieve setting of the process data after the change.</returns>
+    /// <param name="foodKind">Kind of food.</param>
     public bool SetFoodkind(FoodKind foodKind)
     {
       return cookProcessData.SetFoodkind(foodKind);
     }
-    /// <summary>SetUseSieve.</summary>
-    /// <returns>Foodkind field of processdata was cleared..</returns>
-    /// <param name="useSieve">Arg comment.</param>
+    /// <summary>Sets whether a sieve is used.</summary>
+    /// <returns>The food kind of the process data after the change.</returns>
+    /// <param name="useSieve">True when a sieve is used.</param>
     public FoodKind? SetUseSieve(bool useSieve)
     {
       return cookProcessData.SetUseSieve(useSieve);
     }
     /// <summary>Changes total cooking time if amount of food is changed in procession mode.</summary>
-    /// <param name="fillGrade">Arg comment.</param>
+    /// <param name="fillGrade">Filling of the pot.</param>
     public void SetFoodAmount(PotFilling fillGrade)
     {
       cookProcessData.FoodAmount = fillGrade;
@@ -853,7 +852,7 @@ namespace DM_Control
       {
         // The message ID 120 is the displayed valve-closed message. Pressing the button then
         // acknowledges the error; otherwise it marks the error for detection.
-        if (messageToDisplay.MessageID == 120)     // valve closed message displayed
+        if (messageToDisplay.MessageID == (int)UserMessages.ValveEarly)     // valve closed message displayed
         {
           processedErrors |= (int)MisfuncCodes.BitVentEarlyClosed;
           valveEarlyFlag = false;
@@ -891,8 +890,8 @@ namespace DM_Control
       }
     }
     /// <summary>ErrorFeedback from UI.</summary>
-    /// <param name="errorID">Arg comment.</param>
-    /// <param name="userChoice">Arg comment.</param>
+    /// <param name="errorID">Error code the user answered.</param>
+    /// <param name="userChoice">Whether the error was solved or the cook pauses.</param>
     public void ErrorFeedback(int errorID, ErrorHandling userChoice)
     {
       if (userChoice == ErrorHandling.SOLVED)
@@ -972,8 +971,8 @@ namespace DM_Control
       ErrorHandler();
     }
     /// <summary>Main control loop for BLE version of the controller.Call every defined control period cycle to receive control commands.</summary>
-    /// <param name="tempIn">Arg comment.</param>
-    /// <param name="timestamp">Arg comment.</param>
+    /// <param name="tempIn">Temperature reading in °C.</param>
+    /// <param name="timestamp">Time of the reading in seconds.</param>
     public void ControlLoopSupervision(float tempIn, double timestamp, bool isConnected)
     {
       double lostTime;
@@ -1034,7 +1033,7 @@ namespace DM_Control
           // if offline too long assume unrecoverable error
           // make prediction when max. offline time length would be exceeded be examination of temperature data during online time
           // amount of higher-indication later is limited to the above calculated time
-          double pt = tempIn;     // predictedTemperature
+          double predictedTemp = tempIn;
           // Clamped at zero so that an overrun cook time cannot produce a negative offline
           // allowance.
           double elapsedRemaining = Math.Max((cookProcessData.CookTime_min * 60f) - elapsedCookingTime, 0);
@@ -1045,31 +1044,31 @@ namespace DM_Control
               {
                 if (tempIn < boilLimitLow)
                 {
-                  pt = boilLimitLow;
+                  predictedTemp = boilLimitLow;
                 }
                 else
                 {
                   if (tempIn > boilLimitHigh && tempIn < (targetTemperature - TEMP_TARGET_TOLERANCE))
                   {
-                    pt = targetTemperature - TEMP_TARGET_TOLERANCE;
+                    predictedTemp = targetTemperature - TEMP_TARGET_TOLERANCE;
                   }
                 }
               }
               else
               {
-                pt = targetTemperature - 2 * TEMP_TARGET_TOLERANCE;
+                predictedTemp = targetTemperature - 2 * TEMP_TARGET_TOLERANCE;
               }
               break;
             case DM_State.LowPowerControl:
               if ((currentGrad > 0) && (tempIn < targetTemperature))
               {
-                pt = targetTemperature + TEMP_TARGET_TOLERANCE;
+                predictedTemp = targetTemperature + TEMP_TARGET_TOLERANCE;
               }
               else
               {
                 if (currentGrad < 0)
                 {
-                  pt = targetTemperature - 2 * TEMP_TARGET_TOLERANCE + TEMP_TOO_LOW_OFFSET;
+                  predictedTemp = targetTemperature - 2 * TEMP_TARGET_TOLERANCE + TEMP_TOO_LOW_OFFSET;
                 }
               }
               break;
@@ -1082,20 +1081,20 @@ namespace DM_Control
                   switch (cookProcessData.CoolingBehaviour)
                   {
                     case Cooling.passive:
-                      pt = targetTemperature - (2 * TEMP_TARGET_TOLERANCE);
+                      predictedTemp = targetTemperature - (2 * TEMP_TARGET_TOLERANCE);
                       break;
                     case Cooling.slow:
-                      pt = CalcSteamTemp(elapsedRemaining, tempIn, currentGrad);
+                      predictedTemp = CalcSteamTemp(elapsedRemaining, tempIn, currentGrad);
                       break;
                     default:
-                      pt = 0;
+                      predictedTemp = 0;
                       break;
                   }
                 }
                 else
                 {
                   // cooking can fit into remaining time, hence high cooling rate is not needed, OK
-                  pt = targetTemperature - (2 * TEMP_TARGET_TOLERANCE) + TEMP_TOO_LOW_OFFSET;
+                  predictedTemp = targetTemperature - (2 * TEMP_TARGET_TOLERANCE) + TEMP_TOO_LOW_OFFSET;
                 }
               }
               break;
@@ -1103,13 +1102,13 @@ namespace DM_Control
               if (cookProcessData.CoolingBehaviour == Cooling.passive)
               {
                 //predicted temperaute loop entering boilLimitHigh happens quite fast
-                pt = boilLimitHigh;
+                predictedTemp = boilLimitHigh;
               }
               break;
           }
           // time to target temperature regarding cooling speed; none when it is reached already,
           // whatever the gradient (a zero one right after reconnecting would give 0 / 0)
-          double timeDiff = pt == tempIn ? 0 : (pt - tempIn) / currentGrad / FACTOR_OFFLINE_SAFETY;
+          double timeDiff = predictedTemp == tempIn ? 0 : (predictedTemp - tempIn) / currentGrad / FACTOR_OFFLINE_SAFETY;
           // and regarding remaining time of cooking process
           timeDiff = Math.Min(timeDiff, elapsedRemaining / FACTOR_OFFLINE_SAFETY);
           // The tolerated offline time is clamped after the safety division. A zero gradient gives
@@ -1147,7 +1146,7 @@ namespace DM_Control
       }
     }
     /// <summary>Set signal strength (RSSI value from BLE).Range: Max -41dBm, Min -105dBm.</summary>
-    /// <param name="signalStrength">Arg comment.</param>
+    /// <param name="signalStrength">RSSI in dBm.</param>
     public void SignalStrength(float signalStrength)
     {
       if (signalStrength > RSSI_GOOD)
@@ -1173,7 +1172,7 @@ namespace DM_Control
       steamTimer.ChangeDefaultPrediction(alertTime);
       rssi_value = (int)signalStrength;
     }
-    /// <summary>ConnectionLost.</summary>
+    /// <summary>Sets the signal strength to that of a lost connection.</summary>
     public void ConnectionLost()
     {
       SignalStrength(RSSI_DISCONNECTED);
