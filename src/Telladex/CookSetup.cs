@@ -48,7 +48,7 @@ namespace Telladex
 							TelladexRepository.Instance.ManualTemperature.SettingChanged += ManualTargetTemperatureChanged;
 							TelladexRepository.Instance.ManualFoodAmount.SettingChanged += ManualFoodAmountChanged;
 							TelladexRepository.Instance.ManualSieve.SettingChanged += ManualUseSieveChanged;
-							TelladexRepository.Instance.ManualSteamRelase.SettingChanged += ManualCoolingBehaviorChanged;
+							TelladexRepository.Instance.ManualSteamRelease.SettingChanged += ManualCoolingBehaviorChanged;
 							TelladexRepository.Instance.ManualFoodKind.SettingChanged += ManualStyleOfFoodChanged;
 						}
 					}
@@ -405,9 +405,9 @@ namespace Telladex
 				{
 					if (UsedToCook && Controller != null && ControllerState.CurrentPhase != CookPhase.COOL)
 					{
-						Controller.SetCoolingBehaviour((DM_Control.Cooling)TelladexRepository.Instance.ManualSteamRelase, true);
+						Controller.SetCoolingBehaviour((DM_Control.Cooling)TelladexRepository.Instance.ManualSteamRelease, true);
 					}
-					SettingChanged.Invoke(this, TelladexRepository.Instance.ManualSteamRelase);
+					SettingChanged.Invoke(this, TelladexRepository.Instance.ManualSteamRelease);
 				}
 
 				private void ManualUseSieveChanged(object sender, KeyValuePair<string, string> s)
@@ -455,7 +455,7 @@ namespace Telladex
 					TelladexRepository.Instance.ManualTemperature.SettingChanged -= ManualTargetTemperatureChanged;
 					TelladexRepository.Instance.ManualFoodAmount.SettingChanged -= ManualFoodAmountChanged;
 					TelladexRepository.Instance.ManualSieve.SettingChanged -= ManualUseSieveChanged;
-					TelladexRepository.Instance.ManualSteamRelase.SettingChanged -= ManualCoolingBehaviorChanged;
+					TelladexRepository.Instance.ManualSteamRelease.SettingChanged -= ManualCoolingBehaviorChanged;
 					TelladexRepository.Instance.ManualFoodKind.SettingChanged -= ManualStyleOfFoodChanged;
 				}
             }

@@ -163,7 +163,7 @@ namespace Telladex.DataAccess
 		public NotifySound Sound { get { return _sound; } }
 		public ManualTemperature ManualTemperature { get { return _temperature; } }
 		public ManualDuration ManualDuration { get { return _duration; } }
-		public ManualSteamRelease ManualSteamRelase { get { return _steamRelease; } }
+		public ManualSteamRelease ManualSteamRelease { get { return _steamRelease; } }
 		public ManualFoodKind ManualFoodKind { get { return _foodKind; } }
 		public ManualSieve ManualSieve { get { return _sieve; } }
 		public ManualFoodAmount ManualFoodAmount { get { return _foodAmount; } }

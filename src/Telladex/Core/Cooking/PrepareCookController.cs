@@ -38,7 +38,7 @@ namespace Telladex.Core.Cooking
             // Predefined.
             data.VolumeFactor = float.Parse(TelladexRepository.Instance.ManualVolumeFactor.Value);
             data.FoodAmount = (PotFilling)TelladexRepository.Instance.ManualFoodAmount;
-            data.CoolingBehaviour = (Cooling)TelladexRepository.Instance.ManualSteamRelase;
+            data.CoolingBehaviour = (Cooling)TelladexRepository.Instance.ManualSteamRelease;
             data.Foodkind = (FoodKind)TelladexRepository.Instance.ManualFoodKind;
             CommonSetup(controller, stoveSettings, data);
         }
