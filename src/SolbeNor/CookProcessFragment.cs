@@ -612,7 +612,7 @@ namespace SolbeNor
         /// <summary>
         /// The interface values below are fixed in this fragment.
         /// </summary>
-        public float CurrentOuputAudioVolume()
+        public float CurrentOutputAudioVolume()
         {
             return 1f;
         }

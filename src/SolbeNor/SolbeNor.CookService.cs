@@ -627,7 +627,7 @@ namespace SolbeNor
 			_cookAbort = true;
 		}
 
-		public float CurrentOuputAudioVolume()
+		public float CurrentOutputAudioVolume()
 		{
 			var am = (AudioManager)GetSystemService(AudioService);
 			// Gives a volume between 0 and 1. For example 5 of 15 gives 0.333.

@@ -72,6 +72,6 @@ namespace Telladex.Core.Cooking
         /// <summary>
         /// Current output volume as reported by the platform.
         /// </summary>
-        float CurrentOuputAudioVolume();
+        float CurrentOutputAudioVolume();
     }
 }

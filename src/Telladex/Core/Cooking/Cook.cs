@@ -397,7 +397,7 @@ namespace Telladex.Core.Cooking
 				CookActive(this, _cookProcessActive);
 
 				if (_cookInstruction != null && (NotifySoundKind)TelladexRepository.Instance.Sound != NotifySoundKind.NO_SOUND) {
-					if (_cookInstruction.CurrentOuputAudioVolume() < 0.5f) {
+					if (_cookInstruction.CurrentOutputAudioVolume() < 0.5f) {
 						_currentPopUp = ActivePopUp.AUDIO_HINT; 
 						_cookInstruction.ShowPopupVolumeSlider(
 							new I18nString(Texts.General.Messages.AudioTooLow, "Die Lautstärke ist niedrig eingestellt. Damit Sie keine Kochanweisungen überhören, sollte die Lautstärke erhöht werden."),
