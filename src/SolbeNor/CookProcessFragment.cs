@@ -552,7 +552,7 @@ namespace SolbeNor
                 Cook.Instance.NotifyPopUpClose();
             }, (index) =>
             {
-                Cook.Instance.NotifyChoosenDeviceName(index);
+                Cook.Instance.NotifyChosenDeviceName(index);
             });
             _dialog.Show(Activity.FragmentManager, "TAG");
         }
@@ -565,13 +565,13 @@ namespace SolbeNor
             {
                 // This callback reports the preselected index, not a newly picked one. The
                 // selection callback below reports the user's choice.
-                Cook.Instance.NotifyChoosenPotSize(preSelect);
+                Cook.Instance.NotifyChosenPotSize(preSelect);
             }, null, () =>
             {
                 Cook.Instance.NotifyPopUpClose();
             }, (index) =>
             {
-                Cook.Instance.NotifyChoosenPotSize(index);
+                Cook.Instance.NotifyChosenPotSize(index);
             });
             _dialog.Show(Activity.FragmentManager, "TAG");
         }

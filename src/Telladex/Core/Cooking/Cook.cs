@@ -325,7 +325,7 @@ namespace Telladex.Core.Cooking
 			}
 		}
 
-		public void NotifyChoosenDeviceName(int listIndex)
+		public void NotifyChosenDeviceName(int listIndex)
 		{
 			if (_currentPopUp == ActivePopUp.BLE_DEVICE_CHOOSE) {
 				_currentPopUp = ActivePopUp.NONE;
@@ -341,7 +341,7 @@ namespace Telladex.Core.Cooking
 			}
 		}
 
-		public void NotifyChoosenPotSize(int listIndex)
+		public void NotifyChosenPotSize(int listIndex)
 		{
 			// BLE_POT_CHOOSE
 			if (_currentPopUp == ActivePopUp.BLE_POT_CHOOSE) {
@@ -570,7 +570,7 @@ namespace Telladex.Core.Cooking
 							_devicesToChoose.Clear();
 
 							// Known devices are listed first and new ones after, so picker index 0
-							// prefers a stored device. NotifyChoosenDeviceName indexes this same
+							// prefers a stored device. NotifyChosenDeviceName indexes this same
 							// list.
 							foreach (BLEDevice dev in TelladexRepository.Instance.DiscoveredDevices) {
 								if (TelladexRepository.Instance.GetStoredBLEDevice(dev.PeripheralIdentifier) != null) {
