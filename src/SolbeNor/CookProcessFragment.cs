@@ -138,7 +138,7 @@ namespace SolbeNor
             {
                 // A tap can only reveal the instruction view if the controller state marks the
                 // instruction as visible. A tap always hides it when it is not Gone.
-                if (PresentedCookItem.Instance.Setup.ControllerState.CurrentInstructionVisbility)
+                if (PresentedCookItem.Instance.Setup.ControllerState.CurrentInstructionVisibility)
                 {
                     _rlInstructionView.Visibility = ViewStates.Visible;
                 }
@@ -223,9 +223,9 @@ namespace SolbeNor
                     InstructionTextWithTrailingImage(presentedCookItemState.CurrentInstructionText, presentedCookItemState.CurrentInstructionTextTrailingIconPath);
                 }
 
-                InstructionVisibility(presentedCookItemState.CurrentInstructionVisbility);
+                InstructionVisibility(presentedCookItemState.CurrentInstructionVisibility);
                 InstructionImage(presentedCookItemState.CurrentInstructionIconPath);
-                ButtonVisibility(presentedCookItemState.CurrentInstructionButtonVisbility);
+                ButtonVisibility(presentedCookItemState.CurrentInstructionButtonVisibility);
                 // Below 40 degrees the heating animation runs instead of the temperature being set
                 // directly.
                 if (presentedCookItemState.CurrentTemperature < 40)
@@ -252,7 +252,7 @@ namespace SolbeNor
                     // cooking starts.
                     presentedCookItemState.CurrentHeatUpTime = PresentedCookItem.Instance.Setup.HeatUpTime;
                     CurrentTemperature(presentedCookItemState.CurrentTemperature, false);
-                    presentedCookItemState.CurrentInstructionVisbility = true;
+                    presentedCookItemState.CurrentInstructionVisibility = true;
                     InstructionVisibility(true);
                 }
                 else
@@ -265,7 +265,7 @@ namespace SolbeNor
                     {
                         InstructionTextWithTrailingImage(presentedCookItemState.CurrentInstructionText, presentedCookItemState.CurrentInstructionTextTrailingIconPath);
                     }
-                    InstructionVisibility(presentedCookItemState.CurrentInstructionVisbility); // afterCookProcess Texts are set after cookprocess is finished and InstructionVisibility=true in ControllerState to preserve the process
+                    InstructionVisibility(presentedCookItemState.CurrentInstructionVisibility); // afterCookProcess Texts are set after cookprocess is finished and InstructionVisibility=true in ControllerState to preserve the process
                     InstructionImage(presentedCookItemState.CurrentInstructionIconPath);
                 }
             }

@@ -489,8 +489,8 @@ namespace Telladex
                 public string CurrentInstructionText { get; set; }
                 public string CurrentInstructionIconPath { get; set; }
                 public string CurrentInstructionTextTrailingIconPath { get; set; }
-                public bool CurrentInstructionVisbility { get; set; }
-                public bool CurrentInstructionButtonVisbility { get; set; }
+                public bool CurrentInstructionVisibility { get; set; }
+                public bool CurrentInstructionButtonVisibility { get; set; }
 			}
         }
     }

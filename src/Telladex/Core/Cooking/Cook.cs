@@ -193,7 +193,7 @@ namespace Telladex.Core.Cooking
 			if (_cookInstruction != null) {
 				_cookInstruction.InstructionVisibility(false);
 				_cookInstruction.ButtonVisibility(false);
-				StoreCurrentInstructions(visibility: false, buttonVisbility: false);
+				StoreCurrentInstructions(visibility: false, buttonVisibility: false);
 			}
 			if (_controller != null) {
 				_controller.ButtonPressed();
@@ -427,14 +427,14 @@ namespace Telladex.Core.Cooking
 			}));
 		}
 
-		private void StoreCurrentInstructions(string text = null, bool? visibility = null, bool? buttonVisbility = null, string iconPath = null, string trailingIconPath = null)
+		private void StoreCurrentInstructions(string text = null, bool? visibility = null, bool? buttonVisibility = null, string iconPath = null, string trailingIconPath = null)
 		{
 			if (text != null)
 				_cookSetup.ControllerState.CurrentInstructionText = text;
 			if (visibility.HasValue)
-				_cookSetup.ControllerState.CurrentInstructionVisbility = visibility.Value;
-			if (buttonVisbility.HasValue)
-				_cookSetup.ControllerState.CurrentInstructionButtonVisbility = buttonVisbility.Value;
+				_cookSetup.ControllerState.CurrentInstructionVisibility = visibility.Value;
+			if (buttonVisibility.HasValue)
+				_cookSetup.ControllerState.CurrentInstructionButtonVisibility = buttonVisibility.Value;
 			if (iconPath != null)
 				_cookSetup.ControllerState.CurrentInstructionIconPath = iconPath;
 			if (trailingIconPath != null)
@@ -679,7 +679,7 @@ namespace Telladex.Core.Cooking
 			bool silentWithButton = true;
 
 			_cookInstruction.ButtonVisibility(om.ShowButton);
-			StoreCurrentInstructions(buttonVisbility: om.ShowButton);
+			StoreCurrentInstructions(buttonVisibility: om.ShowButton);
 
 			// Message ID 0 clears the instruction text. Button visibility above is applied in
 			// every case.
