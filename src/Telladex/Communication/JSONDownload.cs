@@ -62,9 +62,9 @@ namespace Telladex.Communication
         #region CONSTRUCT/ DESTRUCT
         public JSONDownload(string localPath, string localPathTemp, string localPathInitial, string urlBase, string rootFile, string remotePathChildren)
 		{
-			_localPath = AddTrailingDirectorySeperator(localPath);
-			_localPathTemp = AddTrailingDirectorySeperator(localPathTemp);
-            _localPathInitial = AddTrailingDirectorySeperator(localPathInitial);
+			_localPath = AddTrailingDirectorySeparator(localPath);
+			_localPathTemp = AddTrailingDirectorySeparator(localPathTemp);
+            _localPathInitial = AddTrailingDirectorySeparator(localPathInitial);
             _remoteBaseURL = urlBase;
 			// Ensures a single trailing slash so file names can be appended directly. An empty
 			// base URL throws here.
@@ -79,7 +79,7 @@ namespace Telladex.Communication
 				_remotePathChildren = _remotePathChildren.Substring(1, _remotePathChildren.Length - 1);
             
             // Image paths are relative and get appended to the local and temp folders.
-            _localPathImages = AddTrailingDirectorySeperator(CommonConsts.JSON.LOCAL_IMAGES_SUBPATH);
+            _localPathImages = AddTrailingDirectorySeparator(CommonConsts.JSON.LOCAL_IMAGES_SUBPATH);
 
             _loader = new JSONLoader(_localPath, _localPathInitial);
 
@@ -388,12 +388,12 @@ namespace Telladex.Communication
             // Commit JSON files that are newer timestamp, once every download is in
 			foreach (string file in languageFiles)
 			{
-				this.CommitFile(AddTrailingDirectorySeperator(_localPath), AddTrailingDirectorySeperator(_localPathTemp), file);
+				this.CommitFile(AddTrailingDirectorySeparator(_localPath), AddTrailingDirectorySeparator(_localPathTemp), file);
 			}
-            CommitFile(AddTrailingDirectorySeperator(_localPath), AddTrailingDirectorySeperator(_localPathTemp), CommonConsts.JSON.LOCAL_IMAGES_FILENAME);
+            CommitFile(AddTrailingDirectorySeparator(_localPath), AddTrailingDirectorySeparator(_localPathTemp), CommonConsts.JSON.LOCAL_IMAGES_FILENAME);
 			// Image files downloaded into the temp images folder are moved over the live ones,
 			// replacing files with the same name.
-			DirectoryMove(_localPathTemp + _localPathImages, AddTrailingDirectorySeperator(_localPath) + _localPathImages, true);
+			DirectoryMove(_localPathTemp + _localPathImages, AddTrailingDirectorySeparator(_localPath) + _localPathImages, true);
             
 			// Load master db from temp and commit files
 			if (System.IO.File.Exists(_localPathTemp + _rootFile))
@@ -410,7 +410,7 @@ namespace Telladex.Communication
         {
             // Download all image categories - images with timestamp newer than local version
             int categoryCount = 0;
-            string destPath = AddTrailingDirectorySeperator(_localPathTemp + _localPathImages);
+            string destPath = AddTrailingDirectorySeparator(_localPathTemp + _localPathImages);
             if (!Directory.Exists(destPath))
                 Directory.CreateDirectory(destPath);
             foreach (ImageObject imageObject in newImages.Image_Object)
@@ -658,13 +658,13 @@ namespace Telladex.Communication
 		{
 			// The trailing separator keeps a sibling such as "/data/temp2" from passing as inside
 			// "/data/temp".
-			string fullFolder = AddTrailingDirectorySeperator(Path.GetFullPath(folder));
+			string fullFolder = AddTrailingDirectorySeparator(Path.GetFullPath(folder));
 			string fullPath = Path.GetFullPath(folder + fileName);
 			if (!fullPath.StartsWith(fullFolder, StringComparison.Ordinal))
 				throw new JSONDownloadException(JSONDownloadExceptionType.ERROR_FILE_IO);
 		}
 
-		public static string AddTrailingDirectorySeperator(string path)
+		public static string AddTrailingDirectorySeparator(string path)
 		{
 			// Appends the platform separator only when it is missing. An empty path throws.
 			if (path.Substring(path.Length - 1, 1)[0] != System.IO.Path.DirectorySeparatorChar)

@@ -19,8 +19,8 @@ namespace Telladex.DataAccess
 
 		public JSONLoader (string rootPathDownloaded, string rootPathInitial)
 		{
-			_rootPathDownloaded = JSONDownload.AddTrailingDirectorySeperator (rootPathDownloaded);
-			_rootPathInitial = JSONDownload.AddTrailingDirectorySeperator (rootPathInitial);
+			_rootPathDownloaded = JSONDownload.AddTrailingDirectorySeparator (rootPathDownloaded);
+			_rootPathInitial = JSONDownload.AddTrailingDirectorySeparator (rootPathInitial);
 		}
 
 		public class JSONLoaderException : ApplicationException
