@@ -344,7 +344,7 @@ namespace Telladex
                                     DM_Control.PotFilling filling;
                                     if (i.Fillings.TryGetValue((DM_Control.PotSize)TelladexRepository.Instance.Potsize, out filling))
                                     {
-                                        if ((short)filling != CommonConsts.JSON.POT_TO_SMALL_CODE)
+                                        if ((short)filling != CommonConsts.JSON.POT_TOO_SMALL_CODE)
                                         {
                                             possibleList.Add(i.NumberOfPersons);
                                         }

@@ -132,7 +132,7 @@ namespace Telladex.Core
 			/// <summary>
 			/// Negative sentinel, so it cannot collide with a non-negative index or count.
 			/// </summary>
-			public static readonly int POT_TO_SMALL_CODE = -1;
+			public static readonly int POT_TOO_SMALL_CODE = -1;
 		}
 
 		/// <summary>

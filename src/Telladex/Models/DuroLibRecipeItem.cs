@@ -343,7 +343,7 @@ namespace Telladex.Models
                     // Search starts from this code, so it is kept unless some defined filling lies
                     // strictly closer; unparsable text compares as zero because TryParse leaves
                     // the out value at 0.
-                    var bestInt = CommonConsts.JSON.POT_TO_SMALL_CODE;
+                    var bestInt = CommonConsts.JSON.POT_TOO_SMALL_CODE;
                     foreach (var i in bestMatch)
                     {
                         if (Math.Abs(i - intFilling) < Math.Abs(bestInt - intFilling))
