@@ -84,7 +84,7 @@ namespace SolbeNor
         public event EventHandler<BLEEventArgs> BLEDeviceDisconnected;
 
         public event EventHandler<BLEStateEventArgs> BLEStateChange;
-        public event EventHandler<BLECharactersiticEventArgs> BLECharactersticNotification;
+        public event EventHandler<BLECharactersiticEventArgs> BLECharacteristicNotification;
         public event EventHandler<BLERSSIEventArgs> BLERSSIUpdate;  
 
         //Methods
@@ -648,12 +648,12 @@ namespace SolbeNor
                 temp = temp / 10;
 
                 DebugPrinter.WriteLine(DateTime.Now.ToString("O") + ", Temperature: " + temp);
-                if (_manager.BLECharactersticNotification != null)
+                if (_manager.BLECharacteristicNotification != null)
                 {
                     // The flag is only set while a handler is subscribed. With no subscriber the
                     // notification timeout still sees no readings and disconnects.
                     _manager._receivedNotifications = true;
-                    _manager.BLECharactersticNotification(_manager, new BLECharactersiticEventArgs()
+                    _manager.BLECharacteristicNotification(_manager, new BLECharactersiticEventArgs()
                     {
                         Temperature = temp
                     });

@@ -21,7 +21,7 @@ namespace Telladex.Communication
         event EventHandler<BLEEventArgs> BLEDeviceConnected;
         event EventHandler<BLEEventArgs> BLEDeviceDisconnected;
         event EventHandler<BLEStateEventArgs> BLEStateChange;
-        event EventHandler<BLECharactersiticEventArgs> BLECharactersticNotification;
+        event EventHandler<BLECharactersiticEventArgs> BLECharacteristicNotification;
         event EventHandler<BLERSSIEventArgs> BLERSSIUpdate;
     }
 }

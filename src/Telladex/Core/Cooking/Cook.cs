@@ -454,7 +454,7 @@ namespace Telladex.Core.Cooking
 					BLEManager.Instance.BLEDeviceConnected += CookBLEConnected;
 					BLEManager.Instance.BLEDeviceDisconnected += CookBLEDisconnected;
 					BLEManager.Instance.BLEStateChange += CookBLEStateChange;
-					BLEManager.Instance.BLECharactersticNotification += CookBLECharacteristicNotification;
+					BLEManager.Instance.BLECharacteristicNotification += CookBLECharacteristicNotification;
 					BLEManager.Instance.BLERSSIUpdate += CookBLERssiUpdate;
 					_bleHandlersAttached = true;
 				}
@@ -489,7 +489,7 @@ namespace Telladex.Core.Cooking
 				BLEManager.Instance.BLEDeviceDisconnected -= CookBLEDisconnected;
 				BLEManager.Instance.BLEDeviceConnected -= CookBLEConnected;
 				BLEManager.Instance.BLEStateChange -= CookBLEStateChange;
-				BLEManager.Instance.BLECharactersticNotification -= CookBLECharacteristicNotification;
+				BLEManager.Instance.BLECharacteristicNotification -= CookBLECharacteristicNotification;
 				BLEManager.Instance.BLERSSIUpdate -= CookBLERssiUpdate;
 				_bleHandlersAttached = false;
 			}
