@@ -156,13 +156,13 @@ namespace Telladex.Communication
 			}
 
 			// Find current localized JSON content
-			LanguageEntry langRemote = localRoot.Langentries.Find(x => x.Langcode.Equals(langcode));
-            LanguageEntry langLocal = remoteRoot.Langentries.Find(x => x.Langcode.Equals(langcode));
-            if (langRemote == null || langLocal == null)
+			LanguageEntry langLocal = localRoot.Langentries.Find(x => x.Langcode.Equals(langcode));
+            LanguageEntry langRemote = remoteRoot.Langentries.Find(x => x.Langcode.Equals(langcode));
+            if (langLocal == null || langRemote == null)
 				throw new JSONDownloadException(JSONDownloadExceptionType.ERROR_LANGUAGE_NA);
 
 			// Check if the timestamps are newer
-			if (langLocal.Timestamp > langRemote.Timestamp && (DateTime.Now - offset > langLocal.Timestamp))
+			if (langRemote.Timestamp > langLocal.Timestamp && (DateTime.Now - offset > langRemote.Timestamp))
 			{
 				return true;
 			}
@@ -440,17 +440,17 @@ namespace Telladex.Communication
         /// <summary>
         /// The second argument is the remote URL, which is also what the file event reports.
         /// </summary>
-        private async Task DownloadImage(string fullPathToFile, string localRelativePathToFile) {
+        private async Task DownloadImage(string fullPathToFile, string remoteUrl) {
             // Cancellation is checked only between files. The token is not passed to GetAsync, so
             // a running request ends only on completion or the timeout.
             if (_connectionLost || _cancelTokenSource.IsCancellationRequested)
                 throw new JSONDownloadException(JSONDownloadExceptionType.ABORT_REQUESTED);
             if (DownloadProgressFileEvent != null)
             {
-                this.DownloadProgressFileEvent(this, localRelativePathToFile);
+                this.DownloadProgressFileEvent(this, remoteUrl);
             }
             try {
-                HttpResponseMessage downloadResult = await _httpClient.GetAsync(localRelativePathToFile);
+                HttpResponseMessage downloadResult = await _httpClient.GetAsync(remoteUrl);
                 // An error status such as not found is retried like a failed request, not stored.
                 downloadResult.EnsureSuccessStatusCode();
                 // File.Create truncates an existing file, so a partial download replaces the
@@ -472,13 +472,13 @@ namespace Telladex.Communication
 					// Waits 7 seconds before each retry. With 5 retries and the 10-second timeout,
 					// one file can take over a minute before failing.
 					await Task.Delay(7000);
-					await this.DownloadImage(fullPathToFile, localRelativePathToFile); 
+					await this.DownloadImage(fullPathToFile, remoteUrl); 
 				} else
 					throw new JSONDownloadException(JSONDownloadExceptionType.ERROR_MAX_RETRIES_REACHED);
 			}
 		}
 
-		private async Task DownloadJSONFile(string fullPathToFile, string localRelativePathToFile) {												
+		private async Task DownloadJSONFile(string remoteUrl, string localRelativePathToFile) {												
 			if (_connectionLost || _cancelTokenSource.IsCancellationRequested)
 				throw new JSONDownloadException(JSONDownloadExceptionType.ABORT_REQUESTED);
 			// Rejects a name that would resolve outside the temp folder, such as one starting with
@@ -486,10 +486,10 @@ namespace Telladex.Communication
 			EnsureInsideFolder(_localPathTemp, localRelativePathToFile);
 			if (DownloadProgressFileEvent != null)
 			{
-				this.DownloadProgressFileEvent(this, fullPathToFile);
+				this.DownloadProgressFileEvent(this, remoteUrl);
 			}
 			try {
-				HttpResponseMessage downloadResult = await _httpClient.GetAsync(fullPathToFile);
+				HttpResponseMessage downloadResult = await _httpClient.GetAsync(remoteUrl);
 				// An error status such as not found is retried like a failed request, not stored.
 				downloadResult.EnsureSuccessStatusCode();
 				// JSON files are always written into the temp folder, never directly into the live
@@ -510,7 +510,7 @@ namespace Telladex.Communication
 				if (_retries < MAX_RETRIES) {
 					_retries++;
 					await Task.Delay(7000);
-					await this.DownloadJSONFile(fullPathToFile, localRelativePathToFile); 
+					await this.DownloadJSONFile(remoteUrl, localRelativePathToFile); 
 				} else
 					throw new JSONDownloadException(JSONDownloadExceptionType.ERROR_MAX_RETRIES_REACHED);
 			}
@@ -519,9 +519,9 @@ namespace Telladex.Communication
         /// <summary>
         /// Downloads into the temp folder, then parses that saved copy.
         /// </summary>
-        private async Task<T> DownloadJSONFile<T>(string fullPathToFile, string localRelativePathToFile)
+        private async Task<T> DownloadJSONFile<T>(string remoteUrl, string localRelativePathToFile)
         {
-            await DownloadJSONFile (fullPathToFile, localRelativePathToFile);
+            await DownloadJSONFile (remoteUrl, localRelativePathToFile);
             string jsonString = System.IO.File.ReadAllText(_localPathTemp + localRelativePathToFile);
             return Deserialize<T>(jsonString);
         }
