@@ -316,7 +316,7 @@ namespace Telladex.Core
           _headRecipes.Dispose();
           _headRecipes = null;
         }
-        DateTime start1 = DateTime.Now;
+        DateTime start = DateTime.Now;
         try
         {
           _currentLanguage = _loader.LoadLanguage(langcode, _currentBasePath);
@@ -340,21 +340,21 @@ namespace Telladex.Core
           _backgroundImage = this._currentBasePath + CommonConsts.JSON.LOCAL_IMAGES_SUBPATH + Path.DirectorySeparatorChar + backgroundImage;
         }
 
-        string backgroundImage2 = I18n.Texts.SettingGeneric("MA").Pic;
-        if (String.IsNullOrWhiteSpace(backgroundImage2))
+        string backgroundImageManualCooking = I18n.Texts.SettingGeneric("MA").Pic;
+        if (String.IsNullOrWhiteSpace(backgroundImageManualCooking))
         {
           _backgroundImageManualCooking = CommonConsts.Images.TELLADEX;
         }
         else
         {
-          _backgroundImageManualCooking = this._currentBasePath + CommonConsts.JSON.LOCAL_IMAGES_SUBPATH + Path.DirectorySeparatorChar + backgroundImage2;
+          _backgroundImageManualCooking = this._currentBasePath + CommonConsts.JSON.LOCAL_IMAGES_SUBPATH + Path.DirectorySeparatorChar + backgroundImageManualCooking;
         }
 
         // Both heads were nulled above, so these calls rebuild the trees.
         CookTimesHead();
         RecipesHead();
 
-        DebugPrinter.WriteLine("time to deserialize lang: " + (DateTime.Now - start1).TotalMilliseconds);
+        DebugPrinter.WriteLine("time to deserialize lang: " + (DateTime.Now - start).TotalMilliseconds);
       }
 
       return this._currentLanguage;

@@ -563,10 +563,10 @@ namespace Telladex.DataAccess
 						var entry = _listBLEDevice.Where (b => (b.PeripheralIdentifier == dev.PeripheralIdentifier));
 						if (entry.Any ())
 						{
-							BLEDevice Gdev = entry.First ();
+							BLEDevice storedDev = entry.First ();
 							// override peripheral object handle
-							Gdev.PeripheralObject = dev.PeripheralObject;
-							_discoveredDevices.Add (Gdev);
+							storedDev.PeripheralObject = dev.PeripheralObject;
+							_discoveredDevices.Add (storedDev);
 						}
 						else
 						{

@@ -11,11 +11,11 @@ namespace Telladex.Helpers
 	{
 		public static bool Is (DuroLibCookItem c)
 		{
-		    bool f;
+		    bool isFavorite;
 
-		    if (TelladexRepository.Instance.LoadCookItemExtraData(c, out f))
+		    if (TelladexRepository.Instance.LoadCookItemExtraData(c, out isFavorite))
 		    {
-		        return f;
+		        return isFavorite;
 		    }
 
 		    return false;

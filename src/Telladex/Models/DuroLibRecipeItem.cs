@@ -402,10 +402,10 @@ namespace Telladex.Models
                 }
                 else
                 {
-                    float rangeMiddle;
+                    float number;
                     // Plain numbers parse here; ranges such as "1-2" and fractions such as "1 1/2"
                     // fall through to the manual parsing below.
-                    if (!float.TryParse(amount, out rangeMiddle))
+                    if (!float.TryParse(amount, out number))
                     {
                         // Only the ends of each part are trimmed, so a mixed number like "1 1/2"
                         // keeps the space FractionToDouble splits on.
@@ -455,14 +455,14 @@ namespace Telladex.Models
                             }
                         }
                     }
-                    else if (rangeMiddle > 1)
+                    else if (number > 1)
                     {
-                        Min = rangeMiddle;
+                        Min = number;
                         Singular = false;
                     }
                     else
                     {
-                        Min = rangeMiddle;
+                        Min = number;
                         Singular = true;
                     }
                 }

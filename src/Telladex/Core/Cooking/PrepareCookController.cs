@@ -55,14 +55,14 @@ namespace Telladex.Core.Cooking
             CookProcessData data = new CookProcessData();
             data.CookTime_min = (float) setup.Variant.Duration.TotalMinutes;
             data.CookTemp_C = (int)setup.Variant.Temperature;
-            int num;
+            int heatPower;
             // Heat power is only set when the field parses; otherwise it keeps the CookProcessData
             // default.
-            if (int.TryParse(setup.Variant.FoodAdditionalSlide2.AdditionalField2, out num))
-                data.HeatPower_percent = num;
-            float num1;
-            if (float.TryParse(setup.Variant.FoodAdditionalSlide2.AdditionalField5, out num1))
-                data.VolumeFactor = num1;
+            if (int.TryParse(setup.Variant.FoodAdditionalSlide2.AdditionalField2, out heatPower))
+                data.HeatPower_percent = heatPower;
+            float volumeFactor;
+            if (float.TryParse(setup.Variant.FoodAdditionalSlide2.AdditionalField5, out volumeFactor))
+                data.VolumeFactor = volumeFactor;
             else
                 data.VolumeFactor = 0.5f;
             data.FoodAmount = setup.Filling;

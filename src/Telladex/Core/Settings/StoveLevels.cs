@@ -64,20 +64,20 @@ namespace Telladex.Core.Settings
                 if (stoveLevels.Keys.Count > 0)
                     return stoveLevels;
 
-                Dictionary<string, I18nString> stoveLevels2 = new Dictionary<string, I18nString>();
-                stoveLevels2.Add("4", new I18nString("4"));
-                stoveLevels2.Add("5", new I18nString("5"));
-                stoveLevels2.Add("6", new I18nString("6"));
-                stoveLevels2.Add("7", new I18nString("7"));
-                stoveLevels2.Add("8", new I18nString("8"));
-                stoveLevels2.Add("9", new I18nString("9"));
-                stoveLevels2.Add("10", new I18nString("10"));
-                stoveLevels2.Add("11", new I18nString("11"));
-                stoveLevels2.Add("12", new I18nString("12"));
-                stoveLevels2.Add("14", new I18nString("14"));
-                stoveLevels2.Add("16", new I18nString("16"));
-                stoveLevels2.Add("20", new I18nString("20"));
-                return stoveLevels2;
+                Dictionary<string, I18nString> fixedLevels = new Dictionary<string, I18nString>();
+                fixedLevels.Add("4", new I18nString("4"));
+                fixedLevels.Add("5", new I18nString("5"));
+                fixedLevels.Add("6", new I18nString("6"));
+                fixedLevels.Add("7", new I18nString("7"));
+                fixedLevels.Add("8", new I18nString("8"));
+                fixedLevels.Add("9", new I18nString("9"));
+                fixedLevels.Add("10", new I18nString("10"));
+                fixedLevels.Add("11", new I18nString("11"));
+                fixedLevels.Add("12", new I18nString("12"));
+                fixedLevels.Add("14", new I18nString("14"));
+                fixedLevels.Add("16", new I18nString("16"));
+                fixedLevels.Add("20", new I18nString("20"));
+                return fixedLevels;
             }
         }
     }
