@@ -683,7 +683,7 @@ namespace Telladex.Core.Cooking
 
 			// Message ID 0 clears the instruction text. Button visibility above is applied in
 			// every case.
-			if (om.MessageID == 0) {
+			if (om.MessageID == (int)UserMessages.NoMessage) {
 				_currentMessage = "";
 				_cookInstruction.InstructionVisibility(false);
 				StoreCurrentInstructions(visibility: false);
@@ -829,7 +829,7 @@ namespace Telladex.Core.Cooking
 		private void HandleConnectionMessage(object sender, GenericMessageEventArgs gm)
 		{
 			DebugPrinter.WriteLine("HandleConnectionMessage " + gm.MessageID + ": " + CookLogger.LookupConnectionMessages(gm.MessageID) + ", TimeInfo: " + gm.TimeInfo);
-			if (gm.MessageID == 100200) {
+			if (gm.MessageID == (int)ConnectionMessages.Disconnected) {
 				string counterDownMessage;
 				var messageKind = DuroLib.Instance.CurrentLanguage.Messages.Where(x => x.ID == gm.MessageID);
 				if (messageKind.Any()) {
@@ -876,7 +876,7 @@ namespace Telladex.Core.Cooking
 					_lastCountDownSeconds = gm.TimeInfo.Value;
 				}
 			}
-			if (gm.MessageID == 100202) {
+			if (gm.MessageID == (int)ConnectionMessages.Connected) {
 				if (_bleCountDownStarted) {
 					_bleCountDownStarted = false;
 					_cookThermometer.BluetoothCountDownVisibility(false);
@@ -884,7 +884,7 @@ namespace Telladex.Core.Cooking
 					_cookInstruction.PlaySound(CommonConsts.Sounds.CONNECT);
 				}
 			}
-			if (gm.MessageID == 100203) {
+			if (gm.MessageID == (int)ConnectionMessages.SoonOffline) {
 				_cookThermometer.BluetoothCountDownTime(0);
 				_cookSetup.ControllerState.BLECountDownSeconds = 0;
 
@@ -908,7 +908,7 @@ namespace Telladex.Core.Cooking
 			DebugPrinter.WriteLine("HandleErrorMessage: " + CookLogger.LookupErrors(gm.MessageID));
 			// Error 0 clears the state and dismisses an error popup only if one is shown.
 			// _lastValidErrorID keeps the previous code for feedback.
-			if (gm.MessageID == 0) {
+			if (gm.MessageID == (int)Errorcodes.NO_ERROR) {
 				if (_lastErrorID != Errorcodes.NO_ERROR) {
 					if (_currentPopUp == ActivePopUp.COOK_CONTROLLER_ERROR) {
 						_cookInstruction.DismissPopup();
