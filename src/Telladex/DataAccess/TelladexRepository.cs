@@ -188,7 +188,7 @@ namespace Telladex.DataAccess
 			k = _listSavedKeyValues.IndexOf (new KeyValue (CommonConsts.DBKeys.LAST_EXP_ZIP_VERSION));
 			if (k == -1) {
 				// With no stored value, the expansion zip version starts at the default value 33.
-				_lastExpansionZipVersion = new StorableKeyValue(new KeyValuePair<string, string>(CommonConsts.DBKeys.LAST_EXP_ZIP_VERSION, 33.ToString()));
+				_lastExpansionZipVersion = new StorableKeyValue(new KeyValuePair<string, string>(CommonConsts.DBKeys.LAST_EXP_ZIP_VERSION, AndroidConsts.ExpansionVersion.ToString()));
 			} else {
 				_lastExpansionZipVersion = new StorableKeyValue((new KeyValuePair<string, string>(CommonConsts.DBKeys.LAST_EXP_ZIP_VERSION, _listSavedKeyValues[k].Value)));
 			}
@@ -200,7 +200,7 @@ namespace Telladex.DataAccess
 			// expansion file set gets downloaded again.
 			if (useForce) {
 				// for some reason the expansion.zip main version has changed, which requires re-downloading the expansion-file-set
-				_lastExpansionZipVersion.Value = 33.ToString();
+				_lastExpansionZipVersion.Value = AndroidConsts.ExpansionVersion.ToString();
 			}
 
 			// Whether DuroLib is read from the bundled asset or from the downloaded copy decides
