@@ -428,9 +428,8 @@ namespace Telladex.Communication
                         continue;
                 }
 
-                string folderPath = destPath;
-                EnsureInsideFolder(folderPath, imageObject.Filename);
-                await DownloadImage(folderPath + imageObject.Filename, _remoteBaseURL + _remotePathChildren + "Images/" + imageObject.Filename);
+                EnsureInsideFolder(destPath, imageObject.Filename);
+                await DownloadImage(destPath + imageObject.Filename, _remoteBaseURL + _remotePathChildren + "Images/" + imageObject.Filename);
             }
             // The retry budget is shared by all downloads of a run and is reset only here and when
             // a run starts.

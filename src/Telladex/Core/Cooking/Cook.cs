@@ -892,8 +892,7 @@ namespace Telladex.Core.Cooking
 				if (messageKind.Any()) {
 					Message m = messageKind.First();
 					if (!string.IsNullOrWhiteSpace(m.Text)) {
-						string errorWithArt = m.Text;
-						_cookInstruction.ShowPopup(errorWithArt, new I18nString(Texts.General.OK, "OK"), 0);
+						_cookInstruction.ShowPopup(m.Text, new I18nString(Texts.General.OK, "OK"), 0);
 					} 
 				} 
 
