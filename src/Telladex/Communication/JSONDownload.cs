@@ -295,16 +295,16 @@ namespace Telladex.Communication
 				// One progress step per download stage: the root, each language, the images file
 				// and a final step. With 3 languages this is 1 / (1+1+3+1+1+1) = 1/8, so each step
 				// adds 12.5 percent.
-				this._progressIncrement = 1f / (1f + 1f + (float)remoteRoot.Langentries.Count + 1f + 1f + 1f);
+				this._progressIncrement = 1f / (1f + 1f + remoteRoot.Langentries.Count + 1f + 1f + 1f);
 			} else {
 				try {
 					localRoot = _loader.LoadRoot(basePath);
 				} catch (JSONLoader.JSONLoaderException) {
 					// Local db corrupted -> do complete download.
 					downloadMethod = DownloadMethod.COMPLETE;
-					this._progressIncrement = 1f / (1f + 1f + (float)remoteRoot.Langentries.Count + 1f + 1f + 1f);
+					this._progressIncrement = 1f / (1f + 1f + remoteRoot.Langentries.Count + 1f + 1f + 1f);
 				}
-				this._progressIncrement = 1f / (1f + (float)remoteRoot.Langentries.Count + 1f + 1f + 1f);
+				this._progressIncrement = 1f / (1f + remoteRoot.Langentries.Count + 1f + 1f + 1f);
 			}
 			// The root file downloaded above counts as the first completed step.
 			this._progressPrecise += this._progressIncrement;

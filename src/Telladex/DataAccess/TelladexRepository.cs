@@ -519,7 +519,7 @@ namespace Telladex.DataAccess
 			// even if it never changes. It is then registered with the handler below.
 			if (k == -1) {
 				_allowUsageStats = new UsageStats (CommonConsts.DefaultSettings.ALLOW_USAGE_STATS.ToString());
-				_listSavedKeyValues.Add ((KeyValue)(StorableKeyValue)_allowUsageStats);
+				_listSavedKeyValues.Add ((KeyValue)_allowUsageStats);
 			} else {
 				_allowUsageStats = new UsageStats (_listSavedKeyValues[k].Value);
 			}

@@ -16,7 +16,7 @@ namespace Telladex.Core.Settings
     /// <summary>
     /// Value must parse as an integer; a non-numeric value throws FormatException.
     /// </summary>
-    public static implicit operator PotSize (SettingPotSize cmps) { return (PotSize)(short)int.Parse(cmps.Value); }
+    public static implicit operator PotSize (SettingPotSize cmps) { return (PotSize)int.Parse(cmps.Value); }
     #endregion
     #region intern
     public int PreferredAmountOfPersons
