@@ -658,7 +658,6 @@ namespace Telladex.DataAccess
 		/// Gets a stored BLEDevice by its PeripheralIndentifier attribute.
 		/// </summary>
 		/// <returns>The stored BLEDevice. Null if not found.</returns>
-		/// <param name="identifier">Identifier.</param>
 		public BLEDevice GetStoredBLEDevice(string identifier)
 		{
 			// This returns the first stored match, including devices flagged as deleted.
@@ -677,7 +676,6 @@ namespace Telladex.DataAccess
 		/// Gets a found BLEDevice (just) by its PeripheralIndentifier attribute.
 		/// </summary>
 		/// <returns>The found BLEDevice. Null if not found.</returns>
-		/// <param name="identifier">Identifier.</param>
 		public BLEDevice GetDiscoveredBLEDevice(string identifier)
 		{
 			// This only searches devices found since the last scan started.
@@ -696,7 +694,6 @@ namespace Telladex.DataAccess
 		/// Flags a BLEDevice entry as removed. If the device is of interrest, it should be stored again.
 		/// </summary>
 		/// <returns><c>true</c>, if device was found, <c>false</c> otherwise.</returns>
-		/// <param name="pid">Pid.</param>
 		public bool RemoveBLEDevice(string pid)
 		{
 			int index = _listBLEDevice.IndexOf (new BLEDevice(pid));
@@ -716,8 +713,6 @@ namespace Telladex.DataAccess
 		/// Renames a BLEDevice entry.
 		/// </summary>
 		/// <returns><c>true</c>, if BLE device was renamed, <c>false</c> otherwise.</returns>
-		/// <param name="pid">Pid.</param>
-		/// <param name="title">Title.</param>
 		public bool RenameBLEDevice (string pid, string title)
 		{
 			int index = _listBLEDevice.IndexOf (new BLEDevice(pid));
@@ -901,7 +896,6 @@ namespace Telladex.DataAccess
 		/// <summary>
 		/// Gets an enumerator of favorite cook items
 		/// </summary>
-		/// <value>The cook item favorites.</value>
 		public IEnumerator<CookItemExtraData> CookItemFavorites { get { return _listSavedCookItemExtraData.Where (x => x.Favorite == true).GetEnumerator (); } }
 	}
 }

@@ -11,8 +11,6 @@ namespace Telladex.Helpers
         /// <summary>
         /// Gets the ordinary ListOfAnimationQFrames.
         /// </summary>
-        /// <returns>The ordinary list.</returns>
-        /// <param name="path">Path.</param>
         /// <param name="nrOfImages">Nr of image files to contain in list.</param>
         public static List <string> GetOrdinaryList (string path, int nrOfImages)
         {
@@ -30,11 +28,7 @@ namespace Telladex.Helpers
         /// Return a List with specified image paths and adding an option to repeat a specific segment
         /// of the image list (using i for start of repeat).
         /// </summary>
-        /// <returns>The list with repeat.</returns>
-        /// <param name="path">Path.</param>
         /// <param name="nrOfImages">Nr of image files to contain in list.</param>
-        /// <param name="startRepeat">Start repeat.</param>
-        /// <param name="nrOfRepeats">Nr of repeats.</param>
         public static List<string> GetListWithRepeats(string path, int nrOfImages, int startRepeat, int nrOfRepeats)
         {
             List<string> ListOfAnimationQFrames = new List<string>();

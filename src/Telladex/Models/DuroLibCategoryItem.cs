@@ -13,8 +13,6 @@ namespace Telladex.Models
         /// <summary>
         /// This is the default constructor of the class, which sets up the basis of inherited class.
         /// </summary>
-        /// <param name="caption">Caption.</param>
-        /// <param name="iconPath">Icon path.</param>
 		public DuroLibCategoryItem(string caption, string iconPath) :
 			base(string.Empty, caption, iconPath)
 		{

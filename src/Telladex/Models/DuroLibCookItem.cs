@@ -22,9 +22,6 @@ namespace Telladex.Models
         /// This is the default constructor of the class, which sets up the basis of inherited class.
         /// </summary>
         /// <param name="id">The Cook Item ID.</param>
-        /// <param name="caption">Caption.</param>
-        /// <param name="iconPath">Icon path.</param>
-        /// <param name="iconFullPath">Icon full path.</param>
 		public DuroLibCookItem(string id, string caption, string iconPath, string iconFullPath, List <Variant> variants ) :
 			base(id, caption, iconPath)
 		{

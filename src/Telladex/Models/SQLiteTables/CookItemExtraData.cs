@@ -18,7 +18,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Constructor setting the ID.
         /// </summary>
-        /// <param name="id">ID value.</param>
         public CookItemExtraData (string id)
         {
             ID = id;
@@ -27,8 +26,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Constructor setting the ID and the favorite flag.
         /// </summary>
-        /// <param name="id">ID value.</param>
-        /// <param name="fav">Favorite</param>
         public CookItemExtraData (string id, bool fav)
         {
             ID = id;
@@ -42,7 +39,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Gets or sets the ID.
         /// </summary>
-        /// <value>The value of ID.</value>
         [PrimaryKey, Unique, MaxLength (100)]
         public string ID {
             get;
@@ -61,7 +57,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Implementing IDBTable property PrimaryKey.
         /// </summary>
-        /// <value>The primary key.</value>
         [Ignore]
         public object PrimaryKey {
             get{ return ID; }

@@ -21,7 +21,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Constructor setting the key.
         /// </summary>
-        /// <param name="key">Key value.</param>
         public KeyValue (string key)
         {
             Key = key;
@@ -30,8 +29,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Constructor setting the key and the value.
         /// </summary>
-        /// <param name="key">Key value.</param>
-        /// <param name="val">Value.</param>
         public KeyValue (string key, string val)
         {
             Key = key;
@@ -46,7 +43,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Gets or sets the key.
         /// </summary>
-        /// <value>The key.</value>
         [PrimaryKey, Unique, MaxLength (100)]
         public string Key {
             get;
@@ -57,7 +53,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Gets or sets the value.
         /// </summary>
-        /// <value>The value.</value>
         [MaxLength (100)]
         public string Value {
             get;
@@ -68,7 +63,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Implementing IDBTable property PrimaryKey.
         /// </summary>
-        /// <value>The primary key.</value>
         [Ignore]
         public object PrimaryKey {
             get{ return Key; }

@@ -18,7 +18,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Constructor setting the ID.
         /// </summary>
-        /// <param name="id">ID value.</param>
         public VariantExtraData (string id)
         {
             ID = id;
@@ -27,9 +26,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Constructor setting the ID, duration and temperature.
         /// </summary>
-        /// <param name="id">ID value.</param>
-        /// <param name="duration">Duration.</param>
-        /// <param name="temperature">Temperature.</param>
         public VariantExtraData (string id, int? duration, float? temperature)
         {
             ID = id;
@@ -44,7 +40,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Gets or sets the ID.
         /// </summary>
-        /// <value>The value of ID.</value>
         [PrimaryKey, Unique, MaxLength (100)]
         public string ID {
             get;
@@ -68,7 +63,6 @@ namespace Telladex.Models.SQLiteTables
         /// <summary>
         /// Implementing IDBTable property PrimaryKey.
         /// </summary>
-        /// <value>The primary key.</value>
         [Ignore]
         public object PrimaryKey {
             get{ return ID; }
