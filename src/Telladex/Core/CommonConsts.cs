@@ -380,7 +380,7 @@ namespace Telladex.Core
 				public static readonly String ALTITUDE = CommonConsts.Images.PATH_STATIC + "sealevel_tall.png";
 				public static readonly String TEMPERATURE = CommonConsts.Images.PATH_STATIC + "temperature_tall.png";
 				public static readonly String STOVETYPE = CommonConsts.Images.PATH_STATIC + "stove_tall.png";
-				public static readonly String STOVELEVES = CommonConsts.Images.PATH_STATIC + "level_tall.png";
+				public static readonly String STOVELEVELS = CommonConsts.Images.PATH_STATIC + "level_tall.png";
 
 				public static readonly String TONE = CommonConsts.Images.PATH_STATIC + "sound_on.png";
 				public static readonly String DEVICE = CommonConsts.Images.PATH_STATIC + "device_tall.png";

@@ -729,8 +729,8 @@ namespace Telladex.Core.Cooking
 
 					if (!string.IsNullOrWhiteSpace(m.Pic)) {
 						if (m.Pic.Equals("1")) {
-							_cookInstruction.InstructionImage(CommonConsts.Images.Settings.STOVELEVES);
-							StoreCurrentInstructions(iconPath: CommonConsts.Images.Settings.STOVELEVES);
+							_cookInstruction.InstructionImage(CommonConsts.Images.Settings.STOVELEVELS);
+							StoreCurrentInstructions(iconPath: CommonConsts.Images.Settings.STOVELEVELS);
 						} else if (m.Pic.Equals("2")) {
 							_cookInstruction.InstructionImage(CommonConsts.Images.Settings.BUTTON_ON);
 							StoreCurrentInstructions(iconPath: CommonConsts.Images.Settings.BUTTON_ON);

@@ -11,7 +11,7 @@ namespace Telladex.Core.Settings
     public class StoveBoost : SettingKindDict
     {
         public StoveBoost(string value)
-            : base(Boost, new KeyValuePair<string, string>(typeof(StoveBoost).ToString(), value), Title, CommonConsts.Images.Settings.STOVELEVES)
+            : base(Boost, new KeyValuePair<string, string>(typeof(StoveBoost).ToString(), value), Title, CommonConsts.Images.Settings.STOVELEVELS)
         { }
 
         static I18nString Title

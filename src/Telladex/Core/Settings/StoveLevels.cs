@@ -13,7 +13,7 @@ namespace Telladex.Core.Settings
     public class StoveLevels : SettingKindDict
     {
         public StoveLevels(string value)
-            : base(StoveLevelsList, new KeyValuePair<string, string>(typeof(StoveLevels).ToString(), value), Title, CommonConsts.Images.Settings.STOVELEVES)
+            : base(StoveLevelsList, new KeyValuePair<string, string>(typeof(StoveLevels).ToString(), value), Title, CommonConsts.Images.Settings.STOVELEVELS)
         { }
 
         static I18nString Title
