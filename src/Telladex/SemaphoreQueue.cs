@@ -34,9 +34,9 @@ namespace Telladex
 			// that asked, which keeps callers served in arrival order.
 			semaphore.WaitAsync().ContinueWith(t =>
 				{
-					TaskCompletionSource<bool> tcs2;
-					if (queue.TryDequeue(out tcs2))
-						tcs2.SetResult(true);
+					TaskCompletionSource<bool> oldest;
+					if (queue.TryDequeue(out oldest))
+						oldest.SetResult(true);
 				}
 			);
 			return tcs.Task;
