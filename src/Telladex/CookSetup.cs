@@ -48,7 +48,7 @@ namespace Telladex
 							TelladexRepository.Instance.ManualTemperature.SettingChanged += ManualTargetTemperatureChanged;
 							TelladexRepository.Instance.ManualFoodAmount.SettingChanged += ManualFoodAmountChanged;
 							TelladexRepository.Instance.ManualSieve.SettingChanged += ManualUseSieveChanged;
-							TelladexRepository.Instance.ManualSteamRelase.SettingChanged += ManualCoolingBehaviorChanged;
+							TelladexRepository.Instance.ManualSteamRelease.SettingChanged += ManualCoolingBehaviorChanged;
 							TelladexRepository.Instance.ManualFoodKind.SettingChanged += ManualStyleOfFoodChanged;
 						}
 					}
@@ -344,7 +344,7 @@ namespace Telladex
                                     DM_Control.PotFilling filling;
                                     if (i.Fillings.TryGetValue((DM_Control.PotSize)TelladexRepository.Instance.Potsize, out filling))
                                     {
-                                        if ((short)filling != CommonConsts.JSON.POT_TO_SMALL_CODE)
+                                        if ((short)filling != CommonConsts.JSON.POT_TOO_SMALL_CODE)
                                         {
                                             possibleList.Add(i.NumberOfPersons);
                                         }
@@ -405,9 +405,9 @@ namespace Telladex
 				{
 					if (UsedToCook && Controller != null && ControllerState.CurrentPhase != CookPhase.COOL)
 					{
-						Controller.SetCoolingBehaviour((DM_Control.Cooling)TelladexRepository.Instance.ManualSteamRelase, true);
+						Controller.SetCoolingBehaviour((DM_Control.Cooling)TelladexRepository.Instance.ManualSteamRelease, true);
 					}
-					SettingChanged.Invoke(this, TelladexRepository.Instance.ManualSteamRelase);
+					SettingChanged.Invoke(this, TelladexRepository.Instance.ManualSteamRelease);
 				}
 
 				private void ManualUseSieveChanged(object sender, KeyValuePair<string, string> s)
@@ -455,7 +455,7 @@ namespace Telladex
 					TelladexRepository.Instance.ManualTemperature.SettingChanged -= ManualTargetTemperatureChanged;
 					TelladexRepository.Instance.ManualFoodAmount.SettingChanged -= ManualFoodAmountChanged;
 					TelladexRepository.Instance.ManualSieve.SettingChanged -= ManualUseSieveChanged;
-					TelladexRepository.Instance.ManualSteamRelase.SettingChanged -= ManualCoolingBehaviorChanged;
+					TelladexRepository.Instance.ManualSteamRelease.SettingChanged -= ManualCoolingBehaviorChanged;
 					TelladexRepository.Instance.ManualFoodKind.SettingChanged -= ManualStyleOfFoodChanged;
 				}
             }
@@ -489,8 +489,8 @@ namespace Telladex
                 public string CurrentInstructionText { get; set; }
                 public string CurrentInstructionIconPath { get; set; }
                 public string CurrentInstructionTextTrailingIconPath { get; set; }
-                public bool CurrentInstructionVisbility { get; set; }
-                public bool CurrentInstructionButtonVisbility { get; set; }
+                public bool CurrentInstructionVisibility { get; set; }
+                public bool CurrentInstructionButtonVisibility { get; set; }
 			}
         }
     }

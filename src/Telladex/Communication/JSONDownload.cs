@@ -62,9 +62,9 @@ namespace Telladex.Communication
         #region CONSTRUCT/ DESTRUCT
         public JSONDownload(string localPath, string localPathTemp, string localPathInitial, string urlBase, string rootFile, string remotePathChildren)
 		{
-			_localPath = AddTrailingDirectorySeperator(localPath);
-			_localPathTemp = AddTrailingDirectorySeperator(localPathTemp);
-            _localPathInitial = AddTrailingDirectorySeperator(localPathInitial);
+			_localPath = AddTrailingDirectorySeparator(localPath);
+			_localPathTemp = AddTrailingDirectorySeparator(localPathTemp);
+            _localPathInitial = AddTrailingDirectorySeparator(localPathInitial);
             _remoteBaseURL = urlBase;
 			// Ensures a single trailing slash so file names can be appended directly. An empty
 			// base URL throws here.
@@ -79,7 +79,7 @@ namespace Telladex.Communication
 				_remotePathChildren = _remotePathChildren.Substring(1, _remotePathChildren.Length - 1);
             
             // Image paths are relative and get appended to the local and temp folders.
-            _localPathImages = AddTrailingDirectorySeperator(CommonConsts.JSON.LOCAL_IMAGES_SUBPATH);
+            _localPathImages = AddTrailingDirectorySeparator(CommonConsts.JSON.LOCAL_IMAGES_SUBPATH);
 
             _loader = new JSONLoader(_localPath, _localPathInitial);
 
@@ -156,13 +156,13 @@ namespace Telladex.Communication
 			}
 
 			// Find current localized JSON content
-			LanguageEntry langRemote = localRoot.Langentries.Find(x => x.Langcode.Equals(langcode));
-            LanguageEntry langLocal = remoteRoot.Langentries.Find(x => x.Langcode.Equals(langcode));
-            if (langRemote == null || langLocal == null)
+			LanguageEntry langLocal = localRoot.Langentries.Find(x => x.Langcode.Equals(langcode));
+            LanguageEntry langRemote = remoteRoot.Langentries.Find(x => x.Langcode.Equals(langcode));
+            if (langLocal == null || langRemote == null)
 				throw new JSONDownloadException(JSONDownloadExceptionType.ERROR_LANGUAGE_NA);
 
 			// Check if the timestamps are newer
-			if (langLocal.Timestamp > langRemote.Timestamp && (DateTime.Now - offset > langLocal.Timestamp))
+			if (langRemote.Timestamp > langLocal.Timestamp && (DateTime.Now - offset > langRemote.Timestamp))
 			{
 				return true;
 			}
@@ -295,16 +295,16 @@ namespace Telladex.Communication
 				// One progress step per download stage: the root, each language, the images file
 				// and a final step. With 3 languages this is 1 / (1+1+3+1+1+1) = 1/8, so each step
 				// adds 12.5 percent.
-				this._progressIncrement = 1f / (1f + 1f + (float)remoteRoot.Langentries.Count + 1f + 1f + 1f);
+				this._progressIncrement = 1f / (1f + 1f + remoteRoot.Langentries.Count + 1f + 1f + 1f);
 			} else {
 				try {
 					localRoot = _loader.LoadRoot(basePath);
 				} catch (JSONLoader.JSONLoaderException) {
 					// Local db corrupted -> do complete download.
 					downloadMethod = DownloadMethod.COMPLETE;
-					this._progressIncrement = 1f / (1f + 1f + (float)remoteRoot.Langentries.Count + 1f + 1f + 1f);
+					this._progressIncrement = 1f / (1f + 1f + remoteRoot.Langentries.Count + 1f + 1f + 1f);
 				}
-				this._progressIncrement = 1f / (1f + (float)remoteRoot.Langentries.Count + 1f + 1f + 1f);
+				this._progressIncrement = 1f / (1f + remoteRoot.Langentries.Count + 1f + 1f + 1f);
 			}
 			// The root file downloaded above counts as the first completed step.
 			this._progressPrecise += this._progressIncrement;
@@ -388,12 +388,12 @@ namespace Telladex.Communication
             // Commit JSON files that are newer timestamp, once every download is in
 			foreach (string file in languageFiles)
 			{
-				this.CommitFile(AddTrailingDirectorySeperator(_localPath), AddTrailingDirectorySeperator(_localPathTemp), file);
+				this.CommitFile(AddTrailingDirectorySeparator(_localPath), AddTrailingDirectorySeparator(_localPathTemp), file);
 			}
-            CommitFile(AddTrailingDirectorySeperator(_localPath), AddTrailingDirectorySeperator(_localPathTemp), CommonConsts.JSON.LOCAL_IMAGES_FILENAME);
+            CommitFile(AddTrailingDirectorySeparator(_localPath), AddTrailingDirectorySeparator(_localPathTemp), CommonConsts.JSON.LOCAL_IMAGES_FILENAME);
 			// Image files downloaded into the temp images folder are moved over the live ones,
 			// replacing files with the same name.
-			DirectoryMove(_localPathTemp + _localPathImages, AddTrailingDirectorySeperator(_localPath) + _localPathImages, true);
+			DirectoryMove(_localPathTemp + _localPathImages, AddTrailingDirectorySeparator(_localPath) + _localPathImages, true);
             
 			// Load master db from temp and commit files
 			if (System.IO.File.Exists(_localPathTemp + _rootFile))
@@ -410,7 +410,7 @@ namespace Telladex.Communication
         {
             // Download all image categories - images with timestamp newer than local version
             int categoryCount = 0;
-            string destPath = AddTrailingDirectorySeperator(_localPathTemp + _localPathImages);
+            string destPath = AddTrailingDirectorySeparator(_localPathTemp + _localPathImages);
             if (!Directory.Exists(destPath))
                 Directory.CreateDirectory(destPath);
             foreach (ImageObject imageObject in newImages.Image_Object)
@@ -428,9 +428,8 @@ namespace Telladex.Communication
                         continue;
                 }
 
-                string folderPath = destPath;
-                EnsureInsideFolder(folderPath, imageObject.Filename);
-                await DownloadImage(folderPath + imageObject.Filename, _remoteBaseURL + _remotePathChildren + "Images/" + imageObject.Filename);
+                EnsureInsideFolder(destPath, imageObject.Filename);
+                await DownloadImage(destPath + imageObject.Filename, _remoteBaseURL + _remotePathChildren + "Images/" + imageObject.Filename);
             }
             // The retry budget is shared by all downloads of a run and is reset only here and when
             // a run starts.
@@ -440,17 +439,17 @@ namespace Telladex.Communication
         /// <summary>
         /// The second argument is the remote URL, which is also what the file event reports.
         /// </summary>
-        private async Task DownloadImage(string fullPathToFile, string localRelativePathToFile) {
+        private async Task DownloadImage(string fullPathToFile, string remoteUrl) {
             // Cancellation is checked only between files. The token is not passed to GetAsync, so
             // a running request ends only on completion or the timeout.
             if (_connectionLost || _cancelTokenSource.IsCancellationRequested)
                 throw new JSONDownloadException(JSONDownloadExceptionType.ABORT_REQUESTED);
             if (DownloadProgressFileEvent != null)
             {
-                this.DownloadProgressFileEvent(this, localRelativePathToFile);
+                this.DownloadProgressFileEvent(this, remoteUrl);
             }
             try {
-                HttpResponseMessage downloadResult = await _httpClient.GetAsync(localRelativePathToFile);
+                HttpResponseMessage downloadResult = await _httpClient.GetAsync(remoteUrl);
                 // An error status such as not found is retried like a failed request, not stored.
                 downloadResult.EnsureSuccessStatusCode();
                 // File.Create truncates an existing file, so a partial download replaces the
@@ -472,13 +471,13 @@ namespace Telladex.Communication
 					// Waits 7 seconds before each retry. With 5 retries and the 10-second timeout,
 					// one file can take over a minute before failing.
 					await Task.Delay(7000);
-					await this.DownloadImage(fullPathToFile, localRelativePathToFile); 
+					await this.DownloadImage(fullPathToFile, remoteUrl); 
 				} else
 					throw new JSONDownloadException(JSONDownloadExceptionType.ERROR_MAX_RETRIES_REACHED);
 			}
 		}
 
-		private async Task DownloadJSONFile(string fullPathToFile, string localRelativePathToFile) {												
+		private async Task DownloadJSONFile(string remoteUrl, string localRelativePathToFile) {												
 			if (_connectionLost || _cancelTokenSource.IsCancellationRequested)
 				throw new JSONDownloadException(JSONDownloadExceptionType.ABORT_REQUESTED);
 			// Rejects a name that would resolve outside the temp folder, such as one starting with
@@ -486,10 +485,10 @@ namespace Telladex.Communication
 			EnsureInsideFolder(_localPathTemp, localRelativePathToFile);
 			if (DownloadProgressFileEvent != null)
 			{
-				this.DownloadProgressFileEvent(this, fullPathToFile);
+				this.DownloadProgressFileEvent(this, remoteUrl);
 			}
 			try {
-				HttpResponseMessage downloadResult = await _httpClient.GetAsync(fullPathToFile);
+				HttpResponseMessage downloadResult = await _httpClient.GetAsync(remoteUrl);
 				// An error status such as not found is retried like a failed request, not stored.
 				downloadResult.EnsureSuccessStatusCode();
 				// JSON files are always written into the temp folder, never directly into the live
@@ -510,7 +509,7 @@ namespace Telladex.Communication
 				if (_retries < MAX_RETRIES) {
 					_retries++;
 					await Task.Delay(7000);
-					await this.DownloadJSONFile(fullPathToFile, localRelativePathToFile); 
+					await this.DownloadJSONFile(remoteUrl, localRelativePathToFile); 
 				} else
 					throw new JSONDownloadException(JSONDownloadExceptionType.ERROR_MAX_RETRIES_REACHED);
 			}
@@ -519,9 +518,9 @@ namespace Telladex.Communication
         /// <summary>
         /// Downloads into the temp folder, then parses that saved copy.
         /// </summary>
-        private async Task<T> DownloadJSONFile<T>(string fullPathToFile, string localRelativePathToFile)
+        private async Task<T> DownloadJSONFile<T>(string remoteUrl, string localRelativePathToFile)
         {
-            await DownloadJSONFile (fullPathToFile, localRelativePathToFile);
+            await DownloadJSONFile (remoteUrl, localRelativePathToFile);
             string jsonString = System.IO.File.ReadAllText(_localPathTemp + localRelativePathToFile);
             return Deserialize<T>(jsonString);
         }
@@ -658,13 +657,13 @@ namespace Telladex.Communication
 		{
 			// The trailing separator keeps a sibling such as "/data/temp2" from passing as inside
 			// "/data/temp".
-			string fullFolder = AddTrailingDirectorySeperator(Path.GetFullPath(folder));
+			string fullFolder = AddTrailingDirectorySeparator(Path.GetFullPath(folder));
 			string fullPath = Path.GetFullPath(folder + fileName);
 			if (!fullPath.StartsWith(fullFolder, StringComparison.Ordinal))
 				throw new JSONDownloadException(JSONDownloadExceptionType.ERROR_FILE_IO);
 		}
 
-		public static string AddTrailingDirectorySeperator(string path)
+		public static string AddTrailingDirectorySeparator(string path)
 		{
 			// Appends the platform separator only when it is missing. An empty path throws.
 			if (path.Substring(path.Length - 1, 1)[0] != System.IO.Path.DirectorySeparatorChar)

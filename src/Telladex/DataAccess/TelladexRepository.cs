@@ -163,7 +163,7 @@ namespace Telladex.DataAccess
 		public NotifySound Sound { get { return _sound; } }
 		public ManualTemperature ManualTemperature { get { return _temperature; } }
 		public ManualDuration ManualDuration { get { return _duration; } }
-		public ManualSteamRelease ManualSteamRelase { get { return _steamRelease; } }
+		public ManualSteamRelease ManualSteamRelease { get { return _steamRelease; } }
 		public ManualFoodKind ManualFoodKind { get { return _foodKind; } }
 		public ManualSieve ManualSieve { get { return _sieve; } }
 		public ManualFoodAmount ManualFoodAmount { get { return _foodAmount; } }
@@ -188,7 +188,7 @@ namespace Telladex.DataAccess
 			k = _listSavedKeyValues.IndexOf (new KeyValue (CommonConsts.DBKeys.LAST_EXP_ZIP_VERSION));
 			if (k == -1) {
 				// With no stored value, the expansion zip version starts at the default value 33.
-				_lastExpansionZipVersion = new StorableKeyValue(new KeyValuePair<string, string>(CommonConsts.DBKeys.LAST_EXP_ZIP_VERSION, 33.ToString()));
+				_lastExpansionZipVersion = new StorableKeyValue(new KeyValuePair<string, string>(CommonConsts.DBKeys.LAST_EXP_ZIP_VERSION, AndroidConsts.ExpansionVersion.ToString()));
 			} else {
 				_lastExpansionZipVersion = new StorableKeyValue((new KeyValuePair<string, string>(CommonConsts.DBKeys.LAST_EXP_ZIP_VERSION, _listSavedKeyValues[k].Value)));
 			}
@@ -200,7 +200,7 @@ namespace Telladex.DataAccess
 			// expansion file set gets downloaded again.
 			if (useForce) {
 				// for some reason the expansion.zip main version has changed, which requires re-downloading the expansion-file-set
-				_lastExpansionZipVersion.Value = 33.ToString();
+				_lastExpansionZipVersion.Value = AndroidConsts.ExpansionVersion.ToString();
 			}
 
 			// Whether DuroLib is read from the bundled asset or from the downloaded copy decides
@@ -519,7 +519,7 @@ namespace Telladex.DataAccess
 			// even if it never changes. It is then registered with the handler below.
 			if (k == -1) {
 				_allowUsageStats = new UsageStats (CommonConsts.DefaultSettings.ALLOW_USAGE_STATS.ToString());
-				_listSavedKeyValues.Add ((KeyValue)(StorableKeyValue)_allowUsageStats);
+				_listSavedKeyValues.Add ((KeyValue)_allowUsageStats);
 			} else {
 				_allowUsageStats = new UsageStats (_listSavedKeyValues[k].Value);
 			}
@@ -563,10 +563,10 @@ namespace Telladex.DataAccess
 						var entry = _listBLEDevice.Where (b => (b.PeripheralIdentifier == dev.PeripheralIdentifier));
 						if (entry.Any ())
 						{
-							BLEDevice Gdev = entry.First ();
+							BLEDevice storedDev = entry.First ();
 							// override peripheral object handle
-							Gdev.PeripheralObject = dev.PeripheralObject;
-							_discoveredDevices.Add (Gdev);
+							storedDev.PeripheralObject = dev.PeripheralObject;
+							_discoveredDevices.Add (storedDev);
 						}
 						else
 						{
@@ -658,7 +658,6 @@ namespace Telladex.DataAccess
 		/// Gets a stored BLEDevice by its PeripheralIndentifier attribute.
 		/// </summary>
 		/// <returns>The stored BLEDevice. Null if not found.</returns>
-		/// <param name="identifier">Identifier.</param>
 		public BLEDevice GetStoredBLEDevice(string identifier)
 		{
 			// This returns the first stored match, including devices flagged as deleted.
@@ -677,7 +676,6 @@ namespace Telladex.DataAccess
 		/// Gets a found BLEDevice (just) by its PeripheralIndentifier attribute.
 		/// </summary>
 		/// <returns>The found BLEDevice. Null if not found.</returns>
-		/// <param name="identifier">Identifier.</param>
 		public BLEDevice GetDiscoveredBLEDevice(string identifier)
 		{
 			// This only searches devices found since the last scan started.
@@ -696,7 +694,6 @@ namespace Telladex.DataAccess
 		/// Flags a BLEDevice entry as removed. If the device is of interrest, it should be stored again.
 		/// </summary>
 		/// <returns><c>true</c>, if device was found, <c>false</c> otherwise.</returns>
-		/// <param name="pid">Pid.</param>
 		public bool RemoveBLEDevice(string pid)
 		{
 			int index = _listBLEDevice.IndexOf (new BLEDevice(pid));
@@ -716,8 +713,6 @@ namespace Telladex.DataAccess
 		/// Renames a BLEDevice entry.
 		/// </summary>
 		/// <returns><c>true</c>, if BLE device was renamed, <c>false</c> otherwise.</returns>
-		/// <param name="pid">Pid.</param>
-		/// <param name="title">Title.</param>
 		public bool RenameBLEDevice (string pid, string title)
 		{
 			int index = _listBLEDevice.IndexOf (new BLEDevice(pid));
@@ -901,7 +896,6 @@ namespace Telladex.DataAccess
 		/// <summary>
 		/// Gets an enumerator of favorite cook items
 		/// </summary>
-		/// <value>The cook item favorites.</value>
 		public IEnumerator<CookItemExtraData> CookItemFavorites { get { return _listSavedCookItemExtraData.Where (x => x.Favorite == true).GetEnumerator (); } }
 	}
 }

@@ -343,7 +343,7 @@ namespace Telladex.Models
                     // Search starts from this code, so it is kept unless some defined filling lies
                     // strictly closer; unparsable text compares as zero because TryParse leaves
                     // the out value at 0.
-                    var bestInt = CommonConsts.JSON.POT_TO_SMALL_CODE;
+                    var bestInt = CommonConsts.JSON.POT_TOO_SMALL_CODE;
                     foreach (var i in bestMatch)
                     {
                         if (Math.Abs(i - intFilling) < Math.Abs(bestInt - intFilling))
@@ -402,10 +402,10 @@ namespace Telladex.Models
                 }
                 else
                 {
-                    float rangeMiddle;
+                    float number;
                     // Plain numbers parse here; ranges such as "1-2" and fractions such as "1 1/2"
                     // fall through to the manual parsing below.
-                    if (!float.TryParse(amount, out rangeMiddle))
+                    if (!float.TryParse(amount, out number))
                     {
                         // Only the ends of each part are trimmed, so a mixed number like "1 1/2"
                         // keeps the space FractionToDouble splits on.
@@ -455,14 +455,14 @@ namespace Telladex.Models
                             }
                         }
                     }
-                    else if (rangeMiddle > 1)
+                    else if (number > 1)
                     {
-                        Min = rangeMiddle;
+                        Min = number;
                         Singular = false;
                     }
                     else
                     {
-                        Min = rangeMiddle;
+                        Min = number;
                         Singular = true;
                     }
                 }

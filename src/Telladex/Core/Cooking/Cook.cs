@@ -193,7 +193,7 @@ namespace Telladex.Core.Cooking
 			if (_cookInstruction != null) {
 				_cookInstruction.InstructionVisibility(false);
 				_cookInstruction.ButtonVisibility(false);
-				StoreCurrentInstructions(visibility: false, buttonVisbility: false);
+				StoreCurrentInstructions(visibility: false, buttonVisibility: false);
 			}
 			if (_controller != null) {
 				_controller.ButtonPressed();
@@ -325,7 +325,7 @@ namespace Telladex.Core.Cooking
 			}
 		}
 
-		public void NotifyChoosenDeviceName(int listIndex)
+		public void NotifyChosenDeviceName(int listIndex)
 		{
 			if (_currentPopUp == ActivePopUp.BLE_DEVICE_CHOOSE) {
 				_currentPopUp = ActivePopUp.NONE;
@@ -341,7 +341,7 @@ namespace Telladex.Core.Cooking
 			}
 		}
 
-		public void NotifyChoosenPotSize(int listIndex)
+		public void NotifyChosenPotSize(int listIndex)
 		{
 			// BLE_POT_CHOOSE
 			if (_currentPopUp == ActivePopUp.BLE_POT_CHOOSE) {
@@ -397,7 +397,7 @@ namespace Telladex.Core.Cooking
 				CookActive(this, _cookProcessActive);
 
 				if (_cookInstruction != null && (NotifySoundKind)TelladexRepository.Instance.Sound != NotifySoundKind.NO_SOUND) {
-					if (_cookInstruction.CurrentOuputAudioVolume() < 0.5f) {
+					if (_cookInstruction.CurrentOutputAudioVolume() < 0.5f) {
 						_currentPopUp = ActivePopUp.AUDIO_HINT; 
 						_cookInstruction.ShowPopupVolumeSlider(
 							new I18nString(Texts.General.Messages.AudioTooLow, "Die Lautstärke ist niedrig eingestellt. Damit Sie keine Kochanweisungen überhören, sollte die Lautstärke erhöht werden."),
@@ -427,14 +427,14 @@ namespace Telladex.Core.Cooking
 			}));
 		}
 
-		private void StoreCurrentInstructions(string text = null, bool? visibility = null, bool? buttonVisbility = null, string iconPath = null, string trailingIconPath = null)
+		private void StoreCurrentInstructions(string text = null, bool? visibility = null, bool? buttonVisibility = null, string iconPath = null, string trailingIconPath = null)
 		{
 			if (text != null)
 				_cookSetup.ControllerState.CurrentInstructionText = text;
 			if (visibility.HasValue)
-				_cookSetup.ControllerState.CurrentInstructionVisbility = visibility.Value;
-			if (buttonVisbility.HasValue)
-				_cookSetup.ControllerState.CurrentInstructionButtonVisbility = buttonVisbility.Value;
+				_cookSetup.ControllerState.CurrentInstructionVisibility = visibility.Value;
+			if (buttonVisibility.HasValue)
+				_cookSetup.ControllerState.CurrentInstructionButtonVisibility = buttonVisibility.Value;
 			if (iconPath != null)
 				_cookSetup.ControllerState.CurrentInstructionIconPath = iconPath;
 			if (trailingIconPath != null)
@@ -454,7 +454,7 @@ namespace Telladex.Core.Cooking
 					BLEManager.Instance.BLEDeviceConnected += CookBLEConnected;
 					BLEManager.Instance.BLEDeviceDisconnected += CookBLEDisconnected;
 					BLEManager.Instance.BLEStateChange += CookBLEStateChange;
-					BLEManager.Instance.BLECharactersticNotification += CookBLECharacteristicNotification;
+					BLEManager.Instance.BLECharacteristicNotification += CookBLECharacteristicNotification;
 					BLEManager.Instance.BLERSSIUpdate += CookBLERssiUpdate;
 					_bleHandlersAttached = true;
 				}
@@ -489,7 +489,7 @@ namespace Telladex.Core.Cooking
 				BLEManager.Instance.BLEDeviceDisconnected -= CookBLEDisconnected;
 				BLEManager.Instance.BLEDeviceConnected -= CookBLEConnected;
 				BLEManager.Instance.BLEStateChange -= CookBLEStateChange;
-				BLEManager.Instance.BLECharactersticNotification -= CookBLECharacteristicNotification;
+				BLEManager.Instance.BLECharacteristicNotification -= CookBLECharacteristicNotification;
 				BLEManager.Instance.BLERSSIUpdate -= CookBLERssiUpdate;
 				_bleHandlersAttached = false;
 			}
@@ -570,7 +570,7 @@ namespace Telladex.Core.Cooking
 							_devicesToChoose.Clear();
 
 							// Known devices are listed first and new ones after, so picker index 0
-							// prefers a stored device. NotifyChoosenDeviceName indexes this same
+							// prefers a stored device. NotifyChosenDeviceName indexes this same
 							// list.
 							foreach (BLEDevice dev in TelladexRepository.Instance.DiscoveredDevices) {
 								if (TelladexRepository.Instance.GetStoredBLEDevice(dev.PeripheralIdentifier) != null) {
@@ -679,11 +679,11 @@ namespace Telladex.Core.Cooking
 			bool silentWithButton = true;
 
 			_cookInstruction.ButtonVisibility(om.ShowButton);
-			StoreCurrentInstructions(buttonVisbility: om.ShowButton);
+			StoreCurrentInstructions(buttonVisibility: om.ShowButton);
 
 			// Message ID 0 clears the instruction text. Button visibility above is applied in
 			// every case.
-			if (om.MessageID == 0) {
+			if (om.MessageID == (int)UserMessages.NoMessage) {
 				_currentMessage = "";
 				_cookInstruction.InstructionVisibility(false);
 				StoreCurrentInstructions(visibility: false);
@@ -729,8 +729,8 @@ namespace Telladex.Core.Cooking
 
 					if (!string.IsNullOrWhiteSpace(m.Pic)) {
 						if (m.Pic.Equals("1")) {
-							_cookInstruction.InstructionImage(CommonConsts.Images.Settings.STOVELEVES);
-							StoreCurrentInstructions(iconPath: CommonConsts.Images.Settings.STOVELEVES);
+							_cookInstruction.InstructionImage(CommonConsts.Images.Settings.STOVELEVELS);
+							StoreCurrentInstructions(iconPath: CommonConsts.Images.Settings.STOVELEVELS);
 						} else if (m.Pic.Equals("2")) {
 							_cookInstruction.InstructionImage(CommonConsts.Images.Settings.BUTTON_ON);
 							StoreCurrentInstructions(iconPath: CommonConsts.Images.Settings.BUTTON_ON);
@@ -829,7 +829,7 @@ namespace Telladex.Core.Cooking
 		private void HandleConnectionMessage(object sender, GenericMessageEventArgs gm)
 		{
 			DebugPrinter.WriteLine("HandleConnectionMessage " + gm.MessageID + ": " + CookLogger.LookupConnectionMessages(gm.MessageID) + ", TimeInfo: " + gm.TimeInfo);
-			if (gm.MessageID == 100200) {
+			if (gm.MessageID == (int)ConnectionMessages.Disconnected) {
 				string counterDownMessage;
 				var messageKind = DuroLib.Instance.CurrentLanguage.Messages.Where(x => x.ID == gm.MessageID);
 				if (messageKind.Any()) {
@@ -876,7 +876,7 @@ namespace Telladex.Core.Cooking
 					_lastCountDownSeconds = gm.TimeInfo.Value;
 				}
 			}
-			if (gm.MessageID == 100202) {
+			if (gm.MessageID == (int)ConnectionMessages.Connected) {
 				if (_bleCountDownStarted) {
 					_bleCountDownStarted = false;
 					_cookThermometer.BluetoothCountDownVisibility(false);
@@ -884,7 +884,7 @@ namespace Telladex.Core.Cooking
 					_cookInstruction.PlaySound(CommonConsts.Sounds.CONNECT);
 				}
 			}
-			if (gm.MessageID == 100203) {
+			if (gm.MessageID == (int)ConnectionMessages.SoonOffline) {
 				_cookThermometer.BluetoothCountDownTime(0);
 				_cookSetup.ControllerState.BLECountDownSeconds = 0;
 
@@ -892,8 +892,7 @@ namespace Telladex.Core.Cooking
 				if (messageKind.Any()) {
 					Message m = messageKind.First();
 					if (!string.IsNullOrWhiteSpace(m.Text)) {
-						string errorWithArt = m.Text;
-						_cookInstruction.ShowPopup(errorWithArt, new I18nString(Texts.General.OK, "OK"), 0);
+						_cookInstruction.ShowPopup(m.Text, new I18nString(Texts.General.OK, "OK"), 0);
 					} 
 				} 
 
@@ -908,7 +907,7 @@ namespace Telladex.Core.Cooking
 			DebugPrinter.WriteLine("HandleErrorMessage: " + CookLogger.LookupErrors(gm.MessageID));
 			// Error 0 clears the state and dismisses an error popup only if one is shown.
 			// _lastValidErrorID keeps the previous code for feedback.
-			if (gm.MessageID == 0) {
+			if (gm.MessageID == (int)Errorcodes.NO_ERROR) {
 				if (_lastErrorID != Errorcodes.NO_ERROR) {
 					if (_currentPopUp == ActivePopUp.COOK_CONTROLLER_ERROR) {
 						_cookInstruction.DismissPopup();
