@@ -219,7 +219,7 @@ namespace SolbeNor
 			{
 				if (_head.IsRoot) 
 				{					
-					_sliderFragment.SliderVisbility (ViewStates.Gone);
+					_sliderFragment.SliderVisibility (ViewStates.Gone);
 				} 
 				else 
 				{

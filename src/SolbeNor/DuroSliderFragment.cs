@@ -126,17 +126,17 @@ namespace SolbeNor
 		{
 			if (RecyclerView.Visibility == ViewStates.Gone)
 				{
-				SliderVisbility (ViewStates.Visible);
+				SliderVisibility (ViewStates.Visible);
 				// Opening the slider also scrolls back to the first real entry.
 				RecyclerView.SmoothScrollToPosition(1);
 			} 
 			else 
 			{
-				SliderVisbility (ViewStates.Gone);;
+				SliderVisibility (ViewStates.Gone);;
 			}
 		}
 
-		public void SliderVisbility(ViewStates vs)
+		public void SliderVisibility(ViewStates vs)
 		{
 			RecyclerView.Visibility = vs;
 			_sliderVisibility = vs;
