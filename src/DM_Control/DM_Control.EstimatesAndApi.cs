@@ -619,7 +619,7 @@ namespace DM_Control
       // This estimate runs from an assumed ambient temperature, not from the measured one, up to
       // the target minus tolerance. It is meant for planning before cooking starts.
       heatTime = (targetTemperature - TEMP_TARGET_TOLERANCE - TEMP_AMBIENT) / (forecastGradient * powerFactor);
-      return (new TimeSpan(0, 0, (int)heatTime));
+      return new TimeSpan(0, 0, (int)heatTime);
     }
     /// <returns>The estimated cook time in seconds.</returns>
     public TimeSpan EstimateCookTime()

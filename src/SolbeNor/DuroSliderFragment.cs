@@ -132,7 +132,7 @@ namespace SolbeNor
 			} 
 			else 
 			{
-				SliderVisibility (ViewStates.Gone);;
+				SliderVisibility (ViewStates.Gone);
 			}
 		}
 
